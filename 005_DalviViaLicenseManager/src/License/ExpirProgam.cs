@@ -1,0 +1,7 @@
+namespace DalviVia.LicenseManager.License
+{
+    /// <summary>
+    /// Evaluetion variants
+    /// </summary>
+    public enum ExpirProgam { Expiried, AlmostExpiried,NotExpiried }
+}

@@ -1,0 +1,11 @@
+using System.Windows;
+using DalviVia.Configuration;
+
+namespace DalviVia.LicenseManager.License
+{
+    internal enum ProductEdition
+    {
+        General,
+        Plus
+    };
+}

@@ -1,0 +1,201 @@
+#nullable disable
+using System;
+using System.Configuration;
+using System.Reflection;
+using DalviVia.Configuration;
+
+namespace DalviVia.PageReader
+{
+  /// <summary>
+  /// Per-assembly settings store; every value is registered in the PageReader category and read
+  /// back through the string-keyed indexer.
+  /// </summary>
+  public sealed class AssemblySettings : SettingsBase
+  {
+    private const string STR_PageReader = "PageReader";
+    private static AssemblySettings _settingsHolder;
+
+    /// <summary>
+    /// Created on first access and reused for every later read.
+    /// </summary>
+    public static AssemblySettings Default
+    {
+      get
+      {
+        return AssemblySettings._settingsHolder ?? (AssemblySettings._settingsHolder = new AssemblySettings());
+      }
+    }
+
+    protected override AssemblyName GetCurrentAssemblyName()
+    {
+      return Assembly.GetExecutingAssembly().GetName();
+    }
+
+    /// <summary>
+    /// Under the common application data folder, so the file is shared by all users of the machine
+    /// rather than kept per user.
+    /// </summary>
+    protected override string GetDirectoryPath()
+    {
+      return global::System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nautilus\\WizzForms\\Settings");
+    }
+
+    protected override string GetFileNamePrefix()
+    {
+      return "DalviVia.PageReader";
+    }
+
+    protected override void ImportSettings()
+    {
+      SettingsImporter.Import((SettingsBase) this, (ApplicationSettingsBase) Properties.Settings.Default);
+    }
+
+    /// <summary>
+    /// Each name here is the indexer key its property reads, so both must stay spelled the same,
+    /// including RememberChooseSaveImafe and waitAddImage. Each default's boxed type must match the
+    /// registered type, because the getters unbox with a direct cast.
+    /// </summary>
+    protected override void RegisterSettings()
+    {
+      // ScanMode is the only integer that defaults to 1; TypeOfReader and ImageDialogType start at
+      // 0.
+      this.AddSetting("ScanMode", typeof (int), "PageReader", (object) 1);
+      this.AddSetting("NamePageReader", typeof (string), "PageReader", (object) string.Empty);
+      this.AddSetting("TypeOfReader", typeof (int), "PageReader", (object) 0);
+      this.AddSetting("waitAddImage", typeof (bool), "PageReader", (object) false);
+      this.AddSetting("AutoSaveImg", typeof (bool), "PageReader", (object) true);
+      this.AddSetting("IrImage", typeof (bool), "PageReader", (object) true);
+      this.AddSetting("UvImage", typeof (bool), "PageReader", (object) true);
+      this.AddSetting("NormalImage", typeof (bool), "PageReader", (object) true);
+      this.AddSetting("RememberChooseSaveImafe", typeof (bool), "PageReader", (object) false);
+      this.AddSetting("ShowSaveImageDialog", typeof (bool), "PageReader", (object) true);
+      // From here on the key comes from nameof, so renaming the property also changes the stored
+      // key. The entries above use literals and do not follow a rename.
+      this.AddSetting(nameof (ImageDialogType), typeof (int), "PageReader", (object) 0);
+      this.AddSetting(nameof (AutoCaptureSingleImageForPassports), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (NotPromptForMRZPassportImageScan), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (OcrEnable), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (IsNewSettings), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (EnableSaveFileAsUnrecognized), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (EnableSaveImagesFirst), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (EnableAutoSaveUnrecognizedImages), typeof (bool), "PageReader", (object) false);
+    }
+
+    public bool IsDefaultValues()
+    {
+      return this.IsDefault();
+    }
+
+    /// <summary>
+    /// These three getters use literal keys rather than nameof; keep them in step with the strings
+    /// in RegisterSettings.
+    /// </summary>
+    public bool NormalImage
+    {
+      get => (bool) this["NormalImage"];
+      set => this["NormalImage"] = (object) value;
+    }
+
+    public bool IrImage
+    {
+      get => (bool) this["IrImage"];
+      set => this["IrImage"] = (object) value;
+    }
+
+    public bool UvImage
+    {
+      get => (bool) this["UvImage"];
+      set => this["UvImage"] = (object) value;
+    }
+
+    public int ScanMode
+    {
+      get => (int) this[nameof (ScanMode)];
+      set => this[nameof (ScanMode)] = (object) value;
+    }
+
+    public bool waitAddImage
+    {
+      get => (bool) this[nameof (waitAddImage)];
+      set => this[nameof (waitAddImage)] = (object) value;
+    }
+
+    public bool AutoSaveImg
+    {
+      get => (bool) this[nameof (AutoSaveImg)];
+      set => this[nameof (AutoSaveImg)] = (object) value;
+    }
+
+    public bool RememberChooseSaveImafe
+    {
+      get => (bool) this[nameof (RememberChooseSaveImafe)];
+      set => this[nameof (RememberChooseSaveImafe)] = (object) value;
+    }
+
+    public string NamePageReader
+    {
+      get => (string) this[nameof (NamePageReader)];
+      set => this[nameof (NamePageReader)] = (object) value;
+    }
+
+    public int TypeOfReader
+    {
+      get => (int) this[nameof (TypeOfReader)];
+      set => this[nameof (TypeOfReader)] = (object) value;
+    }
+
+    public bool ShowSaveImageDialog
+    {
+      get => (bool) this[nameof (ShowSaveImageDialog)];
+      set => this[nameof (ShowSaveImageDialog)] = (object) value;
+    }
+
+    public bool NotPromptForMRZPassportImageScan
+    {
+      get => (bool) this[nameof (NotPromptForMRZPassportImageScan)];
+      set => this[nameof (NotPromptForMRZPassportImageScan)] = (object) value;
+    }
+
+    public bool OcrEnable
+    {
+      get => (bool) this[nameof (OcrEnable)];
+      set => this[nameof (OcrEnable)] = (object) value;
+    }
+
+    public bool AutoCaptureSingleImageForPassports
+    {
+      get => (bool) this[nameof (AutoCaptureSingleImageForPassports)];
+      set => this[nameof (AutoCaptureSingleImageForPassports)] = (object) value;
+    }
+
+    public int ImageDialogType
+    {
+      get => (int) this[nameof (ImageDialogType)];
+      set => this[nameof (ImageDialogType)] = (object) value;
+    }
+
+    public bool IsNewSettings
+    {
+      get => (bool) this[nameof (IsNewSettings)];
+      set => this[nameof (IsNewSettings)] = (object) value;
+    }
+
+    public bool EnableSaveFileAsUnrecognized
+    {
+      get => (bool) this[nameof (EnableSaveFileAsUnrecognized)];
+      set => this[nameof (EnableSaveFileAsUnrecognized)] = (object) value;
+    }
+
+    public bool EnableSaveImagesFirst
+    {
+      get => (bool) this[nameof (EnableSaveImagesFirst)];
+      set => this[nameof (EnableSaveImagesFirst)] = (object) value;
+    }
+
+    public bool EnableAutoSaveUnrecognizedImages
+    {
+      get => (bool) this[nameof (EnableAutoSaveUnrecognizedImages)];
+      set => this[nameof (EnableAutoSaveUnrecognizedImages)] = (object) value;
+    }
+  }
+}

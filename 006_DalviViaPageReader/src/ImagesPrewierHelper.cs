@@ -1,0 +1,69 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using ImageProcessing;
+
+namespace DalviVia.PageReader
+{
+  public static class ImagesPrewierHelper
+  {
+    /// <summary>
+    /// Null or empty input comes back as is and no dialog is shown. Otherwise the modal preview
+    /// runs, and the same dictionary is returned without the kinds the operator declined.
+    /// </summary>
+    public static Dictionary<ImagesType, byte[]> LookScanImageMmmAndChooseSaved(
+      Dictionary<ImagesType, byte[]> ListImages)
+    {
+      Application.EnableVisualStyles();
+      if (ListImages == null || ListImages.Count <= 0)
+        return ListImages;
+      using (ShowImage showImage = new ShowImage(ListImages))
+      {
+        showImage.LoadText();
+        showImage.ShowDialog();
+        return ImagesPrewierHelper.DeleteUnnecessaryImage(showImage.ListSaveImage, ListImages);
+      }
+    }
+
+    /// <summary>
+    /// Only a kind answered false is removed. Kinds missing from the answers, and kinds outside
+    /// these six, are kept.
+    /// </summary>
+    private static Dictionary<ImagesType, byte[]> DeleteUnnecessaryImage(
+      Dictionary<ImagesType, bool> LastListAws,
+      Dictionary<ImagesType, byte[]> ListImages)
+    {
+      if (LastListAws.ContainsKey(ImagesType.IrCenter) && !LastListAws[ImagesType.IrCenter])
+        ListImages.Remove(ImagesType.IrCenter);
+      if (LastListAws.ContainsKey(ImagesType.UvLeft) && !LastListAws[ImagesType.UvLeft])
+        ListImages.Remove(ImagesType.UvLeft);
+      if (LastListAws.ContainsKey(ImagesType.Normal) && !LastListAws[ImagesType.Normal])
+        ListImages.Remove(ImagesType.Normal);
+      if (LastListAws.ContainsKey(ImagesType.ScanBarcode) && !LastListAws[ImagesType.ScanBarcode])
+        ListImages.Remove(ImagesType.ScanBarcode);
+      if (LastListAws.ContainsKey(ImagesType.UvCenter) && !LastListAws[ImagesType.UvCenter])
+        ListImages.Remove(ImagesType.UvCenter);
+      if (LastListAws.ContainsKey(ImagesType.UvRight) && !LastListAws[ImagesType.UvRight])
+        ListImages.Remove(ImagesType.UvRight);
+      return ListImages;
+    }
+
+    /// <summary>
+    /// ListImages must not be null, because reading its Keys throws otherwise.
+    /// </summary>
+    public static bool IsMmmCardWithScanImage(Dictionary<ImagesType, byte[]> ListImages)
+    {
+      return ImagesPrewierHelper.IsMmmCardWithScanImage(((IEnumerable<ImagesType>) ListImages.Keys).ToArray<ImagesType>());
+    }
+
+    /// <summary>
+    /// True when any of the six kinds the preview handles is present.
+    /// </summary>
+    private static bool IsMmmCardWithScanImage(ImagesType[] keys)
+    {
+      return keys.Contains<ImagesType>(ImagesType.Normal) || keys.Contains<ImagesType>(ImagesType.UvLeft) || keys.Contains<ImagesType>(ImagesType.IrCenter) || keys.Contains<ImagesType>(ImagesType.ScanBarcode) || keys.Contains<ImagesType>(ImagesType.UvCenter) || keys.Contains<ImagesType>(ImagesType.UvRight);
+    }
+  }
+}

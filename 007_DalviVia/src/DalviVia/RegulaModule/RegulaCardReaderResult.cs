@@ -1,0 +1,219 @@
+using SELVARIA.Shared;
+using DalviVia.Configuration.WizzForms;
+using ImageProcessing;
+using System;
+using System.Collections.Generic;
+using System.Xml;
+using System.Windows.Forms;
+
+namespace DalviVia.RegulaModule
+{
+    /// <summary>
+    /// Builds a card from scanner results keyed by result type; the dictionary must hold an entry
+    /// for type 15 before Parse is called.
+    /// </summary>
+    public class RegulaCardReaderResult : IcardReaderResult
+    {
+        private string rawResult;
+        private Dictionary<int, XmlDocument> data;
+
+        public string RawResult => rawResult;
+
+        /// <summary>
+        /// Prefers the visually read text and falls back to the MRZ text when the visual value is
+        /// missing or empty; returns null when neither tag exists.
+        /// </summary>
+        private string GetValue(XmlElement node)
+        {
+            string val = string.Empty;
+            val = node.GetElementsByTagName("Field_Visual").Item(0)?.InnerText;
+            if (string.IsNullOrEmpty(val))
+            {
+                val = node.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
+            }
+            return val;
+        }
+
+        /// <summary>
+        /// Fields are filled in document order, so a field type that appears twice keeps the last
+        /// value read. Throws OcrException when nothing at all was recognised.
+        /// </summary>
+        public Card Parse()
+        {
+            // The notification is shown before parsing, so it appears even when the read later
+            // fails.
+            ImageSaver.ShowNotification("WF has processed the document.", "The Document Is Ready");
+            Card card = Card.NewNullSafeCard();
+            // A second untouched card serves as the baseline for detecting that no field was
+            // recognised.
+            Card nullSafeCard = Card.NewNullSafeCard();
+
+            // Key 15 matches RPRM_ResultType_OCRLexicalAnalyze; a missing key throws
+            // KeyNotFoundException here.
+            int num1 = 15;
+            XmlNodeList nodeList1 = this.data[num1].GetElementsByTagName("Document_Field_Analysis_Info");
+            XmlElement xmlElement1;
+            READERDEMO.eVisualFieldType type;
+            string strBirhday = string.Empty;
+            string motherName = string.Empty;
+            string fatherName = string.Empty;
+            string strMiddleName = string.Empty;
+
+            for (int i = 0; i < nodeList1.Count; i++)
+            {
+                xmlElement1 = (XmlElement)nodeList1.Item(i);
+                // A field without a numeric Type element throws here and aborts the whole parse.
+                type = (READERDEMO.eVisualFieldType)Convert.ToInt32(xmlElement1.GetElementsByTagName("Type").Item(0).InnerText);
+
+                // Only fields with LCID "0" are used; every other LCID entry is skipped.
+                if (xmlElement1.GetElementsByTagName("LCID").Item(0).InnerText != "0") continue;
+
+                switch (type)
+                {
+                    case READERDEMO.eVisualFieldType.ft_Surname:
+                        card.LastName = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Surname_And_Given_Names:
+                        card.FullName = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Given_Names:
+                        string givenNames = GetValue(xmlElement1);
+                        if (string.IsNullOrEmpty(givenNames)) break;
+                        // The first word becomes the first name and the rest are rejoined as the
+                        // middle name, e.g. "ANNA MARIA LUISA" gives "ANNA" and "MARIA LUISA".
+                        // Repeated spaces yield empty words.
+                        string[] fullName = givenNames.Split(' ');
+                        if (fullName.Length >= 1) card.FirstName = fullName[0];
+                        if (fullName.Length >= 2) card.MiddleName = string.Join(" ", fullName, 1, fullName.Length - 1);
+                        break;
+
+                    case READERDEMO.eVisualFieldType.ft_Middle_Name:
+                        // Middle, father's and mother's names are held back and used only after
+                        // the loop, when given names supplied no middle name.
+                        strMiddleName = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Fathers_Name:
+                        fatherName = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Mothers_Name:
+                        motherName = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Sex:
+                        card.Gender = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Date_of_Birth:
+                        strBirhday = GetValue(xmlElement1);
+                        DateTime birthdate;
+                        // TryParse uses the current culture, so the accepted date format depends
+                        // on the machine; an unparsable date leaves the card's value unchanged.
+                        if (DateTime.TryParse(strBirhday, out birthdate))
+                            card.Birthdate = birthdate;
+                        break;
+                    case READERDEMO.eVisualFieldType.ft_Place_of_Birth:
+                        card.Country = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Nationality:
+                        card.mrzNationalityCountry = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Nationality_Code:
+                        card.mrzNationality = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Race_Ethnicity:
+                        // strBirhday is reused as a scratch buffer by several cases, so it does
+                        // not always hold the birth date after the loop.
+                        strBirhday = GetValue(xmlElement1);
+                        // An empty value is not stored, which leaves RaceEthnicity empty for the
+                        // nationality fallback below.
+                        if (string.IsNullOrEmpty(strBirhday)) break;
+                        card.RaceEthnicity = strBirhday;
+                        break;
+                    case READERDEMO.eVisualFieldType.ft_Nationality_Code_Numeric:
+                        break;
+                    case READERDEMO.eVisualFieldType.ft_Document_Number:
+                        card.Number = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Personal_Number:
+                        // The personal number and class code are taken from the MRZ only, with no
+                        // visual fallback.
+                        strBirhday = xmlElement1.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
+                        card.mrzPersonalNumber = strBirhday;
+                        break;
+
+                    case READERDEMO.eVisualFieldType.ft_Date_of_Expiry:
+                        strBirhday = GetValue(xmlElement1);
+                        DateTime expirationDate;
+                        if (DateTime.TryParse(strBirhday, out expirationDate))
+                            card.ExpirationDate = expirationDate;
+                        break;
+                    case READERDEMO.eVisualFieldType.ft_Issuing_State_Code:
+                        card.IssuedBy = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Issuing_State_Name:
+                        card.IssuedByCountryName = GetValue(xmlElement1); break;
+
+                    case READERDEMO.eVisualFieldType.ft_Date_of_Issue:
+                        strBirhday = GetValue(xmlElement1);
+                        DateTime issueDate;
+                        if (DateTime.TryParse(strBirhday, out issueDate))
+                            card.IssueDate = issueDate;
+                        break;
+
+                    // Doc type
+                    case READERDEMO.eVisualFieldType.ft_Document_Class_Code:
+                        strBirhday = xmlElement1.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
+                        card.mrzDocType = strBirhday;
+                        break;
+                    case READERDEMO.eVisualFieldType.ft_Address_City:
+                        card.City = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Address_Jurisdiction_Code:
+                        card.JurisdictionCodeAbbr = GetValue(xmlElement1); break;
+                    case READERDEMO.eVisualFieldType.ft_Address_Postal_Code:
+                        card.PostalCode = GetValue(xmlElement1); break;
+                }
+            }
+
+            // Fallback order for the middle name is the explicit middle name, then the father's
+            // name, then the mother's name.
+            if (string.IsNullOrEmpty(card.MiddleName))
+            {
+                if (!string.IsNullOrEmpty(strMiddleName)) card.MiddleName = strMiddleName;
+                else if (!string.IsNullOrEmpty(fatherName)) card.MiddleName = fatherName;
+                else if (!string.IsNullOrEmpty(motherName)) card.MiddleName = motherName;
+            }
+            // With no ethnicity field, the nationality name is used, or else the nationality code.
+            if (string.IsNullOrEmpty(card.RaceEthnicity))
+            {
+                if (string.IsNullOrEmpty(card.mrzNationalityCountry)) card.RaceEthnicity = card.mrzNationality;
+                else card.RaceEthnicity = card.mrzNationalityCountry;
+            }
+
+            // A card identical to a fresh one means no field was recognised, so this is treated as
+            // a failed read.
+            if (Card.IsEqual(card, nullSafeCard))
+            {
+                throw new OcrException();
+            }
+
+            // Null fields are stored as empty strings in the shared settings.
+            ExternalConfig.Number = card.Number ?? string.Empty;
+            ExternalConfig.FirstName = card.FirstName ?? string.Empty;
+            ExternalConfig.LastName = card.LastName ?? string.Empty;
+            return card;
+        }
+
+        /// <summary>
+        /// Keeps a reference to the caller's dictionary; later changes to it are seen by Parse.
+        /// </summary>
+        public RegulaCardReaderResult(Dictionary<int, XmlDocument> _data)
+        {
+            data = _data;
+            rawResult = string.Empty;
+        }
+
+        /// <summary>
+        /// Writes one "&lt;key;value&gt;" line per result followed by a newline.
+        /// </summary>
+        private void SetRawResult()
+        {
+            rawResult = string.Empty;
+            foreach (var item in data)
+            {
+                rawResult += "<" + item.Key + ";" + item.Value + ">" + Environment.NewLine;
+            }
+        }
+    }
+}

@@ -1,0 +1,95 @@
+namespace ImageProcessing
+{
+    using System;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Runtime.ExceptionServices;
+    using System.Threading;
+    using System.Threading.Tasks;
+
+    /// <summary>
+    /// Single shared instance that queues face jobs and runs them one after another on a background
+    /// task.
+    /// </summary>
+    public class FaceRecognizingManager : IDisposable
+    {
+        private Queue<DataHelper> queue;
+        private Task _queueManager;
+        private FaceProcessing Recognizer;
+        private static FaceRecognizingManager _manager;
+
+        public static FaceRecognizingManager Manager
+        {
+            // Created on first access.
+            get { return _manager ?? (_manager = new FaceRecognizingManager()); }
+        }
+
+        private FaceRecognizingManager()
+        {
+            queue = new Queue<DataHelper>();
+            
+            Recognizer = new FaceProcessing();
+        }
+
+        /// <summary>
+        /// Only drops pending jobs. A job already dequeued still runs to the end.
+        /// </summary>
+        public void Dispose()
+        {
+            queue.Clear();
+        }
+
+        private void StartQueueManager()
+        {
+            // A running worker drains everything queued, so no second worker is started.
+            if (_queueManager != null && _queueManager.Status == TaskStatus.Running)
+                return;
+
+            Console.WriteLine("Manager Init");
+
+            _queueManager = new Task(() =>
+            {
+                // The worker stops once the queue is empty, and the next CaptureFace starts a new
+                // one.
+                while (queue.Count > 0)
+                {
+                    var startTime = DateTime.Now;
+                    Console.WriteLine("Start face capturing: " + startTime);
+
+                    Recognizer.CaptureFaceAndSaveIfOk(queue.Dequeue());
+
+                    Console.WriteLine("Total Capturing Time: " + DateTime.Now.Subtract(startTime));
+                    Thread.Sleep(250);
+                }
+
+                Console.WriteLine("Stop Face Capturing Manager: " + DateTime.Now);
+            });
+
+            _queueManager.Start();
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        public void CaptureFace(FileHelper pathCard, FileHelper path, bool isDeleteSource)
+        {
+            // Without a usable output folder the user is warned and nothing is queued.
+            if (string.IsNullOrEmpty(path.Directory) || !Directory.Exists(path.Directory))
+            {
+                CustomStaticMessageBox.Show("Please select a folder to save the images to the menu 'image Scanning/Save ID image to...'", "Warning");
+                return;
+            }
+
+            if (!Directory.Exists(path.Directory))
+            {
+                Directory.CreateDirectory(path.Directory);
+            }
+
+            var dataHelper = new DataHelper(pathCard.GetFullPath(), path.GetFullPath(), isDeleteSource);
+            queue.Enqueue(dataHelper);
+
+            // Only the job that makes the queue non-empty starts a worker. Later jobs are picked
+            // up by the running loop.
+            if (queue.Count == 1)
+                StartQueueManager();
+        }  
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+
+namespace SELVARIA
+{
+	/// <summary>
+	/// Carries no data; only its presence on a member is meaningful.
+	/// </summary>
+	public  class NameAttribute : Attribute
+	{
+	
+	}
+}

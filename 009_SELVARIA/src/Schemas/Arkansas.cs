@@ -1,0 +1,10 @@
+namespace SELVARIA.Schemas
+{
+    /// <summary>
+    /// Uses the USA schema rules unchanged for jurisdiction "AR".
+    /// </summary>
+    [Schema("AR")]
+	class Arkansas : USA
+	{       
+	}
+}

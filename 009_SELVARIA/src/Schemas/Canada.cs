@@ -1,0 +1,31 @@
+using System;
+
+
+namespace SELVARIA.Schemas
+{
+    class Canada : Schema
+    {
+        /// <summary>
+        /// Always succeeds; a null address throws in CleanUpAddress.
+        /// </summary>
+        public override bool Address (IdentityCardPresenter proxy, ref string address)
+        {
+            address = CleanUpAddress (proxy, address);
+            return true;
+        }
+
+        protected string CleanUpAddress (IdentityCardPresenter proxy, string address)
+        {
+            if (address == null)
+                throw new ArgumentNullException ("address");
+
+            // Longest suffix goes first so the full "city province postal" tail is removed before
+            // shorter partial matches.
+            return
+                address.Replace (" " + proxy.City + " " + proxy.JurisdictionCode + " " + proxy.PostalCode, "")
+                       .Replace (" " + proxy.City + " " + proxy.JurisdictionCode, "")
+                       .Replace (" " + proxy.City, "")
+                       .Trim (IdentityCardPresenter.nameSeparators);
+        }
+    }
+}

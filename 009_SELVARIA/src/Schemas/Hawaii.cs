@@ -1,0 +1,25 @@
+using System;
+
+namespace SELVARIA.Schemas
+{
+    [Schema("HI")]
+    internal class Hawaii : USA
+    {
+        /// <summary>
+        /// Needs exactly 10 characters. Example: "2612345678" becomes "Z12345678".
+        /// </summary>
+        public override bool LicenseNumber(IdentityCardPresenter proxy, ref string id)
+        {
+            id = this.Trim(proxy.GetAnyValue("LicenseNumber", "CustomerIdNumber"));
+            if (id.Length < 9)
+                return false;
+
+            if (id.Length == 10)
+            {
+                id = Convert(id.Substring(0, 2)) + id.Substring(2, id.Length - 2);
+                return true;
+            }
+            return false;
+        }
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace SELVARIA.Schemas
+{
+    [Schema("KY")]
+    internal class Kentucky : USA
+    {
+        /// <summary>
+        /// Accepts 9 or more characters and converts the leading pair.
+        /// </summary>
+        public override bool LicenseNumber(IdentityCardPresenter proxy, ref string id)
+        {
+            id = this.Trim(proxy.GetAnyValue("LicenseNumber", "CustomerIdNumber"));
+            if (id.Length < 9)
+                return false;
+
+            id = Convert(id.Substring(0, 2)) + id.Substring(2, id.Length - 2);
+            return true;
+        }
+    }
+}

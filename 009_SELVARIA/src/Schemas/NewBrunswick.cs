@@ -1,0 +1,10 @@
+namespace SELVARIA.Schemas
+{
+    /// <summary>
+    /// Uses the Canada rules unchanged for code "NB".
+    /// </summary>
+    [Schema("NB")]
+    internal class NewBrunswick : Canada
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace SELVARIA.Schemas
+{
+    /// <summary>
+    /// Uses the Canada rules unchanged for code "PE".
+    /// </summary>
+    [Schema("PE")]
+    internal class PrinceEdwardIsland : Canada
+    {
+    }
+}

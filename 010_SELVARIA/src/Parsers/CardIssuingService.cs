@@ -1,0 +1,253 @@
+using System;
+using Microsoft.Practices.CompositeUI.EventBroker;
+using Microsoft.Practices.CompositeUI.Utility;
+using System.Text.RegularExpressions;
+using SELVARIA.Shared;
+using DalviVia.Configuration.WizzForms;
+namespace SELVARIA.Parsers
+{
+    public class CardIssuingService : global::Shared.ICardIssuingService
+    {
+        [EventPublication("event://CardCreated")]
+        public event EventHandler<DataEventArgs<Tuple<string, Card>>> CardCreated;
+        [EventPublication("event://CardParsingErrorEvent")]
+        public event EventHandler<DataEventArgs<string>> CardParsingError;
+
+        private void OnCardCreateEvent(string rawData, Card card)
+        {
+            // The handler is copied into a local first, so an unsubscribe between the null check
+            // and the call cannot cause a null invocation.
+            EventHandler<DataEventArgs<Tuple<string, Card>>> temp = CardCreated;
+
+            if(temp != null)
+            {
+                var _tuple = new Tuple<string,Card>(rawData,card);
+                temp(this, new DataEventArgs<Tuple<string, Card>>(_tuple));
+            }
+        }
+
+        private void OnCardParsingError(string unprocessedText)
+        {
+            EventHandler<DataEventArgs<string>> temp = CardParsingError;
+
+            if (temp != null)
+            {
+                temp(this, new DataEventArgs<string>(unprocessedText));
+            }
+        }
+
+        /// <summary>
+        /// Strings are normalized and parsed by CommonParser, and reader results parse themselves.
+        /// Any other type is dropped without publishing anything.
+        /// </summary>
+        public void Process(object data)
+        {
+            var stringData = data as string;
+            if(stringData != null)
+            {
+                string normalizedData = PreHandleTextRowDataForCrdCards(stringData);
+                Process(normalizedData);
+            }
+
+            var result = data as IcardReaderResult;
+            if(result != null)
+            {
+                Process(result);
+            }
+        }
+
+        private void Process(string text)
+        {
+            ParserResult result = null;
+            Card card = null;
+            AamvaCard aamva = null;
+
+            // A parser exception leaves aamva null, so the scan is published as an Unknown card
+            // rather than as an error.
+            try
+            {
+                result = CommonParser.Parse(text);
+                if(result != null && result.IdentityCardPresenter != null)
+                {
+                    var presenter = result.IdentityCardPresenter;
+                    aamva = presenter == null ? null : SmartCopy.CopyProperties<AamvaCard>(presenter);
+                }
+            }
+            catch(Exception)
+            {
+            }
+
+            if(aamva != null)
+            {
+                // When credit parsing is disabled, a credit card is still published, but as an
+                // Unknown card, and the shared ExternalConfig fields keep their previous values.
+                if((!ExternalConfig.EnableCreditParseCard) && aamva.DocumentType == "CC")
+                {
+                    card = new Card();
+                    card.DataType = TypeScan.Unknown;
+                    Logger.Instance.Write("CardIssuingService.Process() - CommonParser - CC but not allowed");
+                } 
+                else
+                {
+                    // A comma joins the two address lines only when the second one is present,
+                    // giving for example "1 Main St, Apt 2".
+                    string address = string.IsNullOrEmpty(aamva.Address2) ? aamva.Address1 : String.Format("{0}, {1}", aamva.Address1, aamva.Address2);
+                    card = new Card
+                                {
+                                    Number = aamva.LicenseNumber,
+                                    IssuedBy = aamva.IssuedBy, 
+                                    IssuedByCountryName = aamva.CountryCode,
+                                    IssueDate = aamva.IssueDate,
+                                    IIN = aamva.IIN ?? string.Empty,
+                                    JurisdictionCodeAbbr = aamva.JurisdictionCode,
+                                    PostalCode = aamva.PostalCode,
+                                    Country = aamva.Country,
+                                    City = aamva.City,
+                                    Address = address,
+                                    FirstName = aamva.FirstName,
+                                    MiddleName = aamva.MiddleName,
+                                    LastName = aamva.LastName,
+                                    FullName = aamva.FullName,
+                                    Gender = aamva.Gender,
+                                    Birthdate = aamva.Birthdate, 
+                                    ExpirationDate = aamva.ExpirationDate, 
+                                    mrzNationality = string.Empty,
+                                    mrzNationalityCountry = string.Empty,                                           
+                                    mrzDocType = string.Empty, 
+                                    mrzPersonalNumber = string.Empty,                                        
+                                    RaceEthnicity = string.Empty,                                            
+                                    Height = aamva.Height,
+                                    Weight = aamva.WeightLBS,                                                                             
+                                    EyesColor = aamva.EyeColor,
+                                    HairColor = aamva.HairColor,
+                                    Endorsements = aamva.EndorsementsCode,
+                                    Restrictions = aamva.RestrictionCode,
+                                    ClassOfDriversLicense = aamva.ClassificationCode,
+                                };
+                    
+                    // Any document type other than "CC" is treated as a driver licence.
+                    card.DataType = aamva.DocumentType == "CC" ? TypeScan.CC : TypeScan.DL;
+
+                    // ExternalConfig keeps the last recognised holder. Every unrecognised scan
+                    // resets these fields to empty strings.
+                    ExternalConfig.Number = card.Number ?? string.Empty;
+                    ExternalConfig.FirstName = card.FirstName ?? string.Empty;
+                    ExternalConfig.LastName = card.LastName ?? string.Empty;
+                }
+            }
+            else
+            {
+                card = new Card();
+                card.DataType = TypeScan.Unknown;
+
+                ExternalConfig.Number = string.Empty;
+                ExternalConfig.FirstName = string.Empty;
+                ExternalConfig.LastName = string.Empty;
+            }
+            
+            // The card built on this path is never null, so a string scan always raises
+            // CardCreated and never CardParsingError.
+            PublishResult(text, card);
+            Logger.Instance.Write("CardIssuingService.Process() - PublishResult - ok");
+        }
+
+        private void Process(IcardReaderResult result)
+        {
+            Logger.Instance.Write("CardIssuingService.Process() IcardReaderResult");
+            var card = result.Parse();
+            // When the reader result cannot be parsed, nothing is published, so subscribers get
+            // neither CardCreated nor CardParsingError for that scan.
+            if (card == null)
+            {
+                return;
+            }
+
+            PublishResult(result.RawResult, card);
+            Logger.Instance.Write("CardIssuingService.Process() IcardReaderResult - ok");
+        }
+
+        /// <summary>
+        /// A null card raises CardParsingError with the raw text instead of CardCreated.
+        /// </summary>
+        private void PublishResult(string text, Card card)
+        {
+            Logger.Instance.Write("CardIssuingService.PublishResul()");
+            if(card != null)
+            {
+                OnCardCreateEvent(text, card);
+            }
+            else
+            {
+                OnCardParsingError(text);
+            }
+        }
+
+        /// <summary>
+        /// Any failure in the name rewrite is swallowed, and the original text is returned so
+        /// parsing still runs.
+        /// </summary>
+        private string PreHandleTextRowDataForCrdCards(string text)
+        {
+            string normalizedData = text;
+
+            try
+            {
+                if(FirstCheckingCreditCardForSpace(text))
+                {
+                    Logger.Instance.Write("CardIssuingService.Process() - FirstCheckingCreditCardForSpace");
+                    // Pulls the surname and the first name apart at the first whitespace after the
+                    // optional three-digit group, so the pieces can be rejoined with a slash. If
+                    // the pattern does not match, the raw text goes on unchanged.
+                    Match m = Regex.Match(text, @"%B(?<PAN>\d{7,19})\^(?<CC>\d{3})?(?<SURNAME>.+?)\s(?<NAME>.*?)\^(^|(?<EY>\d\d)(?<EM>\d\d))(^|(?<SC>\d{3}))(?<DD>\d*)?");
+                    if(m.Success)
+                    {
+                        string surname = m.Groups["SURNAME"].ToString();
+                        string name = m.Groups["NAME"].ToString().TrimEnd(new char[0]);
+                        normalizedData = NormalizeData(text, surname, name);
+                    }
+                    Logger.Instance.Write("CardIssuingService.Process() - FirstCheckingCreditCardForSpace - ok");
+                }
+            }
+            catch(Exception)
+            {
+            }
+
+            return normalizedData;
+        }
+
+        private string NormalizeData(string rowData, string surname, string name)
+        {
+            // Only reached when the precheck found exactly three caret-separated fields, so index
+            // 2 always exists. For "%B123^DOE JOHN^2501" the result is "%B123^DOE/JOHN^2501".
+            string[] _arrey = rowData.Split('^');
+            return _arrey[0] + "^" + surname + "/" + name + "^" + _arrey[2];
+        }
+
+        /// <summary>
+        /// True only for data that starts with "%B", has exactly three caret-separated fields and
+        /// has no slash in the name field. Such input gets its name field rewritten with a slash
+        /// before parsing.
+        /// </summary>
+        private bool FirstCheckingCreditCardForSpace(string rowData)
+        {
+            if(string.IsNullOrEmpty(rowData))
+            {
+                return false;
+            }
+            if(rowData.Length < 2)
+            {
+                return false;
+            }
+            if(!rowData.StartsWith("%B"))
+            {
+                return false;
+            }
+            var _arrey = rowData.Split('^');
+            if(_arrey.Length != 3)
+            {
+                return false;
+            }
+            return !_arrey[1].Contains("/");
+        }
+    }
+}

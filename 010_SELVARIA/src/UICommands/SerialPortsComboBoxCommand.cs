@@ -1,0 +1,235 @@
+using System;
+using IO = System.IO;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Linq;
+using System.Threading;
+using SELVARIA.Shared;
+using Microsoft.Practices.CompositeUI.Utility;
+using Microsoft.Practices.CompositeUI.EventBroker;
+using SELVARIA.MainWorkItemBase;
+using Microsoft.Practices.CompositeUI;
+using Shared;
+using System.Windows.Forms;
+using DalviVia.Configuration.WizzForms;
+
+namespace SELVARIA.UICommands
+{
+    /// <summary>
+    /// Port picker for a single reader, listing the available ports plus a None entry.
+    /// </summary>
+    public class SerialPortsComboBoxCommand : ComboBoxCommand
+    {   
+        private WorkItem _wi;
+        private Reader _reader;
+        private string COM_Eseek;
+        
+        private MainWorkItemBaseSettings cfg = MainWorkItemBaseSettings.Default;
+
+        private int TimeWait = 150;
+        private object threadLock = new object();
+        
+        public override int Width
+        {
+            get
+            {
+                return 300;
+            }
+
+        }
+        public override System.Windows.Forms.ComboBoxStyle DropDownStyle
+        {
+            get
+            {
+                return System.Windows.Forms.ComboBoxStyle.DropDownList;
+            }
+        }
+
+        /// <summary>
+        /// True unless this is the 2D barcode scanner with a port set while both device settings
+        /// match. An empty device setting makes it true in every case.
+        /// </summary>
+        private bool isCompareReader(Reader reader)
+        {
+            bool f = reader.PortName.CompareTo(string.Empty) != 0;
+            bool n = reader.DisplayName.CompareTo(UICommands_Resources._2D_Barcode_Scanner) == 0;
+            bool v = cfg.BarcodeDevice.CompareTo(cfg.ReadingDevice) == 0;
+
+            bool j = cfg.BarcodeDevice == string.Empty || cfg.ReadingDevice == string.Empty;
+            return !(f && n && v) || j;
+        }
+
+
+        public SerialPortsComboBoxCommand(WorkItem wi, Reader reader)
+        {
+            _wi = wi;
+            _reader = reader;
+
+            var availablePorts = SerialReader.GetAvailablePorts();
+            // None is added last so the user can unassign the reader.
+            Items = availablePorts.Concat(new[] { SerialPortInfo.None }).ToArray();
+
+            if (isCompareReader(reader))
+            {
+                DefaultItem = availablePorts.FirstOrDefault(info => info.Name == _reader.PortName);
+                // The probe runs only when no port matches the reader and neither device setting
+                // has been stored yet.
+                bool firstDeviceSearch = cfg.BarcodeDevice == string.Empty && cfg.ReadingDevice == string.Empty;
+                if (DefaultItem == null && firstDeviceSearch)
+                {
+                    string Eseek_COM_port = NewEseekDevice();
+                    if (Eseek_COM_port != String.Empty)
+                        if (MessageBox.Show("ESeek scanner/reader has been found on COM-Port #" + Eseek_COM_port.Replace("COM", "") + 
+                            ". Would you like to use this device ? ", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
+                        {
+                            // If the probed port is not among availablePorts, DefaultItem stays
+                            // null even though PortName is set.
+                            var comp = availablePorts.FirstOrDefault(info => info.Name == Eseek_COM_port);
+                            DefaultItem = comp;
+                            _reader.PortName = Eseek_COM_port;
+                            // Firing Initialize lets the device layer reopen the reader on the new
+                            // port.
+                            _wi.EventTopics["event://Device/Initialize"].Fire(this, new DataEventArgs<Reader>(_reader), _wi, PublicationScope.WorkItem);
+                        }
+                }
+            }
+        } 
+
+        /// <summary>
+        /// Refuses a port already held by the other reader and shows the error, so the combo box
+        /// reverts.
+        /// </summary>
+        public override bool CanExecute(object argument)
+        {
+            var item = argument as SerialPortInfo;
+            if (item == null)
+                return false;
+
+            // An empty name (None) is always allowed, since unassigning cannot clash.
+            if (string.IsNullOrEmpty(item.Name))
+                return true;
+
+            int exitcode = 0;
+
+            if (_reader.Equals(Reader.BarcodeScanner) && item.Name.Equals(Reader.MagneticStripeReader.PortName))
+            {
+                // The code passed into the message is 2 when the stripe reader owns the port and 1
+                // when the barcode scanner does.
+                exitcode = 2;
+            }
+            if (_reader.Equals(Reader.MagneticStripeReader) && item.Name.Equals(Reader.BarcodeScanner.PortName))
+            {
+                exitcode = 1;
+            }
+
+            if (exitcode != 0)
+            {
+                MessageBox.Show(string.Format(Properties.Resources.DuplicatePortSelection, exitcode), "WizzForms: COM-port selection error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return false;
+            }
+
+            return true;
+        }
+        
+        public override void Execute(object argument)
+        {
+            var item = argument as SerialPortInfo;
+            // A null selection sets PortName to null, which unassigns the reader.
+            string portName = item?.Name;
+            _reader.PortName = portName;
+            _wi.EventTopics["event://Device/Initialize"].Fire(this, new DataEventArgs<Reader>(_reader), _wi, PublicationScope.WorkItem);
+        }
+
+
+
+        /// <summary>
+        /// Probes every port not already set for a device, one thread per port, and returns the
+        /// last port that answered or empty.
+        /// </summary>
+        private string NewEseekDevice()
+        {
+            COM_Eseek = String.Empty;
+            List<string> ports = SerialPort.GetPortNames().ToList();
+            if (ports.Contains(cfg.ReadingDevice))
+                ports.Remove(cfg.ReadingDevice);
+            if (ports.Contains(cfg.BarcodeDevice))
+                ports.Remove(cfg.BarcodeDevice);
+            int PortCOUNT = ports.Count;
+            // With no spare ports, no threads start and the result is empty after the wait.
+            Thread[] ReceiverPerem = new Thread[PortCOUNT];
+            try
+            {
+                for (int j = 0; j < PortCOUNT; j++)
+                {
+                    ReceiverPerem[j] = new Thread(new ParameterizedThreadStart(Resiver));
+                    ReceiverPerem[j].Name = "Thr" + j.ToString();
+                    
+                    ReceiverPerem[j].Start(ports.ElementAt(j));
+                }
+                // Waits a fixed 250 ms without joining the threads. A reply after that is missed
+                // here, though the thread may still write COM_Eseek later.
+                Thread.Sleep(TimeWait + 100);
+            }
+            catch (Exception ex)
+            {
+                COM_Eseek = String.Empty;
+            }
+
+            return COM_Eseek;
+
+        }
+
+        /// <summary>
+        /// Opens the port at 9600 8N1, sends a framed SERIAL query, and records the port if two
+        /// characters come back within the 500 ms read timeout.
+        /// </summary>
+        private void Resiver(object arg)
+        {                        
+            string port = arg.ToString();
+
+            SerialPort serialPort1 = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
+            bool fail = false;
+            try
+            {
+                serialPort1.ReadTimeout = 500;
+                serialPort1.WriteTimeout = 500;
+                serialPort1.Open();
+                char ch = (char)0x01;
+                char ch4 = (char)0x04;
+                serialPort1.WriteLine(ch.ToString() + "<SERIAL:>" + ch4.ToString());
+            }
+            catch (TimeoutException TE)
+            {
+                fail = true;
+            }
+            catch (Exception ex)
+            {
+                fail = true;
+            }
+            if (fail)
+            {
+                if (serialPort1.IsOpen)
+                    serialPort1.Close();
+                return;
+            }
+            string InputData = "";
+                               
+            try
+            {
+                InputData += ((char)serialPort1.ReadChar()).ToString();
+                InputData += ((char)serialPort1.ReadChar()).ToString();
+            }
+            catch (Exception e)
+            {
+                if (serialPort1.IsOpen)
+                    serialPort1.Close();
+                return;
+            }
+            // Several threads can write this field; whichever writes last wins.
+            COM_Eseek = port;
+            if (serialPort1.IsOpen)
+                serialPort1.Close();
+        }
+        
+    }
+}
