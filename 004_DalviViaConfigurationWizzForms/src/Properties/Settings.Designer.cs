@@ -304,12 +304,12 @@ namespace DalviVia.Configuration.WizzForms.Properties {
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("False")]
-        public bool VisibleOcMode {
+        public bool VisibleOcrMode {
             get {
-                return ((bool)(this["VisibleOcMode"]));
+                return ((bool)(this["VisibleOcrMode"]));
             }
             set {
-                this["VisibleOcMode"] = value;
+                this["VisibleOcrMode"] = value;
             }
         }
         
