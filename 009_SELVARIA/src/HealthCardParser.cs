@@ -134,7 +134,7 @@ namespace SELVARIA
         /// <summary>
         /// Rewrites known corrupted headers to the single form "@\n\x1E\r" before parsing.
         /// </summary>
-        private static string NormalizeScan(string original)
+        internal static string NormalizeScan(string original)
         {
             string correctHeader = "@\n\x1E\r";
             string[] badHeaders = new string[] {"@\r\n\x1E\r\n",  "@\n \n",  "@\n\n",  "@\n\r"};

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text.RegularExpressions;
 using SELVARIA.aamva_parser;
-using AG.Functional;
+using SELVARIA.Functional;
 
 namespace SELVARIA.AamvaPDF417
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using SELVARIA.aamva_parser;
-using AG.Functional;
+using SELVARIA.Functional;
 
 namespace SELVARIA.AamvaPDF417
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using AG.Functional;
+using SELVARIA.Functional;
 
 namespace SELVARIA.IDFormatValidity
 {

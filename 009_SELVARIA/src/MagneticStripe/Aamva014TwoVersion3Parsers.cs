@@ -617,7 +617,7 @@ namespace SELVARIA.MagneticStripe
         /// </summary>
         private ParserResult CreateResult()
         {
-            var presenter = new SELVARIA.MagneticStripe.IdentityCardPresenter(_fields);
+            var presenter = new SELVARIA.IdentityCardPresenter(_fields);
             var recognizedFields = _fields.Keys.ToArray();
             var failedFields = _failed.ToArray();
             return new ParserResult(presenter, recognizedFields, failedFields);

@@ -1,6 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
-using AG.Functional;
+using SELVARIA.Functional;
 using SELVARIA.IDFormatValidity;
 
 namespace SELVARIA.IDFormatValidity.Rules
