@@ -71,8 +71,8 @@ namespace ImageProcessing
         [HandleProcessCorruptedStateExceptions]
         public void CaptureFace(FileHelper pathCard, FileHelper path, bool isDeleteSource)
         {
-            // Without a usable output folder the user is warned and nothing is queued.
-            if (string.IsNullOrEmpty(path.Directory) || !Directory.Exists(path.Directory))
+            // Without an output folder the user is warned and nothing is queued.
+            if (string.IsNullOrEmpty(path.Directory))
             {
                 CustomStaticMessageBox.Show("Please select a folder to save the images to the menu 'image Scanning/Save ID image to...'", "Warning");
                 return;

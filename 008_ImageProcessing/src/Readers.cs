@@ -1,0 +1,13 @@
+namespace ImageProcessing
+{
+    /// <summary>
+    /// The kind of reader a ScanProcessor serves.
+    /// </summary>
+    public enum Readers
+    {
+        CardReader,
+        Scanner,
+        SDK,
+        MMM
+    }
+}
