@@ -52,7 +52,7 @@ namespace SELVARIA.Shared
 				throw new Exception("Invalid exe path: " + exePath, exc);
 			}
 			if(cfg == null)
-				throw new Exception("Cannot locate config file!. FilePath: " + cfg.FilePath);
+				throw new Exception("Cannot locate config file!. FilePath: " + exePath);
 
 			LoggingSettings loggingSections = (LoggingSettings)cfg.GetSection("loggingConfiguration");
 			if(loggingSections == null)

@@ -104,8 +104,8 @@ namespace SELVARIA.Shared
 				{
 					_reader.Dispose();
 					_reader = null;
-					throw;
 				}
+				throw;
 			}
 		}
 
