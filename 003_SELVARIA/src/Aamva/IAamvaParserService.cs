@@ -1,5 +1,6 @@
 using System;
 using System.ServiceModel;
+using AamvaDriverLicense = SELVARIA.AamvaCard;
 
 namespace Aamva
 {
