@@ -48,7 +48,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to Name DAA[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D01MandatoryElements {
             get {
@@ -57,7 +57,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to LastName DAB[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D01OptionalElements {
             get {
@@ -66,7 +66,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAA Name[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D03MandatoryElements {
             get {
@@ -75,7 +75,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAF NamePrefix[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D03OptionalElements {
             get {
@@ -84,7 +84,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DCA VehicleClass[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D04HawaiiMandatoryElements {
             get {
@@ -93,7 +93,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAH MailingAddress2[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D04HawaiiOptionalElements {
             get {
@@ -102,7 +102,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAH MailingAddress2[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D04OptionalElements {
             get {
@@ -111,7 +111,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DCA VehicleClass[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D06MandatoryElements {
             get {
@@ -120,7 +120,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAH MailingAddress2[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D06OptionalElements {
             get {
@@ -129,7 +129,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to # code name description length and type (F fixed / V variabl[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string Aamva2D08Elements {
             get {
@@ -183,7 +183,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to JC YEAR TYPE FORMAT RULE[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string IDFormat {
             get {
@@ -201,7 +201,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAQ LicenseNumber.
         /// </summary>
         internal static string VirElements {
             get {
@@ -210,7 +210,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to DAQ LicenseNumber.
         /// </summary>
         internal static string VirElements2 {
             get {
@@ -219,7 +219,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to 636000 VA Virginia[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string dliin {
             get {

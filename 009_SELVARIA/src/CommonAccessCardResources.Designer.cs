@@ -48,7 +48,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Dependent_v1 {
             get {
@@ -57,7 +57,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Dependent_v2 {
             get {
@@ -66,7 +66,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Dependent_v3 {
             get {
@@ -75,7 +75,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_DoD_Civilian_ID_Card {
             get {
@@ -84,7 +84,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to Version 1.
         /// </summary>
         internal static string CacPDF417_TextData_N {
             get {
@@ -93,7 +93,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Sponsor_V1 {
             get {
@@ -102,7 +102,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Sponsor_V2 {
             get {
@@ -111,7 +111,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to IsSponsor Sponsor flag 1.
         /// </summary>
         internal static string CacPDF417_TextData_Sponsor_V3 {
             get {
@@ -120,7 +120,7 @@ namespace SELVARIA {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to .
+        ///   Looks up a localized string similar to USA United States of America United States[rest of string was truncated]&amp;quot;.
         /// </summary>
         internal static string ISO3166codes {
             get {
