@@ -39,28 +39,54 @@ namespace DalviVia.PageReader
 			this.checkSaveIRimage.Checked = this._cfg.IrImage;
 			this.checkSaveVisibleImage.Checked = this._cfg.NormalImage;
 			this.checkUVimage.Checked = this._cfg.UvImage;
+			this.checkVisBack.Checked = this._cfg.NormalImage;
+			this.checkIRback.Checked = this._cfg.IrImage;
+			this.checkUVback.Checked = this._cfg.UvImage;
+			this.checkRememberChoice.Checked = this._cfg.RememberChooseSaveImafe;
 			this.butOK.Select();
 			this.butOK.Focus();
 		}
 
 		private void checkRememberChoice_Click(object sender, EventArgs e)
 		{
-			this._cfg.RememberChooseSaveImafe = !this._cfg.RememberChooseSaveImafe;
+			this._cfg.RememberChooseSaveImafe = this.checkRememberChoice.Checked;
+			this._cfg.Save(true);
+		}
+
+		// Each light has one setting for both sides, so a front or a back box sets the same one.
+		private void checkUVimage_Click(object sender, EventArgs e)
+		{
+			this._cfg.UvImage = this.checkUVimage.Checked;
+			this._cfg.Save(true);
+		}
+
+		private void checkSaveIRimage_Click(object sender, EventArgs e)
+		{
+			this._cfg.IrImage = this.checkSaveIRimage.Checked;
+			this._cfg.Save(true);
+		}
+
+		private void checkSaveVisibleImage_Click(object sender, EventArgs e)
+		{
+			this._cfg.NormalImage = this.checkSaveVisibleImage.Checked;
 			this._cfg.Save(true);
 		}
 
 		private void checkUVback_Click(object sender, EventArgs e)
 		{
+			this._cfg.UvImage = this.checkUVback.Checked;
 			this._cfg.Save(true);
 		}
 
 		private void checkIRback_Click(object sender, EventArgs e)
 		{
+			this._cfg.IrImage = this.checkIRback.Checked;
 			this._cfg.Save(true);
 		}
 
 		private void checkVisBack_Click(object sender, EventArgs e)
 		{
+			this._cfg.NormalImage = this.checkVisBack.Checked;
 			this._cfg.Save(true);
 		}
 
@@ -118,6 +144,7 @@ namespace DalviVia.PageReader
 			this.checkUVimage.TabIndex = 0;
 			this.checkUVimage.Text = "Save UV image";
 			this.checkUVimage.UseVisualStyleBackColor = true;
+			this.checkUVimage.Click += new System.EventHandler(this.checkUVimage_Click);
 			// 
 			// checkSaveIRimage
 			// 
@@ -128,6 +155,7 @@ namespace DalviVia.PageReader
 			this.checkSaveIRimage.TabIndex = 1;
 			this.checkSaveIRimage.Text = "Save IR image";
 			this.checkSaveIRimage.UseVisualStyleBackColor = true;
+			this.checkSaveIRimage.Click += new System.EventHandler(this.checkSaveIRimage_Click);
 			// 
 			// checkSaveVisibleImage
 			// 
@@ -138,6 +166,7 @@ namespace DalviVia.PageReader
 			this.checkSaveVisibleImage.TabIndex = 2;
 			this.checkSaveVisibleImage.Text = "Save Visible image";
 			this.checkSaveVisibleImage.UseVisualStyleBackColor = true;
+			this.checkSaveVisibleImage.Click += new System.EventHandler(this.checkSaveVisibleImage_Click);
 			// 
 			// butOK
 			// 

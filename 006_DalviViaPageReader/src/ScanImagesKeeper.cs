@@ -117,7 +117,7 @@ namespace DalviVia.PageReader
 			if (Images.Count > 0 && _cfg.ShowSaveImageDialog)
 				Images = ImagesPrewierHelper.LookScanImageMmmAndChooseSaved(Images);
 
-			if (_cfg.AutoCaptureSingleImageForPassports && isMRZ && !Images.ContainsKey(ImagesType.Visible))
+			if (_cfg.AutoCaptureSingleImageForPassports && isMRZ && firstImage != null && !Images.ContainsKey(ImagesType.Visible))
 				Images.Add(ImagesType.Visible, firstImage);
 
             if (Images.Count > 0)

@@ -84,15 +84,15 @@ namespace DalviVia.PageReader
             {// was clicked scan button
                 // A pending request for an extra image overrides the configured scan mode, so this
                 // scan is only stored as an image.
-                result = SaveScan.ImageOnly; // так как if больше не придерживается, переставляем сами. в следующей проверке всякий раз переводит скан в режим ты еще сфотографируй паспорт
+                result = SaveScan.Image; // так как if больше не придерживается, переставляем сами. в следующей проверке всякий раз переводит скан в режим ты еще сфотографируй паспорт
                 HideWaitNotificationWindow();
             }
 
-            // The order of the checks sets the priority: MrzOnly prefers MRZ over PDF417, while
-            // AllData prefers PDF417 over MRZ.
+            // The order of the checks sets the priority: MRZandPDF417 prefers MRZ over PDF417, while
+            // PDF417AndMRZ prefers PDF417 over MRZ.
             switch (result)
             {
-                case SaveScan.MrzOnly:
+                case SaveScan.MRZandPDF417:
                     if (isMRZ)
                         MrzFireLoaded(ref cannotRecognize);
                     else if (isPDF417)
@@ -100,7 +100,7 @@ namespace DalviVia.PageReader
                     else
                         cannotRecognize = true;
                     break;
-                case SaveScan.AllData:
+                case SaveScan.PDF417AndMRZ:
                     if (isPDF417)
                         FireLoaded(strPDF417);
                     else if (isMRZ)
@@ -108,19 +108,19 @@ namespace DalviVia.PageReader
                     else
                         cannotRecognize = true;
                     break;
-                case SaveScan.OcrOnly:
+                case SaveScan.MRZ:
                     if (isMRZ)
                         MrzFireLoaded(ref cannotRecognize);
                     else
                         cannotRecognize = true;
                     break;
-                case SaveScan.Barcode:
+                case SaveScan.PDF417:
                     if (isPDF417)
                         FireLoaded(strPDF417);
                     else
                         cannotRecognize = true;
                     break;
-                case SaveScan.ImageOnly:
+                case SaveScan.Image:
                     // With OCR enabled, an image-only scan falls through to the OCR path below.
                     cannotRecognize = _cfg.OcrEnable;
                     if (waitAddImage)
@@ -157,7 +157,7 @@ namespace DalviVia.PageReader
 
             // When images are saved first, they are not saved again here.
             if (!_cfg.EnableSaveImagesFirst) //if it's TOS disabled image drop container
-                ScanImagesKeeper.Instance.SaveImages(isMRZ, waitAddImage, result == SaveScan.ImageOnly);
+                ScanImagesKeeper.Instance.SaveImages(isMRZ, waitAddImage, result == SaveScan.Image);
 
             // The popup is skipped only for an MRZ scan without PDF417 when
             // NotPromptForMRZPassportImageScan is set.
@@ -260,7 +260,7 @@ namespace DalviVia.PageReader
         private void OnCannotRecognizeDataFromScan()
         {
             Logger.Instance.Write(string.Format("{0}", "OnCannotRecognizeDataFromScan"));
-            if (AssemblySettings.Default.IsRunProfileOnUnrecognizedScan)
+            if (DalviVia.Configuration.WizzForms.AssemblySettings.Default.IsRunProfileOnUnrecognizedScan)
             {
                 // The front image is saved before the unrecognised result is fired.
                 ScanImagesKeeper.Instance.SaveFront();
