@@ -41,7 +41,7 @@ namespace SELVARIA
         {
           var tokens = line.Trim().Split(new[] { '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
-          if (tokens.Length >= 2)
+          if (tokens.Length >= 3)
           {
             // Every line must give three distinct lookups. A repeated key in any column makes Add
             // throw during type initialization.
@@ -1341,17 +1341,18 @@ namespace SELVARIA
             case 5:
             case 6:
             case 7:
-            case 8:
               {
-                // Buckets 1 to 8 are 30 lb wide and start at 71. For example, i = 1 gives
-                // "71-100", i = 2 gives "101-130" and i = 8 gives "281-310". Bucket 9 continues
-                // from there as "320+".
+                // Buckets 1 to 7 are 30 lb wide and start at 71. For example, i = 1 gives
+                // "71-100", i = 2 gives "101-130" and i = 7 gives "251-280". Bucket 8 is 40 lb
+                // wide, and bucket 9 continues from there as "321+".
                 var left = (decimal) ( ( i - 1 ) * 30 + 71 );
                 var right = (decimal)( i * 30 + 70 );
                 return $"{left}-{right}";
               }
+            case 8:
+              return "281-320";
             case 9:
-              return "320+";
+              return "321+";
           }
           return string.Empty;
         };

@@ -119,12 +119,12 @@ namespace SELVARIA.MRZ
         }
 
         /// <summary>
-        /// Nationality is the three characters at positions 14 to 16 of track 1, with '&lt;' turned
+        /// Nationality is the three characters at positions 16 to 18 of track 2, with '&lt;' turned
         /// into spaces.
         /// </summary>
         private void ParseNationality()
         {
-            var match = Regex.Match(_track1, @"^.{14}(?<cc>[\w\<]{3})");
+            var match = Regex.Match(_track2, @"^.{15}(?<cc>[\w\<]{3})");
             if (match.Success)
             {
                 var cc = match.Groups["cc"].Value.Replace("<", " ");

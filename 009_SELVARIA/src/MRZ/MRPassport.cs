@@ -15,12 +15,12 @@ namespace SELVARIA.MRZ
     internal class MRPassport : MRBase
     {
         /// <summary>
-        /// The first MRZ line. Type, issuing code, names and nationality come from it, and so does
+        /// The first MRZ line. Type, issuing code and names come from it, and so does
         /// the overflow of a long document number.
         /// </summary>
         protected string _track1;
         /// <summary>
-        /// The second MRZ line. The number, birth date, sex and expiry date are read from it at
+        /// The second MRZ line. The number, nationality, birth date, sex and expiry date are read from it at
         /// fixed offsets.
         /// </summary>
         protected string _track2;
@@ -104,11 +104,11 @@ namespace SELVARIA.MRZ
 
         private void ParseNationality()
         {
-            // Positions 15-17 of line one.
-            Match match = Regex.Match(_track1, @"^.{14}(?<cc>[\w\<]{3})");
+            // Positions 11-13 of line two.
+            Match match = Regex.Match(_track2, @"^.{10}(?<cc>[\w\<]{3})");
             if (match.Success)
             {
-                // 15-17 - Nationality (Issuing State) Issuing country using 3-character code. ICAO 9303
+                // 11-13 - Nationality using 3-character code. ICAO 9303
                 string nationality = match.Groups["cc"].Value.Replace("<", " ");
                 _fields.Add(MrzFields.Nationality, nationality);
             }

@@ -14,12 +14,12 @@ namespace SELVARIA.MRZ
     internal class MRTD1 : MRBase
     {
         /// <summary>
-        /// The first MRZ line. It holds the type, issuing code, document number and its overflow,
-        /// and nationality.
+        /// The first MRZ line. It holds the type, issuing code, document number and its overflow.
         /// </summary>
         protected string _track1;
         /// <summary>
-        /// The second MRZ line. It starts with the birth date and holds sex and expiry.
+        /// The second MRZ line. It starts with the birth date and holds sex, expiry and
+        /// nationality.
         /// </summary>
         protected string _track2;
         /// <summary>
@@ -101,11 +101,11 @@ namespace SELVARIA.MRZ
 
         private void ParseNationality()
         {
-            // Positions 15-17 of line one.
-            Match match = Regex.Match(_track1, @"^.{14}(?<cc>[\w\<]{3})");
+            // Positions 16-18 of line two.
+            Match match = Regex.Match(_track2, @"^.{15}(?<cc>[\w\<]{3})");
             if (match.Success)
             {
-                // 15-17 - Nationality (Issuing State) Issuing country using 3-character code. ICAO 9303
+                // 16-18 - Nationality using 3-character code. ICAO 9303
                 string nationality = match.Groups["cc"].Value.Replace("<", " ");
                 _fields.Add(MrzFields.Nationality, nationality);
             }

@@ -15,12 +15,12 @@ namespace SELVARIA.MRZ
     internal class MRVisa : MRBase
     {
         /// <summary>
-        /// The first MRZ line as split by SplitTracks. ParseType, ParseCountryCode, ParseName and
-        /// ParseNationality read it, and ParseDocumentNumber uses it when the number overflows.
+        /// The first MRZ line as split by SplitTracks. ParseType, ParseCountryCode and ParseName
+        /// read it, and ParseDocumentNumber uses it when the number overflows.
         /// </summary>
         protected string _track1;
         /// <summary>
-        /// The second MRZ line. The document number, birth date, sex and expiry date are read from
+        /// The second MRZ line. The document number, nationality, birth date, sex and expiry date are read from
         /// it at fixed offsets.
         /// </summary>
         protected string _track2;
@@ -107,11 +107,11 @@ namespace SELVARIA.MRZ
 
         private void ParseNationality()
         {
-            // The three characters after the first 14 characters of line one, positions 15-17.
-            Match match = Regex.Match(_track1, @"^.{14}(?<cc>[\w\<]{3})");
+            // The three characters after the first 10 characters of line two, positions 11-13.
+            Match match = Regex.Match(_track2, @"^.{10}(?<cc>[\w\<]{3})");
             if (match.Success)
             {
-                // 15-17 - Nationality (Issuing State) Issuing country using 3-character code. ICAO 9303
+                // 11-13 - Nationality using 3-character code. ICAO 9303
                 string nationality = match.Groups["cc"].Value.Replace("<", " ");
                 _fields.Add(MrzFields.Nationality, nationality);
             }

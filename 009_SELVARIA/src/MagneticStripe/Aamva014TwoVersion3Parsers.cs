@@ -97,7 +97,7 @@ namespace SELVARIA.MagneticStripe
         protected override void ParseGender()
         {
             // Gender is the single character at position 31 of track 3.
-            if (_track3.Length >= 31)
+            if (_track3.Length > 31)
             {
                 var s = _track3[31].ToString().Trim();
                 if (!string.IsNullOrEmpty(s) && ValidateGender(s))
@@ -114,7 +114,7 @@ namespace SELVARIA.MagneticStripe
             // Height is positions 32-34, weight 35-37, hair colour 38-40 and eye colour 41-43.
             // When one of these four is missing or invalid, it is simply left out and is not added
             // to the failed list.
-            if (_track3.Length >= 32)
+            if (_track3.Length >= 35)
             {
                 var s = _track3.Substring(32, 3).Trim();
                 if (!string.IsNullOrEmpty(s) && ValidateHeigth(s))
@@ -127,7 +127,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseWeight()
         {
-            if (_track3.Length >= 35)
+            if (_track3.Length >= 38)
             {
                 var s = _track3.Substring(35, 3).Trim();
                 if (!string.IsNullOrEmpty(s) && ValidateWeight(s))
@@ -140,7 +140,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseEyeColor()
         {
-            if (_track3.Length >= 41)
+            if (_track3.Length >= 44)
             {
                 var s = _track3.Substring(41, 3).Trim();
                 if (!string.IsNullOrEmpty(s) && ValidateEyeColor(s))
@@ -153,7 +153,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseHairColor()
         {
-            if (_track3.Length >= 38)
+            if (_track3.Length >= 41)
             {
                 var s = _track3.Substring(38, 3).Trim();
                 if (!string.IsNullOrEmpty(s) && ValidateHairColor(s))
@@ -166,7 +166,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseEndorsements()
         {
-            if (_track3.Length >= 27)
+            if (_track3.Length >= 31)
             {
                 // Endorsements are positions 27-30. If they are blank, the field is neither
                 // recorded nor reported as failed.
@@ -181,7 +181,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseRestrictions()
         {
-            if (_track3.Length >= 17)
+            if (_track3.Length >= 27)
             {
                 // Restrictions are positions 17-26, ten characters. Blank means none recorded and
                 // no failure.
@@ -196,7 +196,7 @@ namespace SELVARIA.MagneticStripe
 
         protected override void ParseClass()
         {
-            if (_track3.Length >= 15)
+            if (_track3.Length >= 17)
             {
                 // Class is the two characters at positions 15-16 of track 3.
                 var s = _track3.Substring(15, 2).Trim();
@@ -340,7 +340,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var s = m.Groups["fixed"].Value;
-                if (s.Length > 1)
+                if (s.Length >= 3)
                 {
                     s = s.Substring(1, 2).Trim();
                     if (!string.IsNullOrEmpty(s))

@@ -147,7 +147,7 @@ namespace SELVARIA.MagneticStripe
                 // The licence is 12 characters at 41 + _offset into the fixed part. With _offset 0
                 // that is position 41.
                 var offset = 41 + _offset;
-                if (s.Length > offset)
+                if (s.Length >= offset + 12)
                 {
                     s = s.Substring(offset, 12);
                     if (!string.IsNullOrEmpty(s))
@@ -478,7 +478,7 @@ namespace SELVARIA.MagneticStripe
                     case "88":
                         // Code 88 builds day 1 of the birth month in the expiry year, then adds
                         // one month. For example, 2035, month 04 gives 20350501.
-                        s = string.Concat(yyyy, dya, 1);
+                        s = string.Concat(yyyy, dya, "01");
                         if (DateTimeExtension.TryParseExact(s, "yyyyMMdd", null, DateTimeStyles.None, out dt))
                         {
                             dt = dt.AddMonths(1);

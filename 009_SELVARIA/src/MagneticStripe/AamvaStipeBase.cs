@@ -130,7 +130,7 @@ namespace SELVARIA.MagneticStripe
                         return;
                     case "88":
                         DateTime expd1;
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + 1, "yyyyMMdd",
+                        if (DateTimeExtension.TryParseExact(hiY + lowY + "01", "yyyyMMdd",
                                 null, System.Globalization.DateTimeStyles.None, out expd1))
                         {
                             expd1 = expd1.AddMonths(1);
@@ -187,7 +187,7 @@ namespace SELVARIA.MagneticStripe
         /// The greedy ".*" picks the last "+", "%" or "#" with at least 14 characters after it; 13
         /// are skipped. Fixed part: class 0-1, restrictions 2-11, endorsements 12-15, gender 16,
         /// height 17-19, weight 20-22, hair 23-25, eye 26-28. A part shorter than start plus width
-        /// makes Substring throw.
+        /// leaves that field out.
         /// </summary>
         protected virtual void ParseGender()
         {
@@ -242,7 +242,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 17 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 3)
                 {
                     var height = fixedFieldsTrack.Substring(indx, 3);
                     if (!string.IsNullOrEmpty(height) && ValidateHeigth(height))
@@ -262,7 +262,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 20 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 3)
                 {
                     var weight = fixedFieldsTrack.Substring(indx, 3);
                     if (!string.IsNullOrEmpty(weight) && ValidateWeight(weight))
@@ -285,7 +285,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 26 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 3)
                 {
                     var eyeColor = fixedFieldsTrack.Substring(indx, 3).Trim();
                     if (!string.IsNullOrEmpty(eyeColor) && ValidateEyeColor(eyeColor))
@@ -302,7 +302,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 23 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 3)
                 {
                     var hairColor = fixedFieldsTrack.Substring(indx, 3).Trim();
                     if (!string.IsNullOrEmpty(hairColor) && ValidateHairColor(hairColor))
@@ -319,7 +319,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 12 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 4)
                 {
                     var endCodes = fixedFieldsTrack.Substring(indx, 4).Trim();
                     if (!string.IsNullOrEmpty(endCodes))
@@ -336,7 +336,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 2 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 10)
                 {
                     var resCodes = fixedFieldsTrack.Substring(indx, 10).Trim();
                     if (!string.IsNullOrEmpty(resCodes))
@@ -353,7 +353,7 @@ namespace SELVARIA.MagneticStripe
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
                 var indx = 0 + _offset;
-                if (fixedFieldsTrack.Length > indx)
+                if (fixedFieldsTrack.Length >= indx + 2)
                 {
                     var cls = fixedFieldsTrack.Substring(indx, 2).Trim();
                     if (!string.IsNullOrEmpty(cls))

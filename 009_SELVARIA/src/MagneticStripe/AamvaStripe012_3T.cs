@@ -5,8 +5,8 @@ using System.Text.RegularExpressions;
 namespace SELVARIA.MagneticStripe
 {
     /// <summary>
-    /// Parses stripes wrapped as "{!|1...|!}{!|2...|!}{!|3...|!}"; the markers are stripped, so
-    /// tracks carry their own sentinels inside.
+    /// Parses stripes wrapped as "{!|1...|!}{!|2...|!}{!|3...|!}"; the markers stand in for
+    /// the track sentinels, so each track starts with its data (track 2 with the IIN).
     /// </summary>
     [MagneticStripeParser("AAMVA DL/ID 2000", Priority = 1, Guid = "{3D45BADE-FE3B-4c1e-B6AB-7EEA350B9B20}")]
     internal sealed class AamvaStripe012_3T : AamvaStipeBase, IParser
@@ -99,11 +99,8 @@ namespace SELVARIA.MagneticStripe
                         _fields.Add(AamvaFields.ExpirationDate, DateTime.MaxValue.ToString("yyyyMMdd"));
                         return;
                     case "88": // expiration date and day are not available.  expiration = existsYear + existsMM + existsDD + 1 month
-                        // The expression appends the integer 1 as text, so with birth month "03"
-                        // and year "2025" the string is "2025031", which yyyyMMdd will not match,
-                        // and the case falls through to a failed field.
                         DateTime value;
-                        if (DateTimeExtension.TryParseExact(existsYear + day + 1, "yyyyMMdd", null, DateTimeStyles.None, out value))
+                        if (DateTimeExtension.TryParseExact(existsYear + day + "01", "yyyyMMdd", null, DateTimeStyles.None, out value))
                         {
                             value = value.AddMonths(1);
                             _fields.Add(AamvaFields.ExpirationDate, value.ToString("yyyyMMdd"));
@@ -140,17 +137,12 @@ namespace SELVARIA.MagneticStripe
 
         protected override bool ValidateFormat(string[] tracks)
         {
-            if (tracks[1][0] != ';')
+            if (tracks[1][0] != '6')
             {
                 return false;
             }
 
-            if (tracks[1][1] != '6')
-            {
-                return false;
-            }
-
-            if (tracks[1].Substring(1, 3) != "636")
+            if (tracks[1].Substring(0, 3) != "636")
             {
                 return false;
             }

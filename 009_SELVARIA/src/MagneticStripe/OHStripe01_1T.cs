@@ -104,7 +104,7 @@ namespace SELVARIA.MagneticStripe
                         DateTime expd1;     
                         // Uses the year, the lowY pair as month and day 1, then moves the date one
                         // month on.
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + 1, "yyyyMMdd", 
+                        if (DateTimeExtension.TryParseExact(hiY + lowY + "01", "yyyyMMdd", 
                                 null, System.Globalization.DateTimeStyles.None , out expd1))
                         {
                             expd1 = expd1.AddMonths(1);
@@ -143,8 +143,8 @@ namespace SELVARIA.MagneticStripe
         {
             // Because \d+ is greedy, the fixed part begins at the first non-digit after the dates.
             // Offsets below: class 2, restrictions 4, endorsements 14, gender 18, height 19,
-            // weight 22, hair 25, eye 28. The length test only covers the start index, so a
-            // shorter fixed part makes Substring throw and Parse returns null.
+            // weight 22, hair 25, eye 28. A fixed part too short for a field
+            // leaves that field out.
             var m = Regex.Match(_track1, @"\^\d{6}\d{1,13}=.{12}\d{0,2}\d{5}\d+(?<fixed>.+)$");
             if (m.Success)
             {
@@ -171,7 +171,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 19)
+                if (fixedFieldsTrack.Length >= 22)
                 {
                     var height = fixedFieldsTrack.Substring(19, 3).Trim();
                     // After the trim, only three digits pass ValidateHeigth. The value is always
@@ -190,7 +190,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 22)
+                if (fixedFieldsTrack.Length >= 25)
                 {
                     var weight = fixedFieldsTrack.Substring(22, 3).Trim();
                     // After the trim, only three digits pass, and the value is always stored as
@@ -209,7 +209,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 28)
+                if (fixedFieldsTrack.Length >= 31)
                 {
                     var eyeColor = fixedFieldsTrack.Substring(28, 3).Trim();
                     // After the trim, only three letters pass.
@@ -227,7 +227,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 25)
+                if (fixedFieldsTrack.Length >= 28)
                 {
                     var hairColor = fixedFieldsTrack.Substring(25, 3).Trim();
                     if (!string.IsNullOrEmpty(hairColor) && ValidateHairColor(hairColor))
@@ -244,7 +244,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 14)
+                if (fixedFieldsTrack.Length >= 18)
                 {
                     var endCodes = fixedFieldsTrack.Substring(14, 4).Trim();
                     if (!string.IsNullOrEmpty(endCodes))
@@ -261,7 +261,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 4)
+                if (fixedFieldsTrack.Length >= 14)
                 {
                     var resCodes = fixedFieldsTrack.Substring(4, 10).Trim();
                     if (!string.IsNullOrEmpty(resCodes))
@@ -281,7 +281,7 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 var fixedFieldsTrack = m.Groups["fixed"].Value;
-                if (fixedFieldsTrack.Length > 2)
+                if (fixedFieldsTrack.Length >= 4)
                 {
                     var cls = fixedFieldsTrack.Substring(2, 2).Trim();
                     if (!string.IsNullOrEmpty(cls))
