@@ -58,7 +58,7 @@ namespace DalviVia.MmmCardReader
                 mrzDocType = codelineResult.DocType,
                 mrzPersonalNumber = codelineResult.PersonNumber,
                 IssueDate = null,
-                DataType = TypeScan.MRZ,
+                DataType = TypeScan.mrz,
                 RaceEthnicity = string.Empty
             };
 

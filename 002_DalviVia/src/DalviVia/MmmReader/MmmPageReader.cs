@@ -296,7 +296,7 @@ namespace DalviVia.MmmReader
 
         /// <summary>
         /// Stores the bitmap as JPEG bytes. If encoding throws ExternalException, the image is
-        /// skipped. Repeated keys are kept as separate entries.
+        /// skipped. A repeated key replaces the earlier image of that kind.
         /// </summary>
         public void CaptureImage(Bitmap img, ImagesType key)
         {
@@ -314,6 +314,7 @@ namespace DalviVia.MmmReader
                 }
                 if (imageBytes != null)
                 {
+                    ScanImages.RemoveAll(t => t.Item1 == key);
                     ScanImages.Add(Tuple.Create(key, imageBytes));
                 }
             }

@@ -82,6 +82,7 @@ namespace DalviVia.MmmReader
             // values in place.
             if (Card.IsEqual(parsedResult, card))
                 throw new OcrException();
+            parsedResult.DataType = TypeScan.mrz;
 
             ExternalConfig.Number = parsedResult.Number ?? string.Empty;
             ExternalConfig.FirstName = parsedResult.FirstName ?? string.Empty;
