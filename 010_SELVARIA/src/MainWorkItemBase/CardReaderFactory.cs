@@ -14,16 +14,16 @@ namespace SELVARIA.MainWorkItemBase
         /// is entered.
         /// </summary>
         static Dictionary<eReader, KeyValuePair<string, string>> ReaderCoresponding = new Dictionary<eReader, KeyValuePair<string, string>> {
-                                                                                                                                     {eReader.eRegula,
+                                                                                                                                     {eReader.RegulaReader,
                                                                                                                                                   new KeyValuePair<string, string>("DalviVia.RegulaModule",
                                                                                                                                                                                    "DalviVia.RegulaModule.RegulaCardReader")},
-                                                                                                                                     {eReader.eMMM,
+                                                                                                                                     {eReader.MmmPageReader,
                                                                                                                                                   new KeyValuePair<string, string>("DalviVia.MmmReader",
                                                                                                                                                                                    "DalviVia.MmmReader.MmmPageReader")},
-                                                                                                                                    {eReader.eScanshell800, 
+                                                                                                                                    {eReader.EseekM280, 
                                                                                                                                                  new KeyValuePair<string, string>("DalviVia.EseekImageScanner",
                                                                                                                                                                                     "DalviVia.EseekImageScanner.EseekCardReader")},
-                                                                                                                                    {eReader.eMmmKanada,
+                                                                                                                                    {eReader.MmmCR100,
                                                                                                                                         new KeyValuePair<string, string>("DalviVia.MmmReader",
                                                                                                                                                                            "DalviVia.MmmCardReader.MmmCardReader")} };
 
@@ -83,7 +83,7 @@ namespace SELVARIA.MainWorkItemBase
                 reader = (global::Shared.CardReader)_type;
                 // A Regula reader that comes up disabled is discarded. Other readers are enabled
                 // below whatever their starting state.
-                if (key == eReader.eRegula && reader != null && !reader.Enabled)
+                if (key == eReader.RegulaReader && reader != null && !reader.Enabled)
                 { 
                     reader.Dispose();
                     reader = null;

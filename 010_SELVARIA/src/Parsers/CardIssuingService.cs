@@ -84,7 +84,7 @@ namespace SELVARIA.Parsers
                 if((!ExternalConfig.EnableCreditParseCard) && aamva.DocumentType == "CC")
                 {
                     card = new Card();
-                    card.DataType = TypeScan.Unknown;
+                    card.DataType = TypeScan.unrecognized;
                     Logger.Instance.Write("CardIssuingService.Process() - CommonParser - CC but not allowed");
                 } 
                 else
@@ -126,7 +126,7 @@ namespace SELVARIA.Parsers
                                 };
                     
                     // Any document type other than "CC" is treated as a driver licence.
-                    card.DataType = aamva.DocumentType == "CC" ? TypeScan.CC : TypeScan.DL;
+                    card.DataType = aamva.DocumentType == "CC" ? TypeScan.creditCard : TypeScan.pdf417;
 
                     // ExternalConfig keeps the last recognised holder. Every unrecognised scan
                     // resets these fields to empty strings.
@@ -138,7 +138,7 @@ namespace SELVARIA.Parsers
             else
             {
                 card = new Card();
-                card.DataType = TypeScan.Unknown;
+                card.DataType = TypeScan.unrecognized;
 
                 ExternalConfig.Number = string.Empty;
                 ExternalConfig.FirstName = string.Empty;
@@ -198,7 +198,7 @@ namespace SELVARIA.Parsers
                     // Pulls the surname and the first name apart at the first whitespace after the
                     // optional three-digit group, so the pieces can be rejoined with a slash. If
                     // the pattern does not match, the raw text goes on unchanged.
-                    Match m = Regex.Match(text, @"%B(?<PAN>\d{7,19})\^(?<CC>\d{3})?(?<SURNAME>.+?)\s(?<NAME>.*?)\^(^|(?<EY>\d\d)(?<EM>\d\d))(^|(?<SC>\d{3}))(?<DD>\d*)?");
+                    Match m = Regex.Match(text, @"%B(?<PAN>\d{7,19})\^(?<CC>\d{3})?(?<SURNAME>.+?)\s(?<NAME>.*?)\^(\^|(?<EY>\d\d)(?<EM>\d\d))(\^|(?<SC>\d{3}))(?<DD>\d*)?");
                     if(m.Success)
                     {
                         string surname = m.Groups["SURNAME"].ToString();
