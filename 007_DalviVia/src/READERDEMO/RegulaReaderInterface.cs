@@ -7,7 +7,6 @@ namespace READERDEMO
     /// <summary>
     /// Result codes of the scanner; 0 means success and the values have gaps.
     /// </summary>
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.eRPRM_ErrorCodes")]
     [Guid("467A9DC1-8B4C-4019-9B60-6B6B518DDBE9")]
     public enum eRPRM_ErrorCodes
     {
@@ -72,7 +71,6 @@ namespace READERDEMO
     /// Result types passed as AType when requesting results; 15 is the lexical analysis that Parse
     /// reads.
     /// </summary>
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.eRPRM_ResultType")]
     [Guid("B665A813-C39E-43E3-A2E4-7BA92BD90474")]
     public enum eRPRM_ResultType
     {
@@ -107,7 +105,6 @@ namespace READERDEMO
     /// Light source flags, combinable as a bit mask. Some names share a value: IR_Front and IR_870,
     /// Transmitted_IR and IR_Bottom, Transmitted and White_Bottom.
     /// </summary>
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.eRPRM_Lights")]
     [Guid("312E8C14-D83D-41AA-AB88-C8F059A216BB")]
     public enum eRPRM_Lights
     {
@@ -154,7 +151,6 @@ namespace READERDEMO
     /// </summary>
     [ComImport]
     [Guid("B11067CA-33CB-4097-B677-30A4DE79DFF2")]
-    [TypeIdentifier]
     public interface IRegulaReader
     {
         [DispId(202)]
@@ -290,12 +286,9 @@ namespace READERDEMO
     /// <summary>
     /// ACode and AValue are raw integers from the device notification.
     /// </summary>
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.IRegulaReaderEvents_OnNotificationOpticalEventHandler")]
     public delegate void IRegulaReaderEvents_OnNotificationOpticalEventHandler([In] int ACode, [In] int AValue);
 
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.IRegulaReaderEvents_OnProcessingFinishedEventHandler")]
     public delegate void IRegulaReaderEvents_OnProcessingFinishedEventHandler();
 
-    [TypeIdentifier("298595a7-a986-404b-9642-d0a37f2ee681", "READERDEMO.IRegulaReaderEvents_OnProcessingStartedEventHandler")]
     public delegate void IRegulaReaderEvents_OnProcessingStartedEventHandler();
 }

@@ -299,7 +299,7 @@ namespace DalviVia.RegulaModule
                 resultXml
                     .LoadXml
                     (
-                        m_RegulaReader.CheckReaderResultXML
+                        (string)m_RegulaReader.CheckReaderResultXML
                         (
                             (int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze,
                             idx,
@@ -338,7 +338,7 @@ namespace DalviVia.RegulaModule
 
             for (int i = 0; i < barcodeModuleCount; i++)
             {
-                byte[] barcodeModuleDataByIdx = m_RegulaReader.GetBarcodeModuleDataByIdx(i);
+                byte[] barcodeModuleDataByIdx = m_RegulaReader.GetBarcodeModuleDataByIdx(i) as byte[];
 
                 // Payloads of 40 bytes or fewer are ignored; with several larger modules the one
                 // with the highest index is kept.
@@ -362,7 +362,7 @@ namespace DalviVia.RegulaModule
                 object img = m_RegulaReader.GetReaderFileImageByLightIndex((int)READERDEMO.eRPRM_Lights.RPRM_Light_White_Full);
 
                 if (CheckImage(img))
-                    _scanProcessor.AddImageToList(ImagesType.Normal, img);
+                    _scanProcessor.AddImageToList(ImagesType.Normal, (byte[])img);
             }
 
             if (_pageCfg.IrImage)
@@ -370,7 +370,7 @@ namespace DalviVia.RegulaModule
                 object img = m_RegulaReader.GetReaderFileImageByLightIndex((int)READERDEMO.eRPRM_Lights.RPRM_Light_IR_Full);
 
                 if (CheckImage(img))
-                    _scanProcessor.AddImageToList(ImagesType.IR, img);
+                    _scanProcessor.AddImageToList(ImagesType.IR, (byte[])img);
             }
 
             if (_pageCfg.UvImage)
@@ -378,7 +378,7 @@ namespace DalviVia.RegulaModule
                 object img = m_RegulaReader.GetReaderFileImageByLightIndex((int)READERDEMO.eRPRM_Lights.RPRM_Light_UV);
 
                 if (CheckImage(img))
-                    _scanProcessor.AddImageToList(ImagesType.UV, img);
+                    _scanProcessor.AddImageToList(ImagesType.UV, (byte[])img);
             }
         }
 

@@ -3,6 +3,7 @@ using DalviVia.Configuration.WizzForms;
 using ImageProcessing;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using System.Windows.Forms;
 
@@ -101,9 +102,9 @@ namespace DalviVia.RegulaModule
                     case READERDEMO.eVisualFieldType.ft_Date_of_Birth:
                         strBirhday = GetValue(xmlElement1);
                         DateTime birthdate;
-                        // TryParse uses the current culture, so the accepted date format depends
-                        // on the machine; an unparsable date leaves the card's value unchanged.
-                        if (DateTime.TryParse(strBirhday, out birthdate))
+                        // Dates are read day first whatever the machine's culture; an unparsable
+                        // date leaves the card's value unchanged.
+                        if (TryParseDate(strBirhday, out birthdate))
                             card.Birthdate = birthdate;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Place_of_Birth:
@@ -137,7 +138,7 @@ namespace DalviVia.RegulaModule
                     case READERDEMO.eVisualFieldType.ft_Date_of_Expiry:
                         strBirhday = GetValue(xmlElement1);
                         DateTime expirationDate;
-                        if (DateTime.TryParse(strBirhday, out expirationDate))
+                        if (TryParseDate(strBirhday, out expirationDate))
                             card.ExpirationDate = expirationDate;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Issuing_State_Code:
@@ -148,7 +149,7 @@ namespace DalviVia.RegulaModule
                     case READERDEMO.eVisualFieldType.ft_Date_of_Issue:
                         strBirhday = GetValue(xmlElement1);
                         DateTime issueDate;
-                        if (DateTime.TryParse(strBirhday, out issueDate))
+                        if (TryParseDate(strBirhday, out issueDate))
                             card.IssueDate = issueDate;
                         break;
 
@@ -192,6 +193,7 @@ namespace DalviVia.RegulaModule
             ExternalConfig.Number = card.Number ?? string.Empty;
             ExternalConfig.FirstName = card.FirstName ?? string.Empty;
             ExternalConfig.LastName = card.LastName ?? string.Empty;
+            SetRawResult();
             return card;
         }
 
@@ -204,6 +206,13 @@ namespace DalviVia.RegulaModule
             rawResult = string.Empty;
         }
 
+        private static readonly string[] DateFormats = { "d.M.yyyy", "d/M/yyyy", "yyyy-MM-dd" };
+
+        private static bool TryParseDate(string text, out DateTime date)
+        {
+            return DateTime.TryParseExact(text, DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out date);
+        }
+
         /// <summary>
         /// Writes one "&lt;key;value&gt;" line per result followed by a newline.
         /// </summary>
@@ -212,7 +221,7 @@ namespace DalviVia.RegulaModule
             rawResult = string.Empty;
             foreach (var item in data)
             {
-                rawResult += "<" + item.Key + ";" + item.Value + ">" + Environment.NewLine;
+                rawResult += "<" + item.Key + ";" + item.Value?.OuterXml + ">" + Environment.NewLine;
             }
         }
     }
