@@ -81,11 +81,16 @@ namespace MMM.Readers
             }
         }
 
-        /// <summary>The lines of the document's file with that base name, or null.</summary>
-        public static string[] Lines(string doc, string name)
+        /// <summary>The text of the document's file with that base name, or null.</summary>
+        public static string Text(string doc, string name)
         {
             var file = Path.Combine(doc, name + ".txt");
-            return File.Exists(file) ? File.ReadAllLines(file) : null;
+            return File.Exists(file) ? File.ReadAllText(file) : null;
+        }
+
+        public static string[] Lines(string doc, string name)
+        {
+            return Text(doc, name)?.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None);
         }
     }
 }

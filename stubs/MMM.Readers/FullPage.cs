@@ -126,27 +126,28 @@ namespace MMM.Readers.FullPage
             onEvent(EventCode.Connect);
             foreach (DataType type in Enum.GetValues(typeof(DataType)))
             {
-                var image = Directory.GetFiles(doc, type + ".*").FirstOrDefault(f => !f.EndsWith(".txt", StringComparison.OrdinalIgnoreCase));
-                if (image == null)
-                    continue;
-                Bitmap bitmap;
-                try
+                // Each file of a kind is one capture, so two files are a repeated capture.
+                foreach (var image in Directory.GetFiles(doc, type + ".*").Where(f => !f.EndsWith(".txt", StringComparison.OrdinalIgnoreCase)).OrderBy(f => f, StringComparer.Ordinal))
                 {
-                    using (var file = Image.FromFile(image))
-                        bitmap = new Bitmap(file);
+                    Bitmap bitmap;
+                    try
+                    {
+                        using (var file = Image.FromFile(image))
+                            bitmap = new Bitmap(file);
+                    }
+                    catch (Exception)
+                    {
+                        continue;
+                    }
+                    using (bitmap)
+                        onData(type, bitmap);
                 }
-                catch (Exception)
-                {
-                    continue;
-                }
-                using (bitmap)
-                    onData(type, bitmap);
             }
-            var barcode = DocumentFolder.Lines(doc, DataType.ImageBarcode.ToString());
+            var barcode = DocumentFolder.Text(doc, DataType.ImageBarcode.ToString());
             bool pdf417 = false;
             IsPluginEnabled("PDF417", ref pdf417);
-            if (barcode != null && pdf417)
-                onData(DataType.ImageBarcode, string.Join("\n", barcode));
+            if (!string.IsNullOrEmpty(barcode) && pdf417)
+                onData(DataType.ImageBarcode, barcode);
             var mrz = DocumentFolder.Lines(doc, DataType.MrzData.ToString());
             var codeline = mrz == null ? null : Codeline.Read(mrz);
             if (codeline != null)
