@@ -49,9 +49,31 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
             BaseAdd(element);
         }
 
+        private System.Collections.Generic.Queue<System.Type> _savedTypes;
+
         protected override ConfigurationElement CreateNewElement()
         {
+            if (_savedTypes != null && _savedTypes.Count > 0)
+                return (ConfigurationElement)System.Activator.CreateInstance(_savedTypes.Dequeue());
             return new T();
+        }
+
+        /// <summary>
+        /// Saving copies each element into a new one made by CreateNewElement, in order: make each copy of its element's own class.
+        /// </summary>
+        protected override void Unmerge(ConfigurationElement sourceElement, ConfigurationElement parentElement, ConfigurationSaveMode saveMode)
+        {
+            _savedTypes = new System.Collections.Generic.Queue<System.Type>();
+            foreach (ConfigurationElement element in (ConfigurationElementCollection)sourceElement)
+                _savedTypes.Enqueue(element.GetType());
+            try
+            {
+                base.Unmerge(sourceElement, parentElement, saveMode);
+            }
+            finally
+            {
+                _savedTypes = null;
+            }
         }
 
         protected override object GetElementKey(ConfigurationElement element)

@@ -48,8 +48,7 @@ namespace SELVARIA.Shared
 			if (time != _configTime)
 			{
 				_configTime = time;
-				ConfigurationManager.RefreshSection("loggingConfiguration");
-				var settings = ConfigurationManager.GetSection("loggingConfiguration") as LoggingSettings;
+				var settings = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).GetSection("loggingConfiguration") as LoggingSettings;
 				var listener = settings == null ? null : settings.TraceListeners.Get(ListenerName) as RollingFlatFileTraceListenerData;
 				_logFile = listener == null ? null : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, listener.FileName);
 			}

@@ -70,14 +70,12 @@ namespace SELVARIA.Shared
 
 			try
 			{
-				// The logging section is removed and added back around the change so the edited
-				// listener data is written out on Save.
-				cfg.Sections.Remove(loggingSections.Name);
+				// The listener data is edited in place; Save writes the modified section. (Removing
+				// and re-adding the section loses the change under Mono, whose Add then throws.)
 				// Path.Combine returns the second argument unchanged when it is already rooted, so
 				// an absolute file name keeps its folder. Running this twice on a relative name
 				// yields the same absolute path after the first save.
 				listenerData.FileName = Path.Combine(appPath, listenerData.FileName);
-				cfg.Sections.Add(loggingSections.Name, loggingSections);
 			}
 			catch(Exception exc)
 			{
