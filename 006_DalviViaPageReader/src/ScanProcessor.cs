@@ -348,7 +348,7 @@ namespace DalviVia.PageReader
         private void HideWaitNotificationWindow()
         {
             // The window is hidden rather than closed, so it can be shown again on its own thread.
-            _waitNotificationWindow?.Dispatcher.Invoke(new Action(_waitNotificationWindow.Hide));
+            _waitNotificationWindow?.Dispatcher.Invoke(DispatcherPriority.Send, new Action(_waitNotificationWindow.Hide));
         }
 
         /// <summary>

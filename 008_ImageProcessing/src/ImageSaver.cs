@@ -64,7 +64,7 @@ namespace ImageProcessing
             foreach (var image in images)
             {
                 bool isBack = image.Key.StartsWith(ImageTypeCorresponding.BackPrefix, StringComparison.Ordinal);
-                if (image.Value == null || (isBack ? !ExternalConfig.EnableBackSave : !ExternalConfig.EnableFrontSave))
+                if (isBack ? !ExternalConfig.EnableBackSave : !ExternalConfig.EnableFrontSave)
                     continue;
 
                 string file = name + "_" + image.Key + extension;

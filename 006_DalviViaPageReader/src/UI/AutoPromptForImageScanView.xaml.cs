@@ -1,17 +1,18 @@
-using System;
 using System.Windows;
 
 namespace DalviVia.PageReader.UI
 {
     /// <summary>
-    /// Tells the user that the next scan is saved as an extra image; Skip cancels that wait.
+    /// The prompt's window: tells the user that the next scan is saved as an extra image; Skip cancels
+    /// that wait.
     /// </summary>
-    public partial class AutoPromptForImageScanNotificationWindow : Window
+    public partial class AutoPromptForImageScanView : Window
     {
-        public ScanProcessor MHandler { get; set; }
+        private readonly AutoPromptForImageScanNotificationWindow _owner;
 
-        public AutoPromptForImageScanNotificationWindow()
+        public AutoPromptForImageScanView(AutoPromptForImageScanNotificationWindow owner)
         {
+            _owner = owner;
             InitializeComponent();
         }
 
@@ -31,21 +32,10 @@ namespace DalviVia.PageReader.UI
             }
         }
 
-        public void ShowWithType(ScanImageDialogType type)
-        {
-            SetType(type);
-            Show();
-        }
-
-        public void SetTypeThreadSafe(ScanImageDialogType type)
-        {
-            Dispatcher.Invoke(new Action(() => SetType(type)));
-        }
-
         private void Skip_Click(object sender, RoutedEventArgs e)
         {
-            if (MHandler != null)
-                MHandler.waitAddImage = false;
+            if (_owner.MHandler != null)
+                _owner.MHandler.waitAddImage = false;
             Hide();
         }
     }
