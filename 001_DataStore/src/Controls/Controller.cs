@@ -1,4 +1,5 @@
 using SELVARIA.Shared;
+using SELVARIA.Shared.ErrorHandler;
 using Microsoft.SqlServer.Management.Smo;
 using System;
 using System.Collections.Generic;
@@ -40,6 +41,7 @@ namespace DataStore.Controls
             }
             catch (Exception ex)
             {
+                isSearchingAllowServers = false;
                 ErrorHelper.Instance.ProcessException(ex);
             }
 
@@ -47,6 +49,7 @@ namespace DataStore.Controls
 
         public void Refresh()
         {
+            isWndClosed = false;
             if (!isSearchingAllowServers)
             {
                 isSearchingAllowServers = true;

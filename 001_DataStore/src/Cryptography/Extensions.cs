@@ -37,7 +37,8 @@ namespace DataStore.Cryptography
                 StringBuilder builder = new StringBuilder();
                 foreach (string hex in vals)
                 {
-                    string symbol = Char.ConvertFromUtf32(Convert.ToInt32(hex, 16));
+                    int code = Convert.ToInt32(hex, 16);
+                    string symbol = code > Char.MaxValue ? Char.ConvertFromUtf32(code) : ((char)code).ToString();
                     builder.Append(symbol);
                 }
                 return builder.ToString();

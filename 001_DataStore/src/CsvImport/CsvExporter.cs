@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.IO;
 using SELVARIA.Shared;
+using SELVARIA.Shared.ErrorHandler;
 using DalviVia.Configuration.WizzForms;
 using System.Windows.Forms;
 
@@ -30,6 +31,10 @@ namespace DataStore.CsvImport
             string row = ExportFormattedString(_format).TrimEnd(_separator);
             try
             {
+                if (!_append)
+                {
+                    File.Delete(_path);
+                }
                 if (!File.Exists(_path))
                 {
                     AddHeaderInfo(_path);
@@ -41,7 +46,7 @@ namespace DataStore.CsvImport
             {
                 MessageBox.Show(string.Format("Lack of rights for access to {0}", _path), "Error!", MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
-            catch (IOException)
+            catch (IOException ex) when ((ex.HResult & 0xFFFF) == 32 || (ex.HResult & 0xFFFF) == 33)
             {
                 MessageBox.Show(string.Format("Can not Export CSV - file \"{0}\" is opened in another application, please close it and try scan data again", _path), "Error!", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
@@ -81,7 +86,7 @@ namespace DataStore.CsvImport
                 header.AppendFormat(_format, "Issued By");
                 header.AppendFormat(_format, "Issue Date");
                 header.AppendFormat(_format, "Jurisdiction Code");
-                File.AppendAllText(path, header.ToString());
+                File.AppendAllText(path, header.ToString().TrimEnd(_separator));
                 File.AppendAllText(_path, Environment.NewLine);
             }
             else

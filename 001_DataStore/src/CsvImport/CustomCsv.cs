@@ -42,10 +42,10 @@ namespace DataStore.CsvImport
         static CustomCsv()
         {
             //Init path to pattern file:
-            var directoryRoot = Path.GetPathRoot(Assembly.GetExecutingAssembly().Location);
-            FilePatternScv = directoryRoot + @"ProgramData\Nautilus\WizzForms\CustomFormatForCsv.txt";
+            var directoryRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nautilus", "WizzForms");
+            FilePatternScv = Path.Combine(directoryRoot, "CustomFormatForCsv.txt");
             //Delete old pattern file
-            var oldPath = (directoryRoot + @"ProgramData\Nautilus\WizzForms\CustomCsv.txt");
+            var oldPath = Path.Combine(directoryRoot, "CustomCsv.txt");
             if (File.Exists(oldPath))
                 File.Delete(oldPath);
         }
@@ -64,6 +64,7 @@ namespace DataStore.CsvImport
         {
             if (!File.Exists(FilePatternScv))
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePatternScv));
                 var str = "\"Scan Date time\",\"Full Name\",\"First Name\",\"Middle Name\",\"Last Name\",\"IIN\",\"Birthdate\",\"ID Number\",\"Expiration Date\",\"Age\",\"Eyes Color\",\"Height\",\"Weight\",\"Gender\",\"Hair Color\",\"Middle Initial\",\"Class Of Drivers License\",\"Country\",\"City\",\"Address\",\"Postal Code\",\"Issued By\",\"Issue Date\",\"Jurisdiction Code\"";
                 File.WriteAllText(FilePatternScv, str);
             }
