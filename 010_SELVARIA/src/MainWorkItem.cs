@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Media;
+using System.Threading;
 using System.Windows.Forms;
 using DalviVia.Configuration.WizzForms;
 using DalviVia.LicenseManager.License;
@@ -119,7 +119,7 @@ namespace SELVARIA
                 if (left <= 0)
                 {
                     ProgressService.SetProgress(new OperationProgressInfo(Properties.Resources.EvalLimitationMessage));
-                    ShowMessage(Properties.Resources.EvalLimitationMessage, Properties.Resources.Warning);
+                    MessageBox.Show(Shell, Properties.Resources.EvalLimitationMessage, Properties.Resources.Warning, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
                 License.ScanRemainder = left - 1;
@@ -138,18 +138,13 @@ namespace SELVARIA
             if (e.Data.Item2.DataType == TypeScan.unrecognized && ExternalConfig.SaveUnrecognizedCard)
                 SavingService.SaveUnrecognized(e.Data.Item1);
             if (cfg.Sounds)
-                SystemSounds.Beep.Play();
+                ThreadPool.QueueUserWorkItem(state => Console.Beep());
             if (cfg.RawLog)
             {
                 string folder = Path.Combine(_appPath, cfg.RawFiles);
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".txt"), e.Data.Item1 ?? string.Empty);
             }
-        }
-
-        protected virtual void ShowMessage(string text, string caption)
-        {
-            MessageBox.Show(Shell, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
 
         /// <summary>Opens the two serial readers on their ports and the page reader chosen in the settings.</summary>

@@ -29,7 +29,7 @@ namespace SELVARIA
             }
             catch (Exception e)
             {
-                MessageBox.Show(e.Message, Properties.Resources.Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Log.Instance.Error("Cannot install the log.", e);
             }
             Log.Info("WizzForms " + Application.ProductVersion + " started");
 

@@ -23,7 +23,8 @@ namespace SELVARIA
             MainWorkspace = new PanelWorkspace { Dock = DockStyle.Fill, BorderStyle = BorderStyle.Fixed3D };
             CounterWorkspace = new PanelWorkspace { Dock = DockStyle.Top, Height = 60 };
             HistoryWorkspace = new PanelWorkspace { Dock = DockStyle.Fill };
-            var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 560 };
+            var split = new SplitContainer { Dock = DockStyle.Fill, FixedPanel = FixedPanel.Panel2 };
+            Load += (sender, e) => split.SplitterDistance = split.Width - 330;
             split.Panel1.Controls.Add(MainWorkspace);
             split.Panel2.Controls.Add(HistoryWorkspace);
             split.Panel2.Controls.Add(CounterWorkspace);

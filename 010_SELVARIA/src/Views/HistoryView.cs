@@ -13,10 +13,10 @@ namespace SELVARIA.Views
 
         public HistoryView()
         {
-            _list.Columns.Add("Time", 70);
-            _list.Columns.Add("Name", 140);
-            _list.Columns.Add("Number", 100);
-            _list.Columns.Add("Type", 70);
+            _list.Columns.Add("Time", 60);
+            _list.Columns.Add("Name", 110);
+            _list.Columns.Add("Number", 80);
+            _list.Columns.Add("Type", 60);
             Controls.Add(_list);
         }
 
