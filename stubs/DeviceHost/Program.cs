@@ -30,11 +30,12 @@ namespace DeviceHost
             try
             {
                 Directory.CreateDirectory(folder);
+                var present = Directory.GetFiles(folder);
                 using (var pipe = new NamedPipeClientStream(".", PipeName, PipeDirection.InOut))
                 {
                     pipe.Connect(10000);
                     Console.WriteLine("Connected to " + PipeName + ", watching " + folder);
-                    Watch(folder, pipe);
+                    Watch(folder, present, pipe);
                 }
             }
             catch (Exception e)
@@ -46,9 +47,9 @@ namespace DeviceHost
         }
 
         // Files present at start are taken as captured before; a new file is sent once its size stops changing.
-        private static void Watch(string folder, Stream pipe)
+        private static void Watch(string folder, string[] present, Stream pipe)
         {
-            var sent = new HashSet<string>(Directory.GetFiles(folder));
+            var sent = new HashSet<string>(present);
             var sizes = new Dictionary<string, long>();
             while (true)
             {
