@@ -126,8 +126,9 @@ namespace DalviVia
                 string temp = path + ".tmp";
                 new XDocument(root).Save(temp);
                 if (File.Exists(path))
-                    File.Delete(path);
-                File.Move(temp, path);
+                    File.Replace(temp, path, null);
+                else
+                    File.Move(temp, path);
                 _changed = false;
             }
         }
