@@ -61,6 +61,8 @@ namespace WizzForms.Tests.Mmm
             ProgramSettings.Default.PathSaveImage = path;
             ProgramSettings.Default.EnableFrontSave = front;
             ProgramSettings.Default.IsRunProfileOnUnrecognizedScan = runProfile;
+            // A scan saves the program's settings (the last holder), so the restored ones are saved too.
+            ProgramSettings.Default.Save(false);
             Directory.Delete(glass, true);
             if (Directory.Exists(saved))
                 Directory.Delete(saved, true);
