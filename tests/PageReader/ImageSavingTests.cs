@@ -62,6 +62,34 @@ namespace WizzForms.Tests.PageReader
         }
 
         [Fact]
+        public void PreviewSavesOnlyTheImagesLeftTicked()
+        {
+            Page.ShowSaveImageDialog = true;
+            AddImages(ImagesType.Visible, ImagesType.IR, ImagesType.BackVisible);
+            var user = new System.Windows.Forms.Timer { Interval = 200 };
+            user.Tick += (sender, e) =>
+            {
+                ShowImage preview = Application.OpenForms.OfType<ShowImage>().FirstOrDefault();
+                if (preview == null)
+                    return;
+                user.Stop();
+                Descendants(preview).OfType<CheckBox>().Single(box => box.Text == "Save FrontIR image").Checked = false;
+                ((Button)preview.AcceptButton).PerformClick();
+            };
+            user.Start();
+
+            ScanImagesKeeper.Instance.SaveImages(isMRZ: false, waitAddImage: false);
+            user.Dispose();
+
+            Assert.Equal(new[] { "ANN_LEE_T_Back.jpg", "ANN_LEE_T_Front.jpg" }, Saved());
+        }
+
+        static IEnumerable<Control> Descendants(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Descendants(child)));
+        }
+
+        [Fact]
         public void StoredTemplateNamesTheFilesInItsFormat()
         {
             App.TypeSaveFormat = ".png";

@@ -3,14 +3,13 @@ using System.Windows;
 namespace DalviVia.PageReader.UI
 {
     /// <summary>
-    /// Shown when a scan is not recognised; IsCaptureImageOnly tells whether the user chose to keep
-    /// the scan's images anyway.
+    /// The warning window of CannotScanWarningView.
     /// </summary>
-    public partial class CannotScanWarningView : Window
+    public partial class CannotScanWarningWindow : Window
     {
         public bool IsCaptureImageOnly { get; private set; }
 
-        public CannotScanWarningView()
+        public CannotScanWarningWindow()
         {
             InitializeComponent();
         }
