@@ -29,8 +29,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
     }
 
     /// <summary>
-    /// A collection of "add" elements keyed by name. Each "add" may name the element class to create in its
-    /// elementTypeAttribute (an assembly-qualified type name); without it a T is created.
+    /// A collection of "add" elements keyed by name. Each "add" may name the element class to create in the
+    /// attribute that ElementTypeAttribute gives (an assembly-qualified type name); without it a T is created.
     /// </summary>
     public abstract class NamedElementCollection<T> : ConfigurationElementCollection where T : NameTypeConfigurationElement, new()
     {
@@ -42,11 +42,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Common.Configuration
         public T Get(string name)
         {
             return (T)BaseGet(name);
-        }
-
-        public void Add(T element)
-        {
-            BaseAdd(element);
         }
 
         private System.Collections.Generic.Queue<System.Type> _savedTypes;

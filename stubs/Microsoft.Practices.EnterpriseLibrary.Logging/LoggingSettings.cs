@@ -7,15 +7,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.Configuration
 {
     public class LoggingSettings : ConfigurationSection
     {
-        public LoggingSettings()
-        {
-        }
-
-        public LoggingSettings(string name)
-        {
-            Name = name;
-        }
-
         [ConfigurationProperty("name", DefaultValue = "")]
         public string Name
         {
@@ -55,11 +46,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Logging.Configuration
 
     public class TraceListenerData : NameTypeConfigurationElement
     {
-        public TraceListenerData()
-        {
-            ListenerDataType = GetType().AssemblyQualifiedName;
-        }
-
         [ConfigurationProperty("listenerDataType", DefaultValue = "")]
         public string ListenerDataType
         {
