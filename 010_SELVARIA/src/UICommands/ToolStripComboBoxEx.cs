@@ -75,6 +75,17 @@ namespace SELVARIA.UICommands
             base.OnLostFocus(e);
         }
 
+        /// <summary>
+        /// Mono raises no LostFocus for a combo box inside a menu, so a new choice is also committed
+        /// when its list closes.
+        /// </summary>
+        protected override void OnDropDownClosed(EventArgs e)
+        {
+            base.OnDropDownClosed(e);
+            if (SelectedItem != OldSelectedItem)
+                OnLostFocus(e);
+        }
+
         private void command_Changed(object sender, EventArgs e)
         {
             Update();
