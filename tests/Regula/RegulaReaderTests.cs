@@ -82,6 +82,7 @@ namespace WizzForms.Tests.Regula
             Assert.Equal("MARIA", card.MiddleName);
             Assert.Equal("X4821937", card.Number);
             Assert.Equal("P", card.mrzDocType);
+            Assert.Equal(TypeScan.mrz, card.DataType);
             Assert.Equal(new DateTime(1974, 8, 12), card.Birthdate);
             Assert.Equal(new DateTime(2021, 11, 4), card.IssueDate);
             Assert.Equal(new DateTime(2031, 11, 3), card.ExpirationDate);
@@ -111,7 +112,7 @@ namespace WizzForms.Tests.Regula
                 Card card = NextCard().Item2;
                 Assert.Equal(TypeScan.unrecognized, card.DataType);
                 Assert.True(string.IsNullOrEmpty(card.LastName));
-                Assert.Equal(0, cards.Count);
+                Assert.Empty(cards);
             }
             finally
             {

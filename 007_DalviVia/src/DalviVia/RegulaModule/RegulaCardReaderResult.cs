@@ -188,6 +188,7 @@ namespace DalviVia.RegulaModule
             {
                 throw new OcrException();
             }
+            card.DataType = TypeScan.mrz;
 
             // Null fields are stored as empty strings in the shared settings.
             ExternalConfig.Number = card.Number ?? string.Empty;
