@@ -14,9 +14,9 @@ using Xunit;
 namespace WizzForms.Tests.DataStore
 {
     /// <summary>
-    /// The CSV tests switch ExternalConfig.EnableCustomCsvFile and the custom template, so they run one at a time.
+    /// The CSV tests switch ExternalConfig.EnableCustomCsvFile and the custom template: they run with the other settings tests.
     /// </summary>
-    [Collection("CsvExport")]
+    [Collection("Settings")]
     public class CsvExportTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "csv-" + Guid.NewGuid().ToString("N"));

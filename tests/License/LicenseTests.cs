@@ -10,7 +10,7 @@ namespace WizzForms.Tests.License
 {
     /// <summary>
     /// Keeps the licence file and the trial counter as they were before the test.
-    /// Every test that touches either runs in the "Licence" collection.
+    /// Every test that touches either runs in the "Settings" collection, with the tests that scan (each scan counts down).
     /// </summary>
     internal sealed class LicenceState : IDisposable
     {
@@ -62,7 +62,7 @@ namespace WizzForms.Tests.License
         }
     }
 
-    [Collection("Licence")]
+    [Collection("Settings")]
     public class LicenseTests
     {
         [Fact]
