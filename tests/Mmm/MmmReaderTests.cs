@@ -202,7 +202,7 @@ namespace WizzForms.Tests.Mmm
 
             Lay(new[] { "stripe" });
             var stripe = NextCard();
-            Assert.StartsWith("%MIMARQUETTE^OKAFOR$BENEDICT$CHIDI^4410 LAKE SHORE DR^?;6360201234567890=270719791107?%!!49855", stripe.Item1);
+            Assert.StartsWith("%MIMARQUETTE^OKAFOR$BENEDICT$CHIDI^4410 LAKE SHORE DR^?;6360321234567890=270719791107?%!!49855", stripe.Item1);
             Assert.Equal("OKAFOR", stripe.Item2.LastName);
             Assert.Equal("BENEDICT", stripe.Item2.FirstName);
 
