@@ -21,9 +21,10 @@ namespace WizzForms.Tests.Eseek
 {
     /// <summary>
     /// The eSeek M280 through the device hub: pipe messages from the device host go through DeviceWorkerHandler to the
-    /// program's CardIssuingService. All tests use the one fixed pipe name, so they run one after another.
+    /// program's CardIssuingService. All tests use the one fixed pipe name, so they run one after another, and a card
+    /// writes the settings, hence the Settings collection.
     /// </summary>
-    [Collection("Eseek device hub")]
+    [Collection("Settings")]
     public class DeviceHubTests
     {
         private const string Licence = "@\n\u001e\rANSI 636014080102DL00410278ZC03190024DLDAQD1234562\nDCSPUBLIC\nDDEN\nDACJOHN\nDDFN\nDADQUINCY\nDDGN\n" +
