@@ -69,7 +69,8 @@ namespace WizzForms.Tests.PageReader
             var user = new System.Windows.Forms.Timer { Interval = 200 };
             user.Tick += (sender, e) =>
             {
-                ShowImage preview = Application.OpenForms.OfType<ShowImage>().FirstOrDefault();
+                // The preview this scan opened, on this thread.
+                ShowImage preview = Application.OpenForms.OfType<ShowImage>().FirstOrDefault(form => !form.InvokeRequired);
                 if (preview == null)
                     return;
                 user.Stop();
