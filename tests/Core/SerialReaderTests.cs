@@ -10,7 +10,7 @@ using Xunit;
 
 namespace WizzForms.Tests.Core
 {
-    [Collection("MessageBox")]
+    [Collection("Settings")]
     public class SerialReaderTests
     {
         [Fact]
@@ -60,23 +60,32 @@ namespace WizzForms.Tests.Core
         public void PortThatNoDriverCanOpenIsReportedAndThrown()
         {
             string port = Path.Combine(Path.GetTempPath(), "missing-" + Guid.NewGuid().ToString("N"));
-            string caption = null;
+            const string caption = "Error CommStudioSerialReader!";
+            bool shown = false;
             var closer = new Thread(() =>
             {
-                for (int i = 0; i < 200 && caption == null; i++)
+                for (int i = 0; i < 200 && !shown; i++)
                 {
                     Thread.Sleep(50);
-                    foreach (Form form in Application.OpenForms)
+                    try
                     {
-                        caption = form.Text;
-                        form.BeginInvoke(new Action(form.Close));
+                        foreach (Form form in Application.OpenForms)
+                            if (form.Text == caption)
+                            {
+                                shown = true;
+                                form.BeginInvoke(new Action(form.Close));
+                            }
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The list changed while it was read: look again.
                     }
                 }
             }) { IsBackground = true };
             closer.Start();
 
             Assert.ThrowsAny<Exception>(() => new ReliableSerialReader(port, SerialPortSettings.CreateDefault()));
-            Assert.Equal("Error CommStudioSerialReader!", caption);
+            Assert.True(shown, "the failure was not shown");
         }
     }
 }

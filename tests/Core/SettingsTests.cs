@@ -4,6 +4,7 @@ using Xunit;
 
 namespace WizzForms.Tests.Core
 {
+    [Collection("Settings")]
     public class SettingsTests
     {
         [Fact]
