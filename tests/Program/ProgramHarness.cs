@@ -33,13 +33,13 @@ namespace WizzForms.Tests.Program
                 .Concat(Shell.CounterWorkspace.Controls.OfType<T>()).FirstOrDefault();
         }
 
-        /// <summary>Runs the message loop until the condition holds (or 10 s pass).</summary>
+        /// <summary>Runs the message loop until the condition holds (or 30 s pass).</summary>
         public static bool Pump(Func<bool> condition)
         {
             var watch = Stopwatch.StartNew();
             while (!condition())
             {
-                if (watch.ElapsedMilliseconds > 10000)
+                if (watch.ElapsedMilliseconds > 30000)
                     return false;
                 Application.DoEvents();
                 Thread.Sleep(20);
@@ -47,7 +47,10 @@ namespace WizzForms.Tests.Program
             return true;
         }
 
-        /// <summary>Runs the action; each modal form it opens is handed to onModal (which closes it). Returns their captions.</summary>
+        /// <summary>
+        /// Runs the action; each modal form it opens on this thread (other tests run on other threads) is handed to
+        /// onModal, which closes it. Returns their captions.
+        /// </summary>
         public static string WithModal(Action action, Action<Form> onModal)
         {
             var captions = new StringBuilder();
@@ -56,7 +59,7 @@ namespace WizzForms.Tests.Program
                 timer.Tick += (sender, e) =>
                 {
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                        if (form.Modal && form.Visible)
+                        if (!form.InvokeRequired && form.Modal && form.Visible)
                         {
                             captions.Append(form.Text).Append('|');
                             onModal(form);

@@ -14,8 +14,16 @@ namespace WizzForms.Tests.Program
 {
     /// <summary>The program's work item: scans from the readers to the views, and what the Options do.</summary>
     [Collection("Settings")]
-    public class ProgramTests
+    public class ProgramTests : IDisposable
     {
+        // Each test starts from a known count of trial scans; the count the machine had is put back after it.
+        readonly int _scansLeft = LicenseChecks.ScanRemainder;
+
+        public void Dispose()
+        {
+            LicenseChecks.ScanRemainder = _scansLeft;
+        }
+
         const string Stripe = "%CASACRAMENTO^SMITH$JOHN$Q^123 MAIN ST^?\n;6360141234567=240719850704=?\n" +
             "%!!95814      C               1510180BROBLU                          ?";
         const string Pdf417 = "@\n\u001e\rANSI 636014080001DL00310225DLDAQD1234567\nDCSSMITH\nDDEN\nDACJOHN\nDDFN\nDADQUINCY\nDDGN\nDCAC\n" +
@@ -244,23 +252,12 @@ namespace WizzForms.Tests.Program
             }
         }
 
-        static string SavedSettings(string prefix)
-        {
-            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nautilus", "WizzForms", "Settings");
-            return File.ReadAllText(Path.Combine(folder, prefix + ".settings.xml"));
-        }
-    }
-
-    /// <summary>The trial: each scan uses one of the scans left, and at 0 a scan is refused.</summary>
-    [Collection("Licence")]
-    public class LicenceGateTests
-    {
+        /// <summary>The trial: each scan uses one of the scans left, and at 0 a scan is refused.</summary>
         [Fact]
         public void EachScanCountsDownAndAScanAtZeroIsRefused()
         {
+            Defaults();
             Assert.False(LicenseChecks.IsRegistered());
-            MainWorkItemBaseSettings.Default.BarcodeDevice = "";
-            MainWorkItemBaseSettings.Default.ReadingDevice = "";
             using (var program = new RunningProgram())
             {
                 LicenseChecks.ScanRemainder = 1;
@@ -274,7 +271,12 @@ namespace WizzForms.Tests.Program
                 Assert.Equal(1, program.View<CounterView>().Count);
                 Assert.Equal(resources.GetString("EvalLimitationMessage"), program.Shell.StatusText);
             }
-            LicenseChecks.ScanRemainder = 100;
+        }
+
+        static string SavedSettings(string prefix)
+        {
+            string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nautilus", "WizzForms", "Settings");
+            return File.ReadAllText(Path.Combine(folder, prefix + ".settings.xml"));
         }
     }
 }
