@@ -19,6 +19,7 @@ namespace MMM.Readers
         private readonly Action<string> onDocument;
         private readonly Action onLost;
         private readonly HashSet<string> seen;
+        private readonly Thread thread;
         private volatile bool running = true;
 
         public static string Configured
@@ -49,12 +50,16 @@ namespace MMM.Readers
             this.onDocument = onDocument;
             this.onLost = onLost;
             seen = new HashSet<string>(Directory.GetDirectories(path));
-            new Thread(Watch) { IsBackground = true, Name = "MMM.Readers device" }.Start();
+            thread = new Thread(Watch) { IsBackground = true, Name = "MMM.Readers device" };
+            thread.Start();
         }
 
+        /// <summary>Lets the document being handed on finish first, as a shutdown of the reader does.</summary>
         public void Stop()
         {
             running = false;
+            if (Thread.CurrentThread != thread)
+                thread.Join(10000);
         }
 
         private void Watch()
