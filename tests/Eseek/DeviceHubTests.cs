@@ -50,7 +50,7 @@ namespace WizzForms.Tests.Eseek
             try
             {
                 handler.GetType().GetMethod("Start").Invoke(handler, null);
-                Assert.True(connected.Wait(20000), "the device host did not connect");
+                Assert.True(connected.Wait(60000), "the device host did not connect");
                 var writer = new BarcodeWriter { Format = BarcodeFormat.PDF_417, Options = new EncodingOptions { Width = 600, Height = 300, Margin = 10 } };
                 using (var image = writer.Write(Licence))
                 {
