@@ -19,6 +19,8 @@ namespace SELVARIA
         [STAThread]
         static void Main()
         {
+            // Relative names (DeviceHost.exe, the licence message files) are the program folder's.
+            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
