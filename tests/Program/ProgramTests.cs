@@ -16,12 +16,17 @@ namespace WizzForms.Tests.Program
     [Collection("Settings")]
     public class ProgramTests : IDisposable
     {
-        // Each test starts from a known count of trial scans; the count the machine had is put back after it.
+        // Each test starts from a known count of trial scans and known options; what the machine had is put back after it.
+        static readonly string[] Kept = { "BarcodeDevice", "ReadingDevice", "DelayReady", "RawLog", "VerifyAge", "Comments", "Sounds" };
         readonly int _scansLeft = LicenseChecks.ScanRemainder;
+        readonly object[] _kept = Kept.Select(name => Cfg[name]).ToArray();
 
         public void Dispose()
         {
             LicenseChecks.ScanRemainder = _scansLeft;
+            for (int i = 0; i < Kept.Length; i++)
+                Cfg[Kept[i]] = _kept[i];
+            Cfg.Save(true);
         }
 
         const string Stripe = "%CASACRAMENTO^SMITH$JOHN$Q^123 MAIN ST^?\n;6360141234567=240719850704=?\n" +
