@@ -30,16 +30,11 @@ namespace SELVARIA
         InterprocessCommunicationService _ipc;
         DeviceWorkerHandler _deviceHandler;
 
+        /// <param name="appPath">The data folder: log, unrecognized scans, raw files and comments.</param>
         public MainWorkItem(string appPath)
         {
             _appPath = appPath;
             _registered = License.IsRegistered();
-        }
-
-        /// <summary>The data folder: log, unrecognized scans, raw files and comments.</summary>
-        public string AppPath
-        {
-            get { return _appPath; }
         }
 
         public CardIssuingService CardIssuingService
