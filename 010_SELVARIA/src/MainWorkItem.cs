@@ -72,7 +72,10 @@ namespace SELVARIA
             options.Items.Add(new HideResultCommand(this));
             options.Items.Add(new SaveUnrecognizedCommand(this));
             options.Items.Add(UICommand.Separator);
-            options.Items.Add(new WriteToLogCommand(this));
+            var writeToLog = new WriteToLogCommand(this);
+            writeToLog.Changed += (sender, e) => Logger.Instance.Enabled = writeToLog.Checked;
+            Logger.Instance.Enabled = writeToLog.Checked;
+            options.Items.Add(writeToLog);
             options.Items.Add(new RawLogCommand(this, _appPath));
 
             var setup = new UICommand(Constants.SetupMenuItem);
@@ -123,8 +126,8 @@ namespace SELVARIA
         }
 
         /// <summary>
-        /// What the Options do on each processed card: a sound, the raw text into RawFiles, and the
-        /// raw text of an unrecognized card through the saving service.
+        /// What the Options do on each processed card: a sound, the raw text into RawFiles, the
+        /// raw text of an unrecognized card through the saving service, and the card into the CSV log.
         /// </summary>
         [EventSubscription("event://CardProcessed", Thread = ThreadOption.UserInterface)]
         public void OnScanOptions(object sender, DataEventArgs<Tuple<string, Card>> e)
@@ -139,6 +142,14 @@ namespace SELVARIA
                 string folder = Path.Combine(_appPath, cfg.RawFiles);
                 Directory.CreateDirectory(folder);
                 File.WriteAllText(Path.Combine(folder, DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".txt"), e.Data.Item1 ?? string.Empty);
+            }
+            var settings = AssemblySettings.Default;
+            if (settings.SaveToCSV)
+            {
+                string folder = string.IsNullOrEmpty(settings.CSVLogFolderPath) ? _appPath : settings.CSVLogFolderPath;
+                Directory.CreateDirectory(folder);
+                string file = settings.IsCreateSingleFileForEachScan ? DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".csv" : "WizzForms.csv";
+                new DataStore.CsvImport.CsvExporter(',').Export(e.Data.Item2, Path.Combine(folder, file), !settings.IsCreateSingleFileForEachScan);
             }
         }
 

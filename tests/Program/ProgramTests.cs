@@ -182,6 +182,40 @@ namespace WizzForms.Tests.Program
         }
 
         [Fact]
+        public void SaveToCsvWritesEachProcessedCardIntoTheCsvLog()
+        {
+            Defaults();
+            var settings = AssemblySettings.Default;
+            object[] kept = { settings.SaveToCSV, settings.CSVLogFolderPath, settings.IsCreateSingleFileForEachScan, settings.EnableCustomCsvFile };
+            try
+            {
+                using (var program = new RunningProgram())
+                {
+                    string folder = Path.Combine(program.DataFolder, "csv");
+                    settings.SaveToCSV = true;
+                    settings.CSVLogFolderPath = folder;
+                    settings.IsCreateSingleFileForEachScan = false;
+                    settings.EnableCustomCsvFile = false;
+                    program.WorkItem.CardIssuingService.Process(Stripe);
+                    program.WorkItem.CardIssuingService.Process(Pdf417);
+
+                    string[] lines = File.ReadAllLines(Directory.GetFiles(folder).Single());
+                    Assert.Equal(3, lines.Length);
+                    Assert.Contains("\"1234567\"", lines[1]);
+                    Assert.Contains("\"D1234567\"", lines[2]);
+                }
+            }
+            finally
+            {
+                settings.SaveToCSV = (bool)kept[0];
+                settings.CSVLogFolderPath = (string)kept[1];
+                settings.IsCreateSingleFileForEachScan = (bool)kept[2];
+                settings.EnableCustomCsvFile = (bool)kept[3];
+                settings.Save(true);
+            }
+        }
+
+        [Fact]
         public void VerifyAgeAndCommentsActOnTheShownCard()
         {
             Defaults();

@@ -75,9 +75,13 @@ namespace SELVARIA.Shared
 	{
 		public static readonly Logger Instance = new Logger();
 
+		/// <summary>Whether Write writes: the program's "Write to log" option.</summary>
+		public bool Enabled { get; set; }
+
 		public void Write(string message)
 		{
-			LogWriter.Write("Info", message);
+			if (Enabled)
+				LogWriter.Write("Info", message);
 		}
 	}
 
