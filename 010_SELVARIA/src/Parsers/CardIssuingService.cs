@@ -89,44 +89,7 @@ namespace SELVARIA.Parsers
                 } 
                 else
                 {
-                    // A comma joins the two address lines only when the second one is present,
-                    // giving for example "1 Main St, Apt 2".
-                    string address = string.IsNullOrEmpty(aamva.Address2) ? aamva.Address1 : String.Format("{0}, {1}", aamva.Address1, aamva.Address2);
-                    card = new Card
-                                {
-                                    Number = aamva.LicenseNumber,
-                                    IssuedBy = aamva.IssuedBy, 
-                                    IssuedByCountryName = aamva.CountryCode,
-                                    IssueDate = aamva.IssueDate,
-                                    IIN = aamva.IIN ?? string.Empty,
-                                    JurisdictionCodeAbbr = aamva.JurisdictionCode,
-                                    PostalCode = aamva.PostalCode,
-                                    Country = aamva.Country,
-                                    City = aamva.City,
-                                    Address = address,
-                                    FirstName = aamva.FirstName,
-                                    MiddleName = aamva.MiddleName,
-                                    LastName = aamva.LastName,
-                                    FullName = aamva.FullName,
-                                    Gender = aamva.Gender,
-                                    Birthdate = aamva.Birthdate, 
-                                    ExpirationDate = aamva.ExpirationDate, 
-                                    mrzNationality = string.Empty,
-                                    mrzNationalityCountry = string.Empty,                                           
-                                    mrzDocType = string.Empty, 
-                                    mrzPersonalNumber = string.Empty,                                        
-                                    RaceEthnicity = string.Empty,                                            
-                                    Height = aamva.Height,
-                                    Weight = aamva.WeightLBS,                                                                             
-                                    EyesColor = aamva.EyeColor,
-                                    HairColor = aamva.HairColor,
-                                    Endorsements = aamva.EndorsementsCode,
-                                    Restrictions = aamva.RestrictionCode,
-                                    ClassOfDriversLicense = aamva.ClassificationCode,
-                                };
-                    
-                    // Any document type other than "CC" is treated as a driver licence.
-                    card.DataType = aamva.DocumentType == "CC" ? TypeScan.creditCard : TypeScan.pdf417;
+                    card = Card.FromAamva(aamva);
 
                     // ExternalConfig keeps the last recognised holder. Every unrecognised scan
                     // resets these fields to empty strings.

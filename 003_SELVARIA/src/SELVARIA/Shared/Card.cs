@@ -122,39 +122,86 @@ namespace SELVARIA.Shared
 		}
 
 		/// <summary>
+		/// The card of a parser result, as the program's issuing service and the image readers publish it.
+		/// </summary>
+		public static Card FromAamva(AamvaCard aamva)
+		{
+			// A comma joins the two address lines only when the second one is present,
+			// giving for example "1 Main St, Apt 2".
+			string address = string.IsNullOrEmpty(aamva.Address2) ? aamva.Address1 : String.Format("{0}, {1}", aamva.Address1, aamva.Address2);
+			var card = new Card
+			{
+				Number = aamva.LicenseNumber,
+				IssuedBy = aamva.IssuedBy,
+				IssuedByCountryName = aamva.CountryCode,
+				IssueDate = aamva.IssueDate,
+				IIN = aamva.IIN ?? string.Empty,
+				JurisdictionCodeAbbr = aamva.JurisdictionCode,
+				PostalCode = aamva.PostalCode,
+				Country = aamva.Country,
+				City = aamva.City,
+				Address = address,
+				FirstName = aamva.FirstName,
+				MiddleName = aamva.MiddleName,
+				LastName = aamva.LastName,
+				FullName = aamva.FullName,
+				Gender = aamva.Gender,
+				Birthdate = aamva.Birthdate,
+				ExpirationDate = aamva.ExpirationDate,
+				mrzNationality = string.Empty,
+				mrzNationalityCountry = string.Empty,
+				mrzDocType = string.Empty,
+				mrzPersonalNumber = string.Empty,
+				RaceEthnicity = string.Empty,
+				Height = aamva.Height,
+				Weight = aamva.WeightLBS,
+				EyesColor = aamva.EyeColor,
+				HairColor = aamva.HairColor,
+				Endorsements = aamva.EndorsementsCode,
+				Restrictions = aamva.RestrictionCode,
+				ClassOfDriversLicense = aamva.ClassificationCode,
+			};
+
+			// Any document type other than "CC" is treated as a driver licence.
+			card.DataType = aamva.DocumentType == "CC" ? TypeScan.creditCard : TypeScan.pdf417;
+			return card;
+		}
+
+		/// <summary>
 		/// A card whose text fields are all empty strings rather than null.
 		/// </summary>
 		public static Card NewNullSafeCard()
 		{
 			var card = new Card();
-			foreach (PropertyInfo property in typeof(Card).GetProperties())
+				foreach (PropertyInfo property in typeof(Card).GetProperties())
 				if (property.PropertyType == typeof(string) && property.CanWrite)
-					property.SetValue(card, string.Empty, null);
-			return card;
-		}
-
-		/// <summary>
-		/// True when both cards hold the same data; a null and an empty text count as equal.
-		/// </summary>
-		public static bool IsEqual(Card first, Card second)
-		{
-			if (first == null || second == null)
+				property.SetValue(card, string.Empty, null);
+				return card;
+				}
+				
+				/// <summary>
+				/// True when both cards hold the same data; a null and an empty text count as equal.
+				/// </summary>
+				public static bool IsEqual(Card first, Card second)
+			{
+				if (first == null || second == null)
 				return first == second;
-			foreach (PropertyInfo property in typeof(Card).GetProperties())
+				foreach (PropertyInfo property in typeof(Card).GetProperties())
 			{
 				if (!property.CanWrite)
-					continue;
+				continue;
 				object a = property.GetValue(first, null);
 				object b = property.GetValue(second, null);
 				if (property.PropertyType == typeof(string))
-				{
-					a = a ?? string.Empty;
-					b = b ?? string.Empty;
+			{
+				a = a ?? string.Empty;
+				b = b ?? string.Empty;
 				}
 				if (!Equals(a, b))
-					return false;
-			}
-			return true;
-		}
-	}
-}
+				return false;
+				}
+				return true;
+				}
+				}
+				}
+				

@@ -61,39 +61,7 @@ namespace DalviVia.EseekImageScanner
                 return card;
             }
 
-            card = new Card
-            {
-                Number = aamva.LicenseNumber,
-                IssuedBy = aamva.IssuedBy,
-                IssuedByCountryName = aamva.CountryCode,
-                IssueDate = aamva.IssueDate,
-                IIN = aamva.IIN ?? string.Empty,
-                JurisdictionCodeAbbr = aamva.JurisdictionCode,
-                PostalCode = aamva.PostalCode,
-                Country = aamva.Country,
-                City = aamva.City,
-                Address = string.IsNullOrEmpty(aamva.Address2) ? aamva.Address1 : String.Format("{0}, {1}", aamva.Address1, aamva.Address2),
-                FirstName = aamva.FirstName,
-                MiddleName = aamva.MiddleName,
-                LastName = aamva.LastName,
-                FullName = aamva.FullName,
-                Gender = aamva.Gender,
-                Birthdate = aamva.Birthdate,
-                ExpirationDate = aamva.ExpirationDate,
-                mrzNationality = string.Empty,
-                mrzNationalityCountry = string.Empty,
-                mrzDocType = string.Empty,
-                mrzPersonalNumber = string.Empty,
-                RaceEthnicity = string.Empty,
-                Height = aamva.Height,
-                Weight = aamva.WeightLBS,
-                EyesColor = aamva.EyeColor,
-                HairColor = aamva.HairColor,
-                Endorsements = aamva.EndorsementsCode,
-                Restrictions = aamva.RestrictionCode,
-                ClassOfDriversLicense = aamva.ClassificationCode,
-                DataType = aamva.DocumentType == "CC" ? TypeScan.creditCard : TypeScan.pdf417
-            };
+            card = Card.FromAamva(aamva);
 
             ExternalConfig.Number = card.Number ?? string.Empty;
             ExternalConfig.FirstName = card.FirstName ?? string.Empty;
