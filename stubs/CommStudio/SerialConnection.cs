@@ -1,8 +1,11 @@
 // Stand-in for the CommStudio serial communications library (not available here): a serial connection that
-// opens the port device (e.g. /dev/ttyUSB0, or a socat pty) as a stream and reads it on its own thread.
-// Line settings (baud rate, parity...) are left as the device has them.
+// opens the port device (e.g. /dev/ttyUSB0, or a socat pty) as a stream, applies the line settings (baud rate,
+// data bits, parity, stop bits, handshake) to it through termios with Mono's native serial helper, and reads it on
+// its own thread.
 using System;
 using System.IO;
+using System.IO.Ports;
+using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace CommStudio.Connections
@@ -22,10 +25,25 @@ namespace CommStudio.Connections
 		private FileStream _stream;
 		private Thread _thread;
 
-		public SerialConnection(string portName)
+		private readonly int _baudRate;
+		private readonly int _dataBits;
+		private readonly Parity _parity;
+		private readonly StopBits _stopBits;
+		private readonly Handshake _handshake;
+
+		public SerialConnection(string portName, int baudRate, int dataBits, Parity parity, StopBits stopBits, Handshake handshake)
 		{
 			PortName = portName;
+			_baudRate = baudRate;
+			_dataBits = dataBits;
+			_parity = parity;
+			_stopBits = stopBits;
+			_handshake = handshake;
 		}
+
+		// The termios call of Mono's System.IO.Ports (libMonoPosixHelper).
+		[DllImport("MonoPosixHelper", SetLastError = true)]
+		private static extern bool set_attributes(int fd, int baudRate, Parity parity, int dataBits, StopBits stopBits, Handshake handshake);
 
 		public string PortName { get; private set; }
 
@@ -44,7 +62,14 @@ namespace CommStudio.Connections
 		{
 			if (_stream != null)
 				throw new InvalidOperationException("The port " + PortName + " is already open.");
-			_stream = new FileStream(PortName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+			var stream = new FileStream(PortName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+			if (!set_attributes((int)stream.SafeFileHandle.DangerousGetHandle(), _baudRate, _parity, _dataBits, _stopBits, _handshake))
+			{
+				int error = Marshal.GetLastWin32Error();
+				stream.Dispose();
+				throw new IOException("The line settings of " + PortName + " cannot be set (errno " + error + ").");
+			}
+			_stream = stream;
 			_thread = new Thread(ReadLoop) { IsBackground = true, Name = "CommStudio " + PortName };
 			_thread.Start(_stream);
 		}

@@ -2,10 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Text;
+using System.IO.Ports;
 using System.Threading;
 using System.Windows.Forms;
 using SELVARIA.Shared;
+using WizzForms.Tests.Program;
 using Xunit;
 
 namespace WizzForms.Tests.Core
@@ -14,33 +15,32 @@ namespace WizzForms.Tests.Core
     public class SerialReaderTests
     {
         [Fact]
-        public void CardSwipedIntoThePortReachesLoadedAsOneMessage()
+        public void PortTakesTheLineSettingsAndACardSwipedIntoItReachesLoadedAsOneMessage()
         {
-            string port = Path.Combine(Path.GetTempPath(), "port-" + Guid.NewGuid().ToString("N"));
-            string device = port + "-dev";
-            Process socat = Process.Start(new ProcessStartInfo("socat",
-                "pty,raw,echo=0,link=" + port + " pty,raw,echo=0,link=" + device) { UseShellExecute = false });
-            try
+            using (var pty = new Pty())
             {
-                for (int i = 0; i < 100 && !(File.Exists(port) && File.Exists(device)); i++)
-                    Thread.Sleep(50);
                 var messages = new List<object>();
-                using (var reader = new ReliableSerialReader(port, SerialPortSettings.CreateDefault()))
+                var settings = new SerialPortSettings(19200, 8, Parity.Even, StopBits.Two, Handshake.RequestToSend);
+                using (var reader = new ReliableSerialReader(pty.Port, settings))
                 {
                     Assert.True(reader.IsAvailable);
+                    var stty = Process.Start(new ProcessStartInfo("stty", "-a -F " + pty.Port)
+                        { UseShellExecute = false, RedirectStandardOutput = true });
+                    string line = stty.StandardOutput.ReadToEnd();
+                    stty.WaitForExit();
+                    Assert.Contains("speed 19200 baud", line);
+                    // A Linux pty keeps cs8 and no parity whatever it is asked; speed, stop bits and flow control it keeps.
+                    Assert.Matches(@"(^|\s)cstopb(\s|$)", line);
+                    Assert.Matches(@"(^|\s)crtscts(\s|$)", line);
+
                     reader.Loaded += data => { lock (messages) messages.Add(data); };
                     reader.Enabled = true;
 
                     const string first = "@\n\u001e\rANSI 636014040002DL00410278ZC03190008DLDAQD1234562\n";
                     const string second = "DCSSAMPLE\nDACJOHN\nDBB01011980\r";
-                    using (var swipe = new FileStream(device, FileMode.Open, FileAccess.Write))
-                    {
-                        swipe.Write(Encoding.ASCII.GetBytes(first), 0, first.Length);
-                        swipe.Flush();
-                        Thread.Sleep(60);
-                        swipe.Write(Encoding.ASCII.GetBytes(second), 0, second.Length);
-                        swipe.Flush();
-                    }
+                    pty.Swipe(first);
+                    Thread.Sleep(60);
+                    pty.Swipe(second);
                     for (int i = 0; i < 60 && messages.Count == 0; i++)
                         Thread.Sleep(50);
                     Thread.Sleep(500);
@@ -48,11 +48,6 @@ namespace WizzForms.Tests.Core
                     lock (messages)
                         Assert.Equal(new object[] { first + second }, messages);
                 }
-            }
-            finally
-            {
-                socat.Kill();
-                socat.WaitForExit();
             }
         }
 

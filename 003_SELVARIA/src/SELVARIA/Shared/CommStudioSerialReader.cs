@@ -23,7 +23,8 @@ namespace SELVARIA.Shared
 
 		protected override void Open(string portName, SerialPortSettings portSettings)
 		{
-			_connection = new SerialConnection(portName);
+			_connection = new SerialConnection(portName, portSettings.BaudRate, portSettings.DataBits, portSettings.Parity,
+				portSettings.StopBits, portSettings.Handshake);
 			_connection.DataReceived += (sender, e) => Read(Encoding.ASCII.GetString(e.Data));
 			_connection.Error += (sender, e) => ProcessErrorReceive(new object[] { e.GetException().Message });
 			_connection.Open();
