@@ -22,7 +22,7 @@ namespace WizzForms.Tests.Mmm
     public class MmmReaderTests : IDisposable
     {
         const string PassportLine1 = "P<CANHALVORSEN<<KARIN<ELISE<<<<<<<<<<<<<<<<<";
-        const string PassportLine2 = "HK472915<9CAN8203173F2909255ZE184226B<<<<<16";
+        const string PassportLine2 = "HK472915<9CAN8203173F3109258ZE184226B<<<<<14";
 
         readonly string glass = Path.Combine(Path.GetTempPath(), "mmm-" + Guid.NewGuid().ToString("N"));
         readonly string saved;
@@ -109,7 +109,7 @@ namespace WizzForms.Tests.Mmm
             Assert.Equal("HK472915", card.Number);
             Assert.Equal("F", card.Gender);
             Assert.Equal(new DateTime(1982, 3, 17), card.Birthdate);
-            Assert.Equal(new DateTime(2029, 9, 25), card.ExpirationDate);
+            Assert.Equal(new DateTime(2031, 9, 25), card.ExpirationDate);
             Assert.Equal("ZE184226B", card.mrzPersonalNumber);
             Assert.Equal("CANADA", card.IssuedByCountryName);
         }

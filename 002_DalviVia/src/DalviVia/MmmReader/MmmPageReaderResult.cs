@@ -23,8 +23,9 @@ namespace DalviVia.MmmReader
 
         /// <summary>
         /// Returns null unless year, month and day are all positive. Example: 85/3/0 gives null,
-        /// while 85/3/12 gives 12 March 1985 with a window ending at 2029. A month above 12 or a
-        /// day past the month's end still throws.
+        /// while 85/3/12 gives 12 March 1985 with a window ending at 2029. An expiry year is always
+        /// 20yy (a document does not expire a century back): 31/6/30 gives 30 June 2031. A month
+        /// above 12 or a day past the month's end still throws.
         /// </summary>
         private DateTime? GetValueOfBirtday()
         {
@@ -39,7 +40,7 @@ namespace DalviVia.MmmReader
         {
             DateTime? date = null;
             if (codelineResult.ExpiryDate.Year > 0 && codelineResult.ExpiryDate.Month > 0 && codelineResult.ExpiryDate.Day > 0)
-                date = new DateTime(new System.Globalization.GregorianCalendar().ToFourDigitYear(codelineResult.ExpiryDate.Year),
+                date = new DateTime(2000 + codelineResult.ExpiryDate.Year % 100,
                     codelineResult.ExpiryDate.Month, codelineResult.ExpiryDate.Day);
             return date;
         }
