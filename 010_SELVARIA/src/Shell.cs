@@ -41,11 +41,6 @@ namespace SELVARIA
         public PanelWorkspace HistoryWorkspace { get; }
         public PanelWorkspace CounterWorkspace { get; }
 
-        public string StatusText
-        {
-            get { return _status.Text; }
-        }
-
         /// <summary>Shows the message; a maximum of 1 with current -1 is a marquee, other counts a bar.</summary>
         public void SetProgress(OperationProgressInfo info)
         {

@@ -1,13 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using DalviVia.MmmCardReader;
 using DalviVia.MmmReader;
 using MMM.Readers;
-using SELVARIA.Parsers;
 using SELVARIA.Shared;
+using WizzForms.Tests.PageReader;
 using Xunit;
 using PageSettings = DalviVia.PageReader.AssemblySettings;
 using ProgramSettings = DalviVia.Configuration.WizzForms.AssemblySettings;
@@ -24,80 +22,21 @@ namespace WizzForms.Tests.Mmm
         const string PassportLine1 = "P<CANHALVORSEN<<KARIN<ELISE<<<<<<<<<<<<<<<<<";
         const string PassportLine2 = "HK472915<9CAN8203173F3109258ZE184226B<<<<<14";
 
-        readonly string glass = Path.Combine(Path.GetTempPath(), "mmm-" + Guid.NewGuid().ToString("N"));
-        readonly string saved;
-        readonly BlockingCollection<Tuple<string, Card>> cards = new BlockingCollection<Tuple<string, Card>>();
-        readonly CardIssuingService service = new CardIssuingService();
-        readonly string name = PageSettings.Default.NamePageReader;
-        readonly bool showDialog = PageSettings.Default.ShowSaveImageDialog;
-        readonly int dialogType = PageSettings.Default.ImageDialogType;
-        readonly int scanMode = PageSettings.Default.ScanMode;
-        readonly string path = ProgramSettings.Default.PathSaveImage;
-        readonly bool front = ProgramSettings.Default.EnableFrontSave;
-        readonly bool runProfile = ProgramSettings.Default.IsRunProfileOnUnrecognizedScan;
+        readonly ReaderGlass glass = new ReaderGlass("MMM_READERS_FOLDER", "Mmm");
         Shared.CardReader reader;
-
-        public MmmReaderTests()
-        {
-            saved = glass + "-images";
-            Directory.CreateDirectory(glass);
-            Environment.SetEnvironmentVariable("MMM_READERS_FOLDER", glass);
-            PageSettings.Default.NamePageReader = Path.GetFileName(glass);
-            // No image chooser and no prompt for more images; the images go to a folder of the test.
-            PageSettings.Default.ShowSaveImageDialog = false;
-            PageSettings.Default.ImageDialogType = 0;
-            ProgramSettings.Default.PathSaveImage = saved;
-            ProgramSettings.Default.EnableFrontSave = true;
-            service.CardCreated += (s, e) => cards.Add(e.Data);
-        }
 
         public void Dispose()
         {
             reader?.Dispose();
-            PageSettings.Default.NamePageReader = name;
-            PageSettings.Default.ShowSaveImageDialog = showDialog;
-            PageSettings.Default.ImageDialogType = dialogType;
-            PageSettings.Default.ScanMode = scanMode;
-            ProgramSettings.Default.PathSaveImage = path;
-            ProgramSettings.Default.EnableFrontSave = front;
-            ProgramSettings.Default.IsRunProfileOnUnrecognizedScan = runProfile;
-            // A scan saves the program's settings (the last holder), so the restored ones are saved too.
-            ProgramSettings.Default.Save(false);
-            Directory.Delete(glass, true);
-            if (Directory.Exists(saved))
-                Directory.Delete(saved, true);
-        }
-
-        static string Document(string name, [CallerFilePath] string here = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(here), "Documents", name);
+            glass.Dispose();
         }
 
         void Open(Shared.CardReader opened)
         {
             reader = opened;
             Assert.True(reader.IsAvailable);
-            reader.Loaded += service.Process;
+            reader.Loaded += glass.Service.Process;
             reader.Enabled = true;
-        }
-
-        /// <summary>Lays a document made of the files of the given test documents and one more file.</summary>
-        void Lay(string[] documents, string extraName = null, byte[] extra = null)
-        {
-            string staged = glass + "-" + Guid.NewGuid().ToString("N");
-            Directory.CreateDirectory(staged);
-            foreach (string file in documents.SelectMany(d => Directory.GetFiles(Document(d))))
-                File.Copy(file, Path.Combine(staged, Path.GetFileName(file)));
-            if (extraName != null)
-                File.WriteAllBytes(Path.Combine(staged, extraName), extra);
-            Directory.Move(staged, Path.Combine(glass, Path.GetFileName(staged)));
-        }
-
-        Tuple<string, Card> NextCard()
-        {
-            Tuple<string, Card> next;
-            Assert.True(cards.TryTake(out next, 15000), "no card was published");
-            return next;
         }
 
         static void AssertPassport(Card card)
@@ -118,26 +57,24 @@ namespace WizzForms.Tests.Mmm
         public void PassportPageGivesAnMrzCardAndItsImageIsSaved()
         {
             Open(new MmmPageReader());
-            Lay(new[] { "passport" });
+            glass.Lay(new[] { "passport" });
 
-            var published = NextCard();
+            var published = glass.NextCard();
             AssertPassport(published.Item2);
             Assert.Equal(PassportLine1 + "\r\n" + PassportLine2, published.Item1);
             string[] images = new string[0];
             for (int i = 0; i < 50 && images.Length == 0; i++, System.Threading.Thread.Sleep(100))
-                images = Directory.Exists(saved) ? Directory.GetFiles(saved) : images;
-            Assert.Single(images);
-            Assert.StartsWith("KARIN_HALVORSEN_", Path.GetFileName(images[0]));
-            Assert.EndsWith("_Front.jpg", images[0]);
+                images = glass.Saved();
+            Assert.Equal(new[] { "KARIN_HALVORSEN_T_Front.jpg" }, images);
         }
 
         [Fact]
         public void LicencePageIsParsedFromItsBarcode()
         {
             Open(new MmmPageReader());
-            Lay(new[] { "licence" });
+            glass.Lay(new[] { "licence" });
 
-            Card card = NextCard().Item2;
+            Card card = glass.NextCard().Item2;
             Assert.Equal(TypeScan.pdf417, card.DataType);
             Assert.Equal("OKAFOR", card.LastName);
             Assert.Equal("M53208814", card.Number);
@@ -149,12 +86,12 @@ namespace WizzForms.Tests.Mmm
         {
             Open(new MmmPageReader());
             PageSettings.Default.ScanMode = 1; // MRZandPDF417: the MRZ first
-            Lay(new[] { "passport", "licence" });
-            Assert.Equal("HALVORSEN", NextCard().Item2.LastName);
+            glass.Lay(new[] { "passport", "licence" });
+            Assert.Equal("HALVORSEN", glass.NextCard().Item2.LastName);
 
             PageSettings.Default.ScanMode = 4; // PDF417AndMRZ: the barcode first
-            Lay(new[] { "passport", "licence" });
-            Assert.Equal("OKAFOR", NextCard().Item2.LastName);
+            glass.Lay(new[] { "passport", "licence" });
+            Assert.Equal("OKAFOR", glass.NextCard().Item2.LastName);
         }
 
         [Fact]
@@ -162,8 +99,8 @@ namespace WizzForms.Tests.Mmm
         {
             Open(new MmmPageReader());
             // Two front images in one document: the front is captured twice before the Scan event.
-            Lay(new[] { "passport" }, "ImageLightFront.png", File.ReadAllBytes(Path.Combine(Document("passport"), "ImageLightFront.jpg")));
-            AssertPassport(NextCard().Item2);
+            glass.Lay(new[] { "passport" }, "ImageLightFront.png", File.ReadAllBytes(Path.Combine(glass.Document("passport"), "ImageLightFront.jpg")));
+            AssertPassport(glass.NextCard().Item2);
         }
 
         [Fact]
@@ -176,9 +113,9 @@ namespace WizzForms.Tests.Mmm
 
             ProgramSettings.Default.IsRunProfileOnUnrecognizedScan = true;
             Open(new MmmPageReader());
-            Lay(new[] { "passport" }, "MrzData.txt", System.Text.Encoding.ASCII.GetBytes(PassportLine1 + "\n" + td3.Line2 + "\n"));
+            glass.Lay(new[] { "passport" }, "MrzData.txt", System.Text.Encoding.ASCII.GetBytes(PassportLine1 + "\n" + td3.Line2 + "\n"));
 
-            Card card = NextCard().Item2;
+            Card card = glass.NextCard().Item2;
             Assert.Equal(TypeScan.unrecognized, card.DataType);
             Assert.True(string.IsNullOrEmpty(card.LastName));
         }
@@ -200,14 +137,14 @@ namespace WizzForms.Tests.Mmm
             Open(new MmmCardReader());
             Assert.Equal("COM1", reader.ID);
 
-            Lay(new[] { "stripe" });
-            var stripe = NextCard();
+            glass.Lay(new[] { "stripe" });
+            var stripe = glass.NextCard();
             Assert.StartsWith("%MIMARQUETTE^OKAFOR$BENEDICT$CHIDI^4410 LAKE SHORE DR^?;6360321234567890=270719791107?%!!49855", stripe.Item1);
             Assert.Equal("OKAFOR", stripe.Item2.LastName);
             Assert.Equal("BENEDICT", stripe.Item2.FirstName);
 
-            Lay(new[] { "edl" });
-            Card edl = NextCard().Item2;
+            glass.Lay(new[] { "edl" });
+            Card edl = glass.NextCard().Item2;
             Assert.Equal(TypeScan.mrz, edl.DataType);
             Assert.Equal("TREMBLAY", edl.LastName);
             Assert.Equal("JEAN", edl.FirstName);

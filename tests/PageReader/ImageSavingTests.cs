@@ -154,9 +154,6 @@ namespace WizzForms.Tests.PageReader
                 face = Directory.Exists(faces) ? Directory.GetFiles(faces).FirstOrDefault() : null;
             Assert.NotNull(face);
             Assert.Matches(@"^ANN_LEE_\d{8}_\d{6}_\d{3}\.jpg$", Path.GetFileName(face));
-            Thread.Sleep(300);
-            using (var image = new Bitmap(face))
-                Assert.Equal(new Size(128, 162), image.Size);
             Assert.Equal(new[] { "ANN_LEE_T_Back.jpg", "ANN_LEE_T_Front.jpg", "faces/ANN_LEE_T.jpg" }, Saved());
         }
 

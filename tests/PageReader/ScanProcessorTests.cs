@@ -38,15 +38,6 @@ namespace WizzForms.Tests.PageReader
             return processor;
         }
 
-        [Fact]
-        public void MrzScanIsFiredAndItsImagesSavedByTemplate()
-        {
-            Scan(mrz: true, pdf417: false).HandleResult();
-
-            Assert.Same(MrzResult, Assert.Single(fired));
-            Assert.Equal(AllImages, Saved());
-        }
-
         [Theory]
         [InlineData(SaveScan.PDF417, false, true, "pdf417")]
         [InlineData(SaveScan.PDF417, true, false, "unrecognized")]

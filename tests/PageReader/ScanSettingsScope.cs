@@ -22,12 +22,12 @@ namespace WizzForms.Tests.PageReader
         {
             "ScanMode", "OcrEnable", "EnableSaveImagesFirst", "NotPromptForMRZPassportImageScan", "ImageDialogType",
             "EnableAutoSaveUnrecognizedImages", "EnableSaveFileAsUnrecognized", "AutoCaptureSingleImageForPassports",
-            "NormalImage", "IrImage", "UvImage", "AutoSaveImg", "ShowSaveImageDialog"
+            "NormalImage", "IrImage", "UvImage", "AutoSaveImg", "ShowSaveImageDialog", "NamePageReader"
         };
         static readonly string[] AppNames =
         {
             "PathSaveImage", "TypeSaveFormat", "EnableFrontSave", "EnableBackSave", "EnableSaveFace", "PathSaveFace",
-            "FirstName", "LastName", "Number", "IsRunProfileOnUnrecognizedScan"
+            "FirstName", "LastName", "Number", "IsRunProfileOnUnrecognizedScan", "SelectScanner"
         };
 
         readonly List<Action> restore = new List<Action>();
@@ -87,7 +87,7 @@ namespace WizzForms.Tests.PageReader
         /// <summary>
         /// The saved files below the image folder, as "sub/name" with the time stamp replaced by "T".
         /// </summary>
-        protected string[] Saved()
+        public string[] Saved()
         {
             if (!Directory.Exists(Folder))
                 return new string[0];
@@ -96,7 +96,7 @@ namespace WizzForms.Tests.PageReader
                 .OrderBy(f => f, StringComparer.Ordinal).ToArray();
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             restore.ForEach(action => action());
             ScanImagesKeeper.Instance.Refresh();

@@ -33,6 +33,17 @@ namespace WizzForms.Tests.Program
                 .Concat(Shell.CounterWorkspace.Controls.OfType<T>()).FirstOrDefault();
         }
 
+        /// <summary>The first control of the type among the parent's own controls.</summary>
+        public static T Child<T>(Control parent) where T : Control
+        {
+            return parent.Controls.OfType<T>().First();
+        }
+
+        public string Status
+        {
+            get { return Child<StatusStrip>(Shell).Items[0].Text; }
+        }
+
         /// <summary>Runs the message loop until the condition holds (or 30 s pass).</summary>
         public static bool Pump(Func<bool> condition)
         {

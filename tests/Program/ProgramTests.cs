@@ -7,6 +7,7 @@ using SELVARIA.MainWorkItemBase;
 using SELVARIA.Shared;
 using SELVARIA.UICommands;
 using SELVARIA.Views;
+using WizzForms.Tests.PageReader;
 using Xunit;
 using LicenseChecks = DalviVia.LicenseManager.License.License;
 
@@ -62,10 +63,27 @@ namespace WizzForms.Tests.Program
                 var result = program.View<ResultView>();
                 Assert.NotNull(result);
                 Assert.Equal("D1234567", result.Card.Number);
-                Assert.Contains(result.Fields.Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "123 MAIN STREET");
+                Assert.Contains(RunningProgram.Child<ListView>(result).Items.Cast<ListViewItem>(), i => i.SubItems[1].Text == "123 MAIN STREET");
                 Assert.Equal(1, program.View<CounterView>().Count);
-                Assert.Equal("D1234567", program.View<HistoryView>().List.Items[0].SubItems[2].Text);
-                Assert.Equal(OperationProgressInfo.Ready.Message, program.Shell.StatusText);
+                Assert.Equal("D1234567", RunningProgram.Child<ListView>(program.View<HistoryView>()).Items[0].SubItems[2].Text);
+                Assert.Equal(OperationProgressInfo.Ready.Message, program.Status);
+            }
+        }
+
+        [Fact]
+        public void PassportOnThePageReaderChosenInTheSettingsIsShownWithItsName()
+        {
+            Defaults();
+            using (var glass = new ReaderGlass("MMM_READERS_FOLDER", "Mmm"))
+            {
+                ExternalConfig.SelectScanner = "MmmPageReader";
+                using (var program = new RunningProgram())
+                {
+                    glass.Lay(new[] { "passport" });
+                    Assert.True(RunningProgram.Pump(() => program.View<CounterView>().Count == 1), "the passport did not arrive");
+                    var rows = RunningProgram.Child<ListView>(program.View<ResultView>()).Items.Cast<ListViewItem>();
+                    Assert.Contains(rows, i => i.Text == "Name" && i.SubItems[1].Text == "KARIN ELISE HALVORSEN");
+                }
             }
         }
 
@@ -95,7 +113,7 @@ namespace WizzForms.Tests.Program
                     Assert.Equal("1234567", card.Number);
                     Assert.Equal("SMITH", card.LastName);
                     Assert.Equal(TypeScan.pdf417, card.DataType);
-                    Assert.Equal(2, program.View<HistoryView>().List.Items.Count);
+                    Assert.Equal(2, RunningProgram.Child<ListView>(program.View<HistoryView>()).Items.Count);
                 }
             }
         }
@@ -226,12 +244,12 @@ namespace WizzForms.Tests.Program
                 string young = Pdf417.Replace("DBB07041985", "DBB" + DateTime.Today.AddYears(-18).ToString("MMddyyyy"));
                 program.WorkItem.CardIssuingService.Process(young);
                 var result = program.View<ResultView>();
-                Assert.Equal("Age: 18 - UNDER 21", result.AgeLabel.Text);
+                Assert.Equal("Age: 18 - UNDER 21", RunningProgram.Child<Label>(result).Text);
 
-                result.Comment.Text = "came twice";
+                RunningProgram.Child<TextBox>(result).Text = "came twice";
                 new UpdateCardCommand(program.WorkItem).Execute(null);
                 Assert.Contains("D1234567\tJOHN SMITH\tcame twice", File.ReadAllText(Path.Combine(program.DataFolder, "Comments.txt")));
-                Assert.Equal("Saved", program.Shell.StatusText);
+                Assert.Equal("Saved", program.Status);
             }
         }
 
@@ -308,7 +326,7 @@ namespace WizzForms.Tests.Program
                 var resources = new System.Resources.ResourceManager("AG.Properties.Resources", typeof(SELVARIA.Shell).Assembly);
                 Assert.Equal(resources.GetString("Warning") + "|", shown);
                 Assert.Equal(1, program.View<CounterView>().Count);
-                Assert.Equal(resources.GetString("EvalLimitationMessage"), program.Shell.StatusText);
+                Assert.Equal(resources.GetString("EvalLimitationMessage"), program.Status);
             }
         }
 

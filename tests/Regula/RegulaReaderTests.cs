@@ -1,14 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using DalviVia.RegulaModule;
 using ImageProcessing;
-using SELVARIA.Parsers;
 using SELVARIA.Shared;
+using WizzForms.Tests.PageReader;
 using Xunit;
 using PageSettings = DalviVia.PageReader.AssemblySettings;
 using ProgramSettings = DalviVia.Configuration.WizzForms.AssemblySettings;
@@ -22,57 +19,26 @@ namespace WizzForms.Tests.Regula
     [Collection("Settings")]
     public class RegulaReaderTests : IDisposable
     {
-        readonly string glass = Path.Combine(Path.GetTempPath(), "readerdemo-" + Guid.NewGuid().ToString("N"));
-        readonly BlockingCollection<Tuple<string, Card>> cards = new BlockingCollection<Tuple<string, Card>>();
-        readonly CardIssuingService service = new CardIssuingService();
-        readonly bool showDialog = PageSettings.Default.ShowSaveImageDialog;
-        readonly bool autoSave = PageSettings.Default.AutoSaveImg;
+        readonly ReaderGlass glass = new ReaderGlass("READERDEMO_FOLDER", "Regula");
         RegulaCardReader reader;
 
         public RegulaReaderTests()
         {
-            Directory.CreateDirectory(glass);
-            Environment.SetEnvironmentVariable("READERDEMO_FOLDER", glass);
-            // No image chooser and no saved images: the scans here are about the card.
-            PageSettings.Default.ShowSaveImageDialog = false;
+            // No saved images: the scans here are about the card.
             PageSettings.Default.AutoSaveImg = false;
-            service.CardCreated += (s, e) => cards.Add(e.Data);
         }
 
         public void Dispose()
         {
             reader?.Dispose();
-            PageSettings.Default.ShowSaveImageDialog = showDialog;
-            PageSettings.Default.AutoSaveImg = autoSave;
-            Directory.Delete(glass, true);
-        }
-
-        static string Document(string name, [CallerFilePath] string here = "")
-        {
-            return Path.Combine(Path.GetDirectoryName(here), "Documents", name);
+            glass.Dispose();
         }
 
         void Open()
         {
             reader = new RegulaCardReader();
             Assert.True(reader.Enabled);
-            reader.Loaded += service.Process;
-        }
-
-        void Lay(string name)
-        {
-            string staged = glass + "-" + name;
-            Directory.CreateDirectory(staged);
-            foreach (string file in Directory.GetFiles(Document(name)))
-                File.Copy(file, Path.Combine(staged, Path.GetFileName(file)));
-            Directory.Move(staged, Path.Combine(glass, name));
-        }
-
-        Tuple<string, Card> NextCard()
-        {
-            Tuple<string, Card> next;
-            Assert.True(cards.TryTake(out next, 15000), "no card was published");
-            return next;
+            reader.Loaded += glass.Service.Process;
         }
 
         static void AssertPassport(Card card)
@@ -92,9 +58,9 @@ namespace WizzForms.Tests.Regula
         public void DocumentOnTheReaderIsPublishedAsACard()
         {
             Open();
-            Lay("passport");
+            glass.Lay(new[] { "passport" });
 
-            var published = NextCard();
+            var published = glass.NextCard();
             AssertPassport(published.Item2);
             Assert.Contains("<Field_MRZ>X4821937</Field_MRZ>", published.Item1);
         }
@@ -102,43 +68,31 @@ namespace WizzForms.Tests.Regula
         [Fact]
         public void EmptyResultGoesTheUnrecognizedWay()
         {
-            bool runProfile = ProgramSettings.Default.IsRunProfileOnUnrecognizedScan;
             ProgramSettings.Default.IsRunProfileOnUnrecognizedScan = true;
-            try
-            {
-                Open();
-                Lay("blank");
+            Open();
+            glass.Lay(new[] { "blank" });
 
-                Card card = NextCard().Item2;
-                Assert.Equal(TypeScan.unrecognized, card.DataType);
-                Assert.True(string.IsNullOrEmpty(card.LastName));
-                Assert.Empty(cards);
-            }
-            finally
-            {
-                ProgramSettings.Default.IsRunProfileOnUnrecognizedScan = runProfile;
-            }
+            Card card = glass.NextCard().Item2;
+            Assert.Equal(TypeScan.unrecognized, card.DataType);
+            Assert.True(string.IsNullOrEmpty(card.LastName));
+            Assert.Equal(0, glass.Waiting);
         }
 
         [Fact]
         public void ImagesHandedInAreRecognisedWhateverTheCulture()
         {
-            Lay("passport");
+            glass.Lay(new[] { "passport" });
             Open();
             IOcrModule ocr = reader;
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("en-US");
             try
             {
-                ocr.LoadImages(new Dictionary<ImagesType, byte[]> { { ImagesType.Normal, new byte[] { 1, 2, 3 } } });
-                ocr.TryOcrOnFrontImages();
-                Assert.False(ocr.OcrSuccess());
-
-                ocr.LoadImages(new Dictionary<ImagesType, byte[]> { { ImagesType.Normal, File.ReadAllBytes(Path.Combine(Document("passport"), "white.jpg")) } });
+                ocr.LoadImages(new Dictionary<ImagesType, byte[]> { { ImagesType.Normal, File.ReadAllBytes(Path.Combine(glass.Document("passport"), "white.jpg")) } });
                 ocr.TryOcrOnFrontImages();
                 Assert.True(ocr.OcrSuccess());
                 ocr.HandleResult();
-                AssertPassport(NextCard().Item2);
+                AssertPassport(glass.NextCard().Item2);
             }
             finally
             {

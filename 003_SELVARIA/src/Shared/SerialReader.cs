@@ -42,11 +42,6 @@ namespace Shared
 			get { return IsOpen; }
 		}
 
-		public override string ID
-		{
-			get { return _portName; }
-		}
-
 		protected static bool IsOpened(SerialReader reader)
 		{
 			return reader != null && reader.IsOpen;

@@ -20,8 +20,6 @@ namespace SELVARIA.Views
             Controls.Add(_list);
         }
 
-        public ListView List { get { return _list; } }
-
         [EventSubscription("event://CardProcessed", Thread = ThreadOption.UserInterface)]
         public void OnCardProcessed(object sender, DataEventArgs<Tuple<string, Card>> e)
         {

@@ -35,12 +35,6 @@ namespace SELVARIA.Views
 
         public Card Card { get; private set; }
 
-        public ListView Fields { get { return _fields; } }
-
-        public Label AgeLabel { get { return _age; } }
-
-        public TextBox Comment { get { return _comment; } }
-
         [EventSubscription("event://CardProcessed", Thread = ThreadOption.UserInterface)]
         public void OnCardProcessed(object sender, DataEventArgs<Tuple<string, Card>> e)
         {
@@ -48,7 +42,8 @@ namespace SELVARIA.Views
             Card card = Card = e.Data.Item2;
             _fields.Items.Clear();
             Add("Type", card.DataType.ToString());
-            Add("Name", card.FullName ?? string.Join(" ", new[] { card.FirstName, card.MiddleName, card.LastName }).Trim());
+            Add("Name", string.IsNullOrEmpty(card.FullName)
+                ? string.Join(" ", new[] { card.FirstName, card.MiddleName, card.LastName }).Trim() : card.FullName);
             Add("Number", card.Number);
             Add("Birth date", Date(card.Birthdate));
             Add("Issue date", Date(card.IssueDate));
