@@ -34,9 +34,7 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
         public EventTopicException(string topic, IList<Exception> exceptions)
             : base("Subscribers of " + topic + " failed: " + exceptions[0].Message, exceptions[0])
         {
-            Exceptions = exceptions;
         }
-        public IList<Exception> Exceptions { get; }
     }
 
     public class EventTopic
@@ -56,8 +54,6 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
         public EventTopic(string name) { Name = name; }
 
         public string Name { get; }
-
-        public int SubscriptionCount { get { lock (_subscriptions) return _subscriptions.Count; } }
 
         internal void AddSubscription(object target, MethodInfo method, ThreadOption thread, WorkItem workItem)
         {
@@ -150,8 +146,6 @@ namespace Microsoft.Practices.CompositeUI.EventBroker
                 }
             }
         }
-
-        public bool Contains(string topic) { lock (_topics) return _topics.ContainsKey(topic); }
 
         internal void Wire(object item, WorkItem workItem)
         {

@@ -9,13 +9,10 @@ using Microsoft.Practices.CompositeUI.SmartParts;
 
 namespace Microsoft.Practices.CompositeUI
 {
-    public enum WorkItemStatus { Inactive, Active, Terminated }
-
     [AttributeUsage(AttributeTargets.Property | AttributeTargets.Parameter)]
     public class ServiceDependencyAttribute : Attribute
     {
         public bool Required { get; set; } = true;
-        public Type Type { get; set; }
     }
 
     public class ServiceMissingException : Exception
@@ -39,11 +36,6 @@ namespace Microsoft.Practices.CompositeUI
         public ManagedObjectCollection Items { get; }
         public WorkspaceCollection Workspaces { get; }
         public EventTopicCollection EventTopics { get; }
-        public WorkItemStatus Status { get; private set; }
-
-        public event EventHandler RunStarted;
-        public event EventHandler Activated;
-        public event EventHandler Disposed;
 
         /// <summary>Injects the work item's own service dependencies and joins its own events to the broker.</summary>
         public void BuildUp()
@@ -62,7 +54,7 @@ namespace Microsoft.Practices.CompositeUI
                 var dep = (ServiceDependencyAttribute)Attribute.GetCustomAttribute(p, typeof(ServiceDependencyAttribute));
                 if (dep == null || !p.CanWrite)
                     continue;
-                Type type = dep.Type ?? p.PropertyType;
+                Type type = p.PropertyType;
                 object service = Services.Get(type);
                 if (service == null && dep.Required)
                     throw new ServiceMissingException(type);
@@ -78,24 +70,21 @@ namespace Microsoft.Practices.CompositeUI
             OnRunStarted();
         }
 
+        /// <summary>Overridden by the program's work item to build its views and menus.</summary>
         protected virtual void OnRunStarted()
         {
-            RunStarted?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>Called by the program's work item; nothing here keeps a state for it.</summary>
         public void Activate()
         {
-            Status = WorkItemStatus.Active;
-            Activated?.Invoke(this, EventArgs.Empty);
         }
 
         public virtual void Dispose()
         {
-            Status = WorkItemStatus.Terminated;
             EventTopics.Unwire(this);
             foreach (object item in Items.ToArray())
                 EventTopics.Unwire(item);
-            Disposed?.Invoke(this, EventArgs.Empty);
         }
     }
 
@@ -116,8 +105,6 @@ namespace Microsoft.Practices.CompositeUI
             _services[serviceType] = service;
         }
 
-        public TService AddNew<TService>() where TService : new() { return AddNew<TService, TService>(); }
-
         public TRegisterAs AddNew<TService, TRegisterAs>() where TService : TRegisterAs, new()
         {
             var service = new TService();
@@ -128,23 +115,11 @@ namespace Microsoft.Practices.CompositeUI
 
         public TService Get<TService>() { return (TService)Get(typeof(TService)); }
 
-        public TService Get<TService>(bool ensureExists)
-        {
-            object service = Get(typeof(TService));
-            if (service == null && ensureExists)
-                throw new ServiceMissingException(typeof(TService));
-            return (TService)service;
-        }
-
         public object Get(Type serviceType)
         {
             object service;
             return _services.TryGetValue(serviceType, out service) ? service : null;
         }
-
-        public bool Contains<TService>() { return _services.ContainsKey(typeof(TService)); }
-
-        public void Remove<TService>() { _services.Remove(typeof(TService)); }
     }
 
     /// <summary>Objects owned by a work item; each one added is built up (dependencies and events).</summary>
@@ -161,18 +136,6 @@ namespace Microsoft.Practices.CompositeUI
             _items.Add(item);
             return item;
         }
-
-        public TItem AddNew<TItem>() where TItem : new() { return Add(new TItem()); }
-
-        public void Remove(object item)
-        {
-            if (_items.Remove(item))
-                _owner.EventTopics.Unwire(item);
-        }
-
-        public bool Contains(object item) { return _items.Contains(item); }
-
-        public int Count { get { return _items.Count; } }
 
         internal object[] ToArray() { return _items.ToArray(); }
     }

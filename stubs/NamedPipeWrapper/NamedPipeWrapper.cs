@@ -135,8 +135,6 @@ namespace NamedPipeWrapper
             _stream = stream;
         }
 
-        public bool IsConnected => _stream.IsConnected;
-
         internal void Open()
         {
             new Thread(ReadLoop) { IsBackground = true, Name = "NamedPipeConnection " + Id }.Start();
