@@ -173,35 +173,34 @@ namespace SELVARIA.Shared
 		public static Card NewNullSafeCard()
 		{
 			var card = new Card();
-				foreach (PropertyInfo property in typeof(Card).GetProperties())
+			foreach (PropertyInfo property in typeof(Card).GetProperties())
 				if (property.PropertyType == typeof(string) && property.CanWrite)
-				property.SetValue(card, string.Empty, null);
-				return card;
-				}
-				
-				/// <summary>
-				/// True when both cards hold the same data; a null and an empty text count as equal.
-				/// </summary>
-				public static bool IsEqual(Card first, Card second)
-			{
-				if (first == null || second == null)
+					property.SetValue(card, string.Empty, null);
+			return card;
+		}
+
+		/// <summary>
+		/// True when both cards hold the same data; a null and an empty text count as equal.
+		/// </summary>
+		public static bool IsEqual(Card first, Card second)
+		{
+			if (first == null || second == null)
 				return first == second;
-				foreach (PropertyInfo property in typeof(Card).GetProperties())
+			foreach (PropertyInfo property in typeof(Card).GetProperties())
 			{
 				if (!property.CanWrite)
-				continue;
+					continue;
 				object a = property.GetValue(first, null);
 				object b = property.GetValue(second, null);
 				if (property.PropertyType == typeof(string))
-			{
-				a = a ?? string.Empty;
-				b = b ?? string.Empty;
+				{
+					a = a ?? string.Empty;
+					b = b ?? string.Empty;
 				}
 				if (!Equals(a, b))
-				return false;
-				}
-				return true;
-				}
-				}
-				}
-				
+					return false;
+			}
+			return true;
+		}
+	}
+}
