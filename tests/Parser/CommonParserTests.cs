@@ -41,7 +41,7 @@ namespace WizzForms.Tests.Parser
             return result.IdentityCardPresenter.ToDictionary();
         }
 
-        private static void AssertFields(ParserResult result, params string[] pairs)
+        internal static void AssertFields(ParserResult result, params string[] pairs)
         {
             var card = Card(result);
             for (int i = 0; i < pairs.Length; i += 2)

@@ -1,9 +1,9 @@
-using System.Collections.Generic;
 using System.Linq;
 using SELVARIA;
 using Xunit;
+using static WizzForms.Tests.Parser.CommonParserTests;
 
-namespace WizzForms.Tests.Parser2
+namespace WizzForms.Tests.Parser
 {
     /// <summary>
     /// Common Access Cards, country-specific cards, licence number formats, ISO 3166 codes and
@@ -44,18 +44,6 @@ namespace WizzForms.Tests.Parser2
             return "@\n\x1E\rANSI 636006080102DL00410278ZC03190008DLDAQ" + number + "\nDCSRIVERA\nDACELENA\nDADMARIE\n" +
                    "DBD02102021\nDBB03151987\nDBA03152027\nDBC2\nDAU064 IN\nDAYBRO\nDAG77 ELM ST\nDAIHARTFORD\nDAJCT\n" +
                    "DAK061030000  \nDCF0210202112345\nDCGUSA\nDDEN\nDDFN\nDDGN\nDCAD\nDCBNONE\nDCDNONE\r";
-        }
-
-        private static SortedDictionary<string, string> AssertFields(ParserResult result, params string[] pairs)
-        {
-            Assert.NotNull(result);
-            var card = result.IdentityCardPresenter.ToDictionary();
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                Assert.True(card.ContainsKey(pairs[i]), pairs[i] + " missing");
-                Assert.Equal(pairs[i + 1], card[pairs[i]]);
-            }
-            return card;
         }
 
         [Fact]
