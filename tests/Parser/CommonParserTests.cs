@@ -103,6 +103,15 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void BankCardTrack2_ExpiryFollowsTheSeparator()
+        {
+            // The number does not start with "59", so the expiry follows the separator directly.
+            var result = CommonParser.Parse("6011000999901394=2904101000000000");
+
+            AssertFields(result, "LicenseNumber", "6011000999901394", "ExpirationDate", "2029-04-30");
+        }
+
+        [Fact]
         public void Td3PassportMrz_GivesThePassport()
         {
             var result = CommonParser.Parse("P<CANMARTIN<<SARAH<JANE<<<<<<<<<<<<<<<<<<<<<\nAB12345671CAN8503150F3001019<<<<<<<<<<<<<<08");

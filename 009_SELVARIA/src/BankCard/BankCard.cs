@@ -37,12 +37,11 @@ namespace SELVARIA.BankCard
                     return null;
                 }
 
-                // When the major industry identifier is "59" the three-digit country code is left
-                // out of the pattern, because those numbers carry no country code after the
-                // separator.
+                // Only when the major industry identifier is "59" does a three-digit country code
+                // follow the separator (ISO/IEC 7813); other numbers go straight on to the expiry.
                 var expression =
                     @"=" +
-                    (pan.MajorIndustryIdentifier == "59" ? string.Empty : @"(?<CC>\d{3})") + //CountryCode,
+                    (pan.MajorIndustryIdentifier == "59" ? @"(?<CC>\d{3})" : string.Empty) + //CountryCode,
                     @"(=|" +
                     @"(?<EY>\d\d)" + //LicenseYear,
                     @"(?<EM>\d\d)" + //LicenseMonth,
