@@ -134,6 +134,14 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void Td1IdCardMrz_FillersInTheSurnameBecomeSpaces()
+        {
+            var result = CommonParser.Parse(Td1Line1 + "\n9007208M2807203USA<<<<<<<<<<<2\nDE<BRUIJN<<WILLEKE<<<<<<<<<<<<");
+
+            AssertFields(result, "LastName", "DE BRUIJN", "FirstName", "WILLEKE");
+        }
+
+        [Fact]
         public void TextOfNoKnownLayout_GivesNull()
         {
             Assert.Null(CommonParser.Parse("Hello, this is not a card at all."));

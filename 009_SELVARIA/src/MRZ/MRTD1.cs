@@ -70,12 +70,12 @@ namespace SELVARIA.MRZ
         private void ParseName()
         {
             // Line three starts directly with the surname, with no type or code prefix. Fillers
-            // are not turned into spaces here, so "AB<CD" stays as it is.
+            // inside the surname become spaces, as in MRPassport, so "AB<CD" gives "AB CD".
             Match match = Regex.Match(
                 _track3, @"^(?<ln>[A-Z0-9\<]+)\<\<(?<fn>[A-Z0-9]+)\<(?<mn>[A-Z0-9]*)");
             if (match.Success)
             {
-                string lastName = match.Groups["ln"].Value;
+                string lastName = match.Groups["ln"].Value.Replace("<", " ");
                 string firstName = match.Groups["fn"].Value;
                 string middleName = match.Groups["mn"].Value;
                 _fields.Add(MrzFields.LastName, lastName);
