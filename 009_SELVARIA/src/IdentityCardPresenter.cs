@@ -925,7 +925,7 @@ namespace SELVARIA
     {
       get
       {
-        var value = ParseDate(GetAnyValue( "ExpirationDate"));
+        var value = ParseDate(GetAnyValue( "ExpirationDate", "CardExpirationDate"));
         return value.AsEncodedOrNothing( dt => dt != null );
       }
     }
@@ -1043,7 +1043,7 @@ namespace SELVARIA
     {
       get
       {
-        var value = ParseDate(GetAnyValue( "IssueDate"));
+        var value = ParseDate(GetAnyValue( "IssueDate", "CardIssueDate"));
         return value.AsEncodedOrNothing( dt => dt != null);
       }
     }

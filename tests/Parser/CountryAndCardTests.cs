@@ -72,6 +72,12 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void CacIdusCard_CardIssueAndExpiryDatesReachTheCard()
+        {
+            AssertFields(CommonParser.Parse(CacDependant), "IssueDate", "2023-01-10", "ExpirationDate", "2026-01-10");
+        }
+
+        [Fact]
         public void VirginIslandsCard_ReadWithoutSeparators()
         {
             var result = CommonParser.Parse(VirginIslands);
