@@ -78,6 +78,15 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void CacIdusCard_LastFieldEndingInABlank_IsReadToTheEndOfTheText()
+        {
+            var result = CommonParser.Parse(CacDependant.Replace("AB+", "O+ "));
+
+            AssertFields(result, "LastName", "DOE", "LicenseNumber", "123456789");
+            Assert.Contains("BloodType", result.ParcedFields);
+        }
+
+        [Fact]
         public void VirginIslandsCard_ReadWithoutSeparators()
         {
             var result = CommonParser.Parse(VirginIslands);

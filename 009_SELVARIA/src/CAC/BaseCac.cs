@@ -225,7 +225,9 @@ namespace SELVARIA.CAC
             foreach (Element element in _elements)
             {
                 int size = element.Size;
-                string elementvalue = textsource.Substring(startPos, size);
+                // The normalized text is trimmed, so a last field ending in blanks is read up to
+                // the end of the text.
+                string elementvalue = textsource.Substring(startPos, Math.Min(size, textsource.Length - startPos));
                 startPos += size;
                 if (element.Name.Contains("Date"))
                 {
