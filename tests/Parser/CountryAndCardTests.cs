@@ -38,10 +38,10 @@ namespace WizzForms.Tests.Parser
             "@\n\x1E\rANSI 636099040102DL00290190DLDAQ1234567DCSBENNETTDACJOHNDBB14-May-1978DBA14-May-2027" +
             "DBD14-May-2020DBC1DAU070 INDAG12 FRONT STDAIHAMILTONDAK HM11DCGBMU";
 
-        // AAMVA 2013 Connecticut licence (IIN 636006), born 15 March 1987.
-        private static string Connecticut(string number)
+        // AAMVA 2013 licence of Connecticut (IIN 636006) or of another issuer, born 15 March 1987.
+        private static string Licence(string number, string iin = "636006")
         {
-            return "@\n\x1E\rANSI 636006080102DL00410278ZC03190008DLDAQ" + number + "\nDCSRIVERA\nDACELENA\nDADMARIE\n" +
+            return "@\n\x1E\rANSI " + iin + "080102DL00410278ZC03190008DLDAQ" + number + "\nDCSRIVERA\nDACELENA\nDADMARIE\n" +
                    "DBD02102021\nDBB03151987\nDBA03152027\nDBC2\nDAU064 IN\nDAYBRO\nDAG77 ELM ST\nDAIHARTFORD\nDAJCT\n" +
                    "DAK061030000  \nDCF0210202112345\nDCGUSA\nDDEN\nDDFN\nDDGN\nDCAD\nDCBNONE\nDCDNONE\r";
         }
@@ -111,14 +111,62 @@ namespace WizzForms.Tests.Parser
         [Fact]
         public void ConnecticutNumber_MustStartWithTheBirthMonthCode()
         {
-            var valid = CommonParser.Parse(Connecticut("031234567"));
-            var invalid = CommonParser.Parse(Connecticut("151234567"));
+            var valid = CommonParser.Parse(Licence("031234567"));
+            var invalid = CommonParser.Parse(Licence("151234567"));
 
             AssertFields(valid, "IssuedBy", "CT", "LicenseNumber", "031234567");
             Assert.True(valid.ValidationCode.IsValid);
             Assert.Null(valid.ValidationCode.Errors);
             Assert.False(invalid.ValidationCode.IsValid);
             Assert.Equal(new[] { "INVALIDNUMFORMAT" }, invalid.ValidationCode.Errors);
+        }
+
+        [Theory]
+        [InlineData("636033", "AL", "123456")]              // 1-8 digits
+        [InlineData("636059", "AK", "12345")]               // 1-7 digits
+        [InlineData("636026", "AZ", "AB1234")]              // 2 letters, 2-5 digits
+        [InlineData("636021", "AR", "1234567")]             // 4-9 digits
+        [InlineData("636020", "CO", "A1234")]               // 1 letter, 3-6 digits
+        [InlineData("636020", "CO", "AB123")]               // 2 letters, 2-5 digits
+        [InlineData("636011", "DE", "12345")]               // 1-7 digits
+        [InlineData("636035", "IL", "A123456789012")]       // 1 letter, 11-12 digits
+        [InlineData("636037", "IN", "A123456789")]          // 1 letter, 9 digits
+        [InlineData("636022", "KS", "K1A2B")]               // letter, digit, letter, digit, letter
+        [InlineData("636046", "KY", "A123456789")]          // 1 letter, 8-9 digits
+        [InlineData("636007", "LA", "1234567")]             // 1-9 digits
+        [InlineData("636041", "ME", "12345678")]            // 7-8 digits
+        [InlineData("636032", "MI", "A1234567890")]         // 1 letter, 10 or 12 digits
+        [InlineData("636030", "MO", "A123456")]             // 1 letter, 5-9 digits
+        [InlineData("636030", "MO", "A123456R")]            // 1 letter, 6 digits, R
+        [InlineData("636030", "MO", "12345678AB")]          // 8 digits, 2 letters
+        [InlineData("636030", "MO", "123456789A")]          // 9 digits, 1 letter
+        [InlineData("636008", "MT", "A1234ABC5")]           // letter, digit, letter or digit, 2 digits, 3 letters, digit
+        [InlineData("636008", "MT", "12345678901234")]      // 13-14 digits
+        [InlineData("636054", "NE", "A123456")]             // 1 letter, 6-8 digits
+        [InlineData("636001", "NY", "A123456789012345678")] // 1 letter, 18 digits
+        [InlineData("636001", "NY", "12345678")]            // 8 digits
+        [InlineData("636001", "NY", "1234567890123456")]    // 16 digits
+        [InlineData("636001", "NY", "ABCDEFGH")]            // 8 letters
+        [InlineData("636004", "NC", "1234567890")]          // 1-12 digits
+        [InlineData("636023", "OH", "A1234567")]            // 1 letter, 4-8 digits
+        [InlineData("636023", "OH", "AB12345")]             // 2 letters, 3-7 digits
+        [InlineData("636023", "OH", "12345678")]            // 8 digits
+        [InlineData("636029", "OR", "123456789")]           // 1-9 digits
+        [InlineData("636005", "SC", "12345678901")]         // 5-11 digits
+        [InlineData("636042", "SD", "1234567890")]          // 6-10 digits
+        [InlineData("636042", "SD", "123456789012")]        // 12 digits
+        [InlineData("636053", "TN", "1234567")]             // 7-9 digits
+        [InlineData("636015", "TX", "1234567")]             // 7-8 digits
+        [InlineData("636040", "UT", "12345")]               // 4-10 digits
+        [InlineData("636000", "VA", "A12345678901")]        // 1 letter, 8-11 digits
+        [InlineData("636061", "WV", "AB12345")]             // 1-2 letters, 5-6 digits
+        [InlineData("636060", "WY", "1234567890")]          // 9-10 digits
+        public void LicenceNumberInAPublishedFormatOfItsIssuer_IsNotFlagged(string iin, string issuer, string number)
+        {
+            var result = CommonParser.Parse(Licence(number, iin));
+
+            AssertFields(result, "IssuedBy", issuer, "LicenseNumber", number);
+            Assert.True(result.ValidationCode.IsValid);
         }
 
         [Fact]
