@@ -161,6 +161,7 @@ namespace WizzForms.Tests.Parser
         [InlineData("636000", "VA", "A12345678901")]        // 1 letter, 8-11 digits
         [InlineData("636061", "WV", "AB12345")]             // 1-2 letters, 5-6 digits
         [InlineData("636060", "WY", "1234567890")]          // 9-10 digits
+        [InlineData("604431", "PR", "1234567")]             // 5-7 digits
         public void LicenceNumberInAPublishedFormatOfItsIssuer_IsNotFlagged(string iin, string issuer, string number)
         {
             var result = CommonParser.Parse(Licence(number, iin));
