@@ -41,7 +41,7 @@ namespace WizzForms.Tests.Parser
             return result.IdentityCardPresenter.ToDictionary();
         }
 
-        private static void AssertFields(ParserResult result, params string[] pairs)
+        internal static void AssertFields(ParserResult result, params string[] pairs)
         {
             var card = Card(result);
             for (int i = 0; i < pairs.Length; i += 2)
@@ -103,6 +103,15 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void BankCardTrack2_ExpiryFollowsTheSeparator()
+        {
+            // The number does not start with "59", so the expiry follows the separator directly.
+            var result = CommonParser.Parse("6011000999901394=2904101000000000");
+
+            AssertFields(result, "LicenseNumber", "6011000999901394", "ExpirationDate", "2029-04-30");
+        }
+
+        [Fact]
         public void Td3PassportMrz_GivesThePassport()
         {
             var result = CommonParser.Parse("P<CANMARTIN<<SARAH<JANE<<<<<<<<<<<<<<<<<<<<<\nAB12345671CAN8503150F3001019<<<<<<<<<<<<<<08");
@@ -122,6 +131,14 @@ namespace WizzForms.Tests.Parser
             AssertFields(result, "LastName", "OCONNOR", "FirstName", "LIAM", "MiddleName", "PATRICK", "LicenseNumber", "D23145890",
                 "Birthdate", "1990-07-20", "ExpirationDate", "2028-07-20", "Gender", "Male", "CountryCode", "USA");
             Assert.Equal("Travel Document MRtd1", result.Specification);
+        }
+
+        [Fact]
+        public void Td1IdCardMrz_FillersInTheSurnameBecomeSpaces()
+        {
+            var result = CommonParser.Parse(Td1Line1 + "\n9007208M2807203USA<<<<<<<<<<<2\nDE<BRUIJN<<WILLEKE<<<<<<<<<<<<");
+
+            AssertFields(result, "LastName", "DE BRUIJN", "FirstName", "WILLEKE");
         }
 
         [Fact]
