@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
 using DalviVia.Configuration.WizzForms;
 using DalviVia.PageReader;
 using ImageProcessing;
@@ -108,6 +111,30 @@ namespace WizzForms.Tests.PageReader
             Assert.Empty(fired);
             Assert.False(processor.waitAddImage);
             Assert.Equal(AllImages, Saved());
+        }
+
+        [Fact]
+        public void EachUnrecognisedScanAsksWhetherToKeepItsImages()
+        {
+            // Where WPF cannot load, Mono fails the first load with FileNotFoundException and every later
+            // one with TypeLoadException: each scan still gets the message box, and Yes keeps its images.
+            for (int scan = 0; scan < 3; scan++)
+            {
+                var scanning = new Thread(Scan(mrz: false, pdf417: false).HandleResult) { IsBackground = true };
+                scanning.Start();
+                Form box = null;
+                for (int wait = 0; box == null && wait < 200; wait++)
+                {
+                    Thread.Sleep(50);
+                    box = Application.OpenForms.OfType<Form>().FirstOrDefault(form => form.Modal);
+                }
+                Assert.NotNull(box);
+                box.Invoke((Action)(() => box.DialogResult = DialogResult.Yes));
+                Assert.True(scanning.Join(10000));
+                Assert.Empty(fired);
+                Assert.Equal(AllImages, Saved());
+                Directory.Delete(Folder, true);
+            }
         }
     }
 }

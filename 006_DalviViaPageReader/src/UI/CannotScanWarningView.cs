@@ -8,7 +8,8 @@ namespace DalviVia.PageReader.UI
     /// <summary>
     /// Shown when a scan is not recognised; IsCaptureImageOnly tells whether the user chose to keep the
     /// scan's images anyway. The WPF window is named only inside ShowWindow, so where WPF cannot load
-    /// (Mono) the same question is asked in a WinForms message box.
+    /// (Mono reports the first failed load as FileNotFoundException and every later one as TypeLoadException)
+    /// the same question is asked in a WinForms message box, each time.
     /// </summary>
     public class CannotScanWarningView
     {
@@ -20,7 +21,7 @@ namespace DalviVia.PageReader.UI
             {
                 ShowWindow();
             }
-            catch (FileNotFoundException)
+            catch (Exception e) when (e is FileNotFoundException || e is FileLoadException || e is TypeLoadException || e is TypeInitializationException)
             {
                 IsCaptureImageOnly = MessageBox.Show("The document could not be recognized. Keep its images only?", "WizzForms",
                     MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes;
