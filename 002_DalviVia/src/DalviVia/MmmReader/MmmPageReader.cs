@@ -141,8 +141,9 @@ namespace DalviVia.MmmReader
                 return;
             }
             // Registers DataCallback, EventCallback and ErrorDelegate with the SDK. These
-            // callbacks use _scanProcessos and ScanImages, which are assigned at the end of this
-            // constructor.
+            // callbacks use _scanProcessos and ScanImages, so both are assigned first.
+            this._scanProcessos = new ScanProcessor(Readers.MMM, FireLoaded);
+            this.ScanImages = new List<Tuple<ImagesType, byte[]>>();
             code = Reader.Initialise(DataCallback, EventCallback, ErrorDelegate, null, true, true);
             if (code == ErrorCode.Ok)
             {
@@ -162,8 +163,6 @@ namespace DalviVia.MmmReader
             this.Enabled = this.Enabled && this.ErrorHand;
             // Publishes to the rest of the application whether the MMM page reader can be used.
             ExternalConfig.EnableMmmReader = this.Enabled;
-            this._scanProcessos = new ScanProcessor(Readers.MMM, FireLoaded);
-            this.ScanImages = new List<Tuple<ImagesType, byte[]>>();
         }
 
         #endregion Constructors
