@@ -361,7 +361,7 @@ namespace DalviVia.PageReader
                 return;
 
             waitAddImage = true;
-            _waitNotificationWindow.SetTypeThreadSafe(ScanImageDialogType.Auto);
+            _waitNotificationWindow.SetTypeThreadSafe(ScanImageDialogType.Manual);
         }
 
         /// <summary>
