@@ -131,6 +131,7 @@ namespace WizzForms.Tests.Parser
             AssertFields(result, "LastName", "OCONNOR", "FirstName", "LIAM", "MiddleName", "PATRICK", "LicenseNumber", "D23145890",
                 "Birthdate", "1990-07-20", "ExpirationDate", "2028-07-20", "Gender", "Male", "CountryCode", "USA");
             Assert.Equal("Travel Document MRtd1", result.Specification);
+            Assert.Equal("USA", result.IdentityCardPresenter.ParsedFields["Nationality"]);
         }
 
         [Fact]
@@ -139,6 +140,18 @@ namespace WizzForms.Tests.Parser
             var result = CommonParser.Parse(Td1Line1 + "\n9007208M2807203USA<<<<<<<<<<<2\nDE<BRUIJN<<WILLEKE<<<<<<<<<<<<");
 
             AssertFields(result, "LastName", "DE BRUIJN", "FirstName", "WILLEKE");
+        }
+
+        [Theory]
+        [InlineData("P<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<\nL898902C3<NOR7408122F1204159459<<<<<<<<<<<20", "L898902C345")]
+        [InlineData("I<UTOSTEVENSON<<PETER<JOHN<<<<<<<<<<\nD23145890<NOR3407127M95071227349<<<8", "D23145890734")]
+        [InlineData("V<UTOERIKSSON<<ANNA<MARIA<<<<<<<<<<<<<<<<<<<\nL8988901C<NOR4009078F9612109677<<<<<<<<<<<<<", "L8988901C67")]
+        public void TwoLineMrz_NationalityAndLongNumberOverflowAreReadFromLine2(string mrz, string number)
+        {
+            var result = CommonParser.Parse(mrz);
+
+            AssertFields(result, "LicenseNumber", number);
+            Assert.Equal("NOR", result.IdentityCardPresenter.ParsedFields["Nationality"]);
         }
 
         [Fact]
@@ -165,6 +178,7 @@ namespace WizzForms.Tests.Parser
 
             Assert.Equal("Enhanced Drivers License", result.Specification);
             AssertFields(result, "JurisdictionCode", "MI", "LastName", "OCONNOR");
+            Assert.Equal("USA", result.IdentityCardPresenter.ParsedFields["Nationality"]);
         }
 
         [Fact]

@@ -15,13 +15,12 @@ namespace SELVARIA.MRZ
     internal class MRPassport : MRBase
     {
         /// <summary>
-        /// The first MRZ line. Type, issuing code and names come from it, and so does
-        /// the overflow of a long document number.
+        /// The first MRZ line. Type, issuing code and names come from it.
         /// </summary>
         protected string _track1;
         /// <summary>
         /// The second MRZ line. The number, nationality, birth date, sex and expiry date are read from it at
-        /// fixed offsets.
+        /// fixed offsets, and the overflow of a long document number from its optional data.
         /// </summary>
         protected string _track2;
 
@@ -177,9 +176,9 @@ namespace SELVARIA.MRZ
                 // check if document number is too long, has to be fixed
                 if (controlNumber == "<")
                 {
-                    // When the check position holds '<', the number continues from position 30 of
-                    // line one, up to its last digit before trailing fillers.
-                    match = Regex.Match(_track1, @"^.{29}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<*$");
+                    // When the check position holds '<', the number continues in the optional data
+                    // from position 29 of line two, up to its check digit and a filler.
+                    match = Regex.Match(_track2, @"^.{28}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<");
                     if (match.Success)
                     {
                         string extendedNumber = match.Groups["ext_num"].Value.Trim(new char[] { '<' });

@@ -14,12 +14,12 @@ namespace SELVARIA.MRZ
     internal class MRTD2 : MRBase
     {
         /// <summary>
-        /// The first MRZ line. Type, issuing code and names are read from it, and so
-        /// is the overflow of a long number.
+        /// The first MRZ line. Type, issuing code and names are read from it.
         /// </summary>
         protected string _track1;
         /// <summary>
-        /// The second MRZ line. The number, nationality, dates and sex are read from it at fixed offsets.
+        /// The second MRZ line. The number, nationality, dates and sex are read from it at fixed offsets,
+        /// and the overflow of a long number from its optional data.
         /// </summary>
         protected string _track2;
 
@@ -169,9 +169,9 @@ namespace SELVARIA.MRZ
                 // check if document number is too long, has to be fixed
                 if (controlNumber == "<")
                 {
-                    // A '<' check character means the number continues on line one from position
-                    // 30, up to its last digit before fillers.
-                    match = Regex.Match(_track1, @"^.{29}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<*$");
+                    // A '<' check character means the number continues in the optional data of
+                    // line two from position 29, up to its check digit and a filler.
+                    match = Regex.Match(_track2, @"^.{28}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<");
                     if (match.Success)
                     {
                         string extendedNumber = match.Groups["ext_num"].Value.Trim(new char[] { '<' });

@@ -16,12 +16,12 @@ namespace SELVARIA.MRZ
     {
         /// <summary>
         /// The first MRZ line as split by SplitTracks. ParseType, ParseCountryCode and ParseName
-        /// read it, and ParseDocumentNumber uses it when the number overflows.
+        /// read it.
         /// </summary>
         protected string _track1;
         /// <summary>
         /// The second MRZ line. The document number, nationality, birth date, sex and expiry date are read from
-        /// it at fixed offsets.
+        /// it at fixed offsets, and ParseDocumentNumber reads its optional data when the number overflows.
         /// </summary>
         protected string _track2;
 
@@ -184,9 +184,9 @@ namespace SELVARIA.MRZ
                 if (controlNumber == "<")
                 {
                     // A '<' in place of the check digit marks a number longer than nine
-                    // characters. The rest is read from position 30 of line one, up to the final
-                    // digit before any trailing fillers.
-                    match = Regex.Match(_track1, @"^.{29}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<*$");
+                    // characters. The rest is read from the optional data at position 29 of line
+                    // two, up to the final digit before the trailing fillers.
+                    match = Regex.Match(_track2, @"^.{28}(?<ext_num>[\w\d]*)(?<ctrl_num>\d)\<*$");
                     if (match.Success)
                     {
                         string extendedNumber = match.Groups["ext_num"].Value.Trim(new char[] { '<' });
