@@ -67,6 +67,12 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void Aamva2013Barcode_IinEndingIn05_IsNotTakenForVersion05()
+        {
+            Assert.Equal("AAMVA DL/ID 2014", CommonParser.Parse(Aamva2013.Replace("636014", "636005")).Specification);
+        }
+
+        [Fact]
         public void Aamva2000Barcode_SplitsTheFullNameAndReadsTheIssuer()
         {
             var result = CommonParser.Parse(Aamva2000);

@@ -292,7 +292,7 @@ namespace SELVARIA.AamvaPDF417
         private int jurisdiction_version_number;
 
         public V05_SA()
-            : base(19, 5, 0)
+            : base(21, 5, 0)
         {
             mandatory = DataElementMap(AamvaParserResources.Aamva2D04HawaiiMandatoryElements);
             optional = DataElementMap(AamvaParserResources.Aamva2D04HawaiiOptionalElements);
@@ -399,13 +399,13 @@ namespace SELVARIA.AamvaPDF417
             file_type = source.Substring(4, 5);
             _fields.Add("IIN", source.Substring(9, 6));
 
-            if (max_aamva_version_number != Convert.ToInt32(source.Substring(13, 2)))
+            if (max_aamva_version_number != Convert.ToInt32(source.Substring(15, 2)))
             {
                 throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
             }
 
-            jurisdiction_version_number = Convert.ToInt32(source.Substring(15, 2));
-            number_of_entries = Convert.ToInt32(source.Substring(17, 2));
+            jurisdiction_version_number = Convert.ToInt32(source.Substring(17, 2));
+            number_of_entries = Convert.ToInt32(source.Substring(19, 2));
 
             if (number_of_entries <= 0)
                 number_of_entries = 1;
