@@ -98,6 +98,16 @@ namespace WizzForms.Tests.Parser
         }
 
         [Fact]
+        public void MexicanCards_KeepEveryGivenName()
+        {
+            var consular = CommonParser.Parse("JUAN CARLOS ALBERTO PEREZ DE LA ROSA Fec Nac. 3/7/1980 Ofna LOS ANGELES Id Doc 12345678");
+            var card = CommonParser.Parse("BOF!!PEREZ!!GARCIA!!JUAN CARLOS MARIA!!3/7/1980!!X1!!1.75!!80!!CAFE!!3#CASTANO!!MORENO!!MEDIA!!EOF");
+
+            AssertFields(consular, "FirstName", "JUAN", "MiddleName", "CARLOS", "LastName", "ALBERTO PEREZ DE LA ROSA");
+            AssertFields(card, "FirstName", "JUAN", "MiddleName", "CARLOS MARIA", "LastName", "PEREZ GARCIA");
+        }
+
+        [Fact]
         public void BermudaCard_AcceptedByItsCountryCode()
         {
             var result = CommonParser.Parse(Bermuda);

@@ -43,7 +43,7 @@ namespace SELVARIA.CountrySpecial.MEX
 
             // Words before the surname: the first is the first name, the second the middle name,
             // and any further ones are prepended to the surname.
-            string[] front = Regex.Split(split[0], @"\s");
+            string[] front = Regex.Split(split[0].TrimEnd(), @"\s");
 
             string firstname = front[0];
             string middlename = front.Length > 1 ? front[1] : string.Empty;

@@ -28,7 +28,7 @@ namespace SELVARIA.CountrySpecial.MEX
         }
 
         /// <summary>
-        /// Rules are tried in order: first a two-word split, then a single word.
+        /// Rules are tried in order: first a split into first and middle names, then a single word.
         /// </summary>
         private static readonly List<Func<string, Result>> _rules = new List<Func<string, Result>>()
             {
@@ -38,9 +38,9 @@ namespace SELVARIA.CountrySpecial.MEX
 
         private static Result FnMn(string name)
         {
-            // Anchored only at the end, so for "JUAN CARLOS MARIA" this gives first name "CARLOS"
-            // and middle name "MARIA".
-            var match = Regex.Match(name, @"(?<fn>\w+)\s+(?<mn>\w+)$", RegexOptions.Compiled);
+            // The first word is the first name and the rest the middle name, so "JUAN CARLOS MARIA"
+            // gives first name "JUAN" and middle name "CARLOS MARIA".
+            var match = Regex.Match(name, @"^(?<fn>\w+)\s+(?<mn>\w+(\s+\w+)*)$", RegexOptions.Compiled);
             if (match.Success)
             {
                 return new Result()
