@@ -129,7 +129,7 @@ namespace SELVARIA.AamvaPDF417
         protected int DL_ForwardSearch(int offset = 0)
         {
             var dlMatch = Regex.Match(source, @"(?<dl>\d{8}(DL|ID))[A-Z]{3}", RegexOptions.Compiled);
-            return !dlMatch.Success ? offset : source.IndexOf(dlMatch.Groups["dl"].Value, StringComparison.Ordinal) + dlMatch.Groups["dl"].Value.Length;
+            return !dlMatch.Success ? offset : dlMatch.Groups["dl"].Index + dlMatch.Groups["dl"].Value.Length;
         }
 
         protected static void Error(int indent, Exception ex)

@@ -39,10 +39,12 @@ namespace SELVARIA.AamvaPDF417
 					_fields["DTYPE"] = segment_designator;
                     break;
                 }
-                // When no entry says DL or ID, curr_pos ends one entry past the last one checked.
-                // The offset and length below are then read from there.
                 curr_pos += 10;
             }
+
+            // Without a DL or ID entry there is no offset and length to read.
+            if (!_fields.ContainsKey("DTYPE"))
+                throw new ParserException(AamvaParserResources.ErrorZeroEntries);
 
             // The four digits after the designator give the offset. For example, entry
             // "DL00410278" gives offset 41 and length 278.

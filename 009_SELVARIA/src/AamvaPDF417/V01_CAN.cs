@@ -21,7 +21,7 @@ namespace SELVARIA.AamvaPDF417
             _fields = new Dictionary<string, string>();
             fields_desc = new Dictionary<string, string>();
             found_bar_codes = new Dictionary<string, string>();
-            _fields.Add("SPEC", "AAMVA DL/ID 2003");
+            _fields.Add("SPEC", "AAMVA DL/ID 2000");
             source = normalizedText;
             int indentLevel = Debug.IndentLevel;
             try

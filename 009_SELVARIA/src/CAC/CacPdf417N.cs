@@ -69,13 +69,13 @@ namespace SELVARIA.CAC
             foreach (Element element in _elements)
             {
                 int size = element.Size;
-                // A short input stops parsing cleanly at an element boundary, but a partly filled
-                // last element makes Substring throw.
+                // A short input stops parsing at an element boundary, and a partly filled last
+                // element is read up to the end of the text.
                 if (startPos >= textsource.Length)
                 {
                     return;
                 }
-                string elementvalue = textsource.Substring(startPos, size);
+                string elementvalue = textsource.Substring(startPos, Math.Min(size, textsource.Length - startPos));
                 startPos += size;
                 if (element.Converter != null)
                     elementvalue = element.Converter(elementvalue);

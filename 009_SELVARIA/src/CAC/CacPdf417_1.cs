@@ -73,7 +73,7 @@ namespace SELVARIA.CAC
                 {
                     return;
                 }
-                string elementvalue = textsource.Substring(startPos, size);
+                string elementvalue = textsource.Substring(startPos, Math.Min(size, textsource.Length - startPos));
                 startPos += size;
                 if (element.Converter != null)
                     elementvalue = element.Converter(elementvalue);

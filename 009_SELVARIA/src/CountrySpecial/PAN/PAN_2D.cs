@@ -167,7 +167,7 @@ namespace SELVARIA.CountrySpecial.PAN
 
                 var tokens = scannedText.Split(new[] { '|' });
                 // A short token list would end the chain early and leave a partial result.
-                if (tokens.Length < 9)
+                if (tokens.Length < 12)
                     return null;
 
                 
