@@ -43,12 +43,12 @@ namespace SELVARIA.MagneticStripe
         }
         protected override void ParseLicenseNumber()
         {
-            // The extra digits between the second and third "=" go in front: "4567" with "123"
-            // gives "1234567". Without a third "=" the licence number is marked failed.
+            // The overflow digits between the second and third "=" go at the end: "1234567" with
+            // "89" gives "123456789". Without a third "=" the licence number is marked failed.
             var m = Regex.Match(_track2, @"^;\d{6}(\d{1,13})=.{12}=(\d*)=");
             if (m.Success)
             {
-                var lic = (m.Groups[2].Value + m.Groups[1].Value).Trim();
+                var lic = (m.Groups[1].Value + m.Groups[2].Value).Trim();
                 if (!string.IsNullOrEmpty(lic))
                 {
                     _fields.Add(AamvaFields.LicenseNumber, lic);
