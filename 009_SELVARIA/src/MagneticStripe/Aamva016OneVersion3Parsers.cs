@@ -279,6 +279,9 @@ namespace SELVARIA.MagneticStripe
 
         protected override bool ValidateFormat(string[] tracks)
         {
+            if (tracks.Length < 3 || tracks[1].Length < 5)
+                return false;
+
             if (tracks[1][0] != ';')
                 return false;
             var id = tracks[1][2];
@@ -287,9 +290,6 @@ namespace SELVARIA.MagneticStripe
 
             var iin = tracks[1].Substring(2, 3);
             if (iin != "636")
-                return false;
-
-            if (tracks.Length < 3)
                 return false;
 
             if (!Regex.Match(tracks[0], @"^%[A-Za-z]{2}").Success)
@@ -577,6 +577,9 @@ namespace SELVARIA.MagneticStripe
 
         protected override bool ValidateFormat(string[] tracks)
         {
+            if (tracks.Length < 3 || tracks[1].Length < 4)
+                return false;
+
             if (tracks[1][0] != ';')
                 return false;
 
@@ -584,9 +587,6 @@ namespace SELVARIA.MagneticStripe
                 return false;
 
             if (tracks[1].Substring(1, 3) != "636")
-                return false;
-
-            if (tracks.Length < 3)
                 return false;
 
             if (!Regex.Match(tracks[0], @"^%[A-Za-z]{2}").Success)

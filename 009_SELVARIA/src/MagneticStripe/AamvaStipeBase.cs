@@ -48,13 +48,13 @@ namespace SELVARIA.MagneticStripe
         /// </summary>
         protected virtual bool ValidateFormat(string[] tracks)
         {
+            if (tracks.Length < 3 || tracks[1].Length < 4)
+                return false;
             if (tracks[1][0] != ';')
                 return false;
             if (tracks[1][1] != '6')
                 return false;
             if (tracks[1].Substring(1, 3) != "636")
-                return false;
-            if (tracks.Length < 3)
                 return false;
             if (!Regex.Match(tracks[0], @"^%[A-Za-z]{2}").Success)
                 return false;

@@ -20,8 +20,7 @@ namespace SELVARIA.MagneticStripe
                 // still starts with '%' or ';'.
                 var splitedText = Regex.Split(normalizedText, @"\r\n|\n\n|\r|\n")
                     .Where(s => s.Length > 1).Where(t => !string.IsNullOrEmpty(t.Replace("\r", "").Replace("\n", "").Trim())).Select(t => t.Trim(' ', '"')).ToArray();
-                // Fewer than three lines makes the base validation or the track assignment throw,
-                // which ends in a null result.
+                // Fewer than three lines fails the base validation, which ends in a null result.
                 if (!ValidateFormat(splitedText))
                 {
                     return null;

@@ -61,6 +61,13 @@ namespace SELVARIA.MagneticStripe
 
         protected override bool ValidateFormat(string[] tracks)
         {
+            // Checked first so input of fewer than three lines or a short track 2 is rejected
+            // rather than throwing.
+            if (tracks.Length < 3 || tracks[1].Length < 4)
+            {
+                return false;
+            }
+
             // Track 2 stays in the middle, so the ";636" check works on index 1 whichever way the
             // lines arrive.
             if (tracks[1][0] != ';')
@@ -74,12 +81,6 @@ namespace SELVARIA.MagneticStripe
             }
 
             if (tracks[1].Substring(1, 3) != "636")
-            {
-                return false;
-            }
-
-            // Checked before tracks[2] is read so two-line input is rejected rather than throwing.
-            if (tracks.Length < 3)
             {
                 return false;
             }
