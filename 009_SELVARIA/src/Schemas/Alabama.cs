@@ -56,7 +56,7 @@ namespace SELVARIA.Schemas
                 ln = match.Groups["ln"].Value;
                 return true;
             }
-            return base.FirstName(proxy, ref ln);
+            return base.LastName(proxy, ref ln);
         }
 
         public override bool MiddleName(IdentityCardPresenter proxy, ref string mn)
@@ -67,7 +67,7 @@ namespace SELVARIA.Schemas
                 mn = match.Groups["mn"].Value;
                 return true;
             }
-            return base.FirstName(proxy, ref mn);
+            return base.MiddleName(proxy, ref mn);
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SELVARIA.Schemas
                 return true;
             }
 
-            return base.FirstName(proxy, ref result);
+            return base.NameSuffix(proxy, ref result);
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace SELVARIA.Schemas
                 return true;
             }
 
-            return base.FirstName(proxy, ref result);
+            return base.NamePrefix(proxy, ref result);
         }
     }
 }

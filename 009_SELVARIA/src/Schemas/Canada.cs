@@ -18,6 +18,9 @@ namespace SELVARIA.Schemas
         {
             if (address == null)
                 throw new ArgumentNullException ("address");
+            // With no city there is no tail to remove; " " + City alone would strip every space.
+            if (string.IsNullOrEmpty (proxy.City.ToString ()))
+                return address.Trim (IdentityCardPresenter.nameSeparators);
 
             // Longest suffix goes first so the full "city province postal" tail is removed before
             // shorter partial matches.

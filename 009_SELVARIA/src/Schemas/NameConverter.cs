@@ -6,10 +6,10 @@ namespace SELVARIA.Schemas
     internal static class NameConverter
     {
         /// <summary>
-        /// The pattern is anchored at both ends, so a string is replaced only when the whole of it
-        /// is one suffix.
+        /// The pattern is anchored at the end, so a suffix is replaced only when it is the last word
+        /// (or the whole string), as in "JOHN DOE JR".
         /// </summary>
-        const string suffixPattern = @"^(?<suffix>JR|SR|JR\.|SR\.|III|II|IV|MD|PHD|PH\.D|M\.D\.|4TH|2ND|3RD|1ST|4TH|IV|5TH|6TH|7TH|VIII|VII|8TH|VI|9TH)$";
+        const string suffixPattern = @"(^|\s)(?<suffix>JR|SR|JR\.|SR\.|III|II|IV|MD|PHD|PH\.D|M\.D\.|4TH|2ND|3RD|1ST|4TH|IV|5TH|6TH|7TH|VIII|VII|8TH|VI|9TH)$";
 
         /// <summary>
         /// Splitting on ',', '$' and '@' decides the layout. "DOE,JOHN,PAUL" gives last DOE, first
@@ -38,7 +38,7 @@ namespace SELVARIA.Schemas
             if (name.Length > 1)
             {
                 name = name[1].Trim().Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-                return name[0];
+                return name.Length > 0 ? name[0] : string.Empty;
             }
 
             if (string.IsNullOrEmpty(fullName))
@@ -46,7 +46,7 @@ namespace SELVARIA.Schemas
 
             // Splitting into at most three pieces keeps any later words in the last piece.
             name = fullName.Split(new char[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            return name[0];
+            return name.Length > 0 ? name[0] : string.Empty;
         }
 
         private static string MiddleName(string[] name, string fullName)
@@ -59,8 +59,7 @@ namespace SELVARIA.Schemas
                 // Splitting into at most two keeps every word after the first as the middle name.
                 // Example: "JOHN PAUL LEE" gives "PAUL LEE".
                 name = name[1].Trim().Split(new char[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
-                if (name.Length > 1)
-                    return name[name.Length - 1];
+                return name.Length > 1 ? name[name.Length - 1] : string.Empty;
             }
 
             if (string.IsNullOrEmpty(fullName))
