@@ -24,15 +24,17 @@ namespace WizzForms.Tests.Eseek
                 bitmap.Save(stream, ImageFormat.Png);
                 image = stream.ToArray();
             }
-            var published = 0;
+            var created = 0;
+            var errors = 0;
             var service = new CardIssuingService();
-            service.CardCreated += (sender, e) => published++;
-            service.CardParsingError += (sender, e) => published++;
+            service.CardCreated += (sender, e) => created++;
+            service.CardParsingError += (sender, e) => errors++;
             var result = new EseekCardReaderResult(image);
 
             service.Process(result);
 
-            Assert.Equal(0, published);
+            Assert.Equal(0, created);
+            Assert.Equal(1, errors);
             Assert.Null(result.RawResult);
         }
     }

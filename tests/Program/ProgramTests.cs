@@ -1,8 +1,11 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DalviVia.Configuration.WizzForms;
+using DalviVia.EseekImageScanner;
 using SELVARIA.MainWorkItemBase;
 using SELVARIA.Shared;
 using SELVARIA.UICommands;
@@ -146,6 +149,16 @@ namespace WizzForms.Tests.Program
                     Assert.Equal(TypeScan.unrecognized, program.View<ResultView>().Card.DataType);
                     string saved = Directory.GetFiles(Path.Combine(program.DataFolder, "Unrecognized")).Single();
                     Assert.Equal("Hello, this is not a card at all.", File.ReadAllText(saved));
+
+                    // An eSeek image without a barcode gives no card: it reaches the parsing-error subscriber, which saves it too.
+                    File.Delete(saved);
+                    using (var blank = new Bitmap(40, 20))
+                    using (var png = new MemoryStream())
+                    {
+                        blank.Save(png, ImageFormat.Png);
+                        program.WorkItem.CardIssuingService.Process(new EseekCardReaderResult(png.ToArray()));
+                    }
+                    Assert.Single(Directory.GetFiles(Path.Combine(program.DataFolder, "Unrecognized")));
                 }
             }
             finally

@@ -118,10 +118,11 @@ namespace SELVARIA.Parsers
         {
             Logger.Instance.Write("CardIssuingService.Process() IcardReaderResult");
             var card = result.Parse();
-            // When the reader result cannot be parsed, nothing is published, so subscribers get
-            // neither CardCreated nor CardParsingError for that scan.
+            // When the reader result cannot be parsed, the null card is published as
+            // CardParsingError with the raw text, so subscribers still learn of that scan.
             if (card == null)
             {
+                PublishResult(result.RawResult, card);
                 return;
             }
 
