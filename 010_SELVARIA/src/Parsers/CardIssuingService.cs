@@ -80,11 +80,14 @@ namespace SELVARIA.Parsers
             if(aamva != null)
             {
                 // When credit parsing is disabled, a credit card is still published, but as an
-                // Unknown card, and the shared ExternalConfig fields keep their previous values.
+                // Unknown card, so the shared ExternalConfig fields are reset as for any Unknown card.
                 if((!ExternalConfig.EnableCreditParseCard) && aamva.DocumentType == "CC")
                 {
                     card = new Card();
                     card.DataType = TypeScan.unrecognized;
+                    ExternalConfig.Number = string.Empty;
+                    ExternalConfig.FirstName = string.Empty;
+                    ExternalConfig.LastName = string.Empty;
                     Logger.Instance.Write("CardIssuingService.Process() - CommonParser - CC but not allowed");
                 } 
                 else

@@ -52,12 +52,9 @@ namespace DalviVia.EseekImageScanner
             if (aamva == null || (!ExternalConfig.EnableCreditParseCard && aamva.DocumentType == "CC"))
             {
                 card = new Card { DataType = TypeScan.unrecognized };
-                if (aamva == null)
-                {
-                    ExternalConfig.Number = string.Empty;
-                    ExternalConfig.FirstName = string.Empty;
-                    ExternalConfig.LastName = string.Empty;
-                }
+                ExternalConfig.Number = string.Empty;
+                ExternalConfig.FirstName = string.Empty;
+                ExternalConfig.LastName = string.Empty;
                 return card;
             }
 
