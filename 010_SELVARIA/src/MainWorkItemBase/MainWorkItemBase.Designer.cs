@@ -225,16 +225,6 @@ namespace SELVARIA.MainWorkItemBase
 
         {
 
-            if (ExternalConfig.SaveUnrecognizedCard)
-
-            {
-
-                SavingService.SaveUnrecognized(e.Data);
-
-            }
-
-
-
             if (Shell.InvokeRequired)
 
             {
@@ -248,6 +238,16 @@ namespace SELVARIA.MainWorkItemBase
                 }));
 
                 return;
+
+            }
+
+
+
+            if (ExternalConfig.SaveUnrecognizedCard)
+
+            {
+
+                SavingService.SaveUnrecognized(e.Data);
 
             }
 
