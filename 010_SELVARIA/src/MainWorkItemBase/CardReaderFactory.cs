@@ -67,7 +67,7 @@ namespace SELVARIA.MainWorkItemBase
             try
             {
                 // Loads the reader by name at runtime, so the assembly has to be resolvable next
-                // to the application. Load or activation failures are swallowed, and the method
+                // to the application. Load or activation failures are logged, and the method
                 // returns null.
                 var _type = Activator.CreateInstance(Assembly.Load(_dllName).GetType(_typeName));
                 if(_type != null)
@@ -101,9 +101,9 @@ namespace SELVARIA.MainWorkItemBase
                 }                
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                
+                Log.Instance.Error("Cannot create card reader.", e);
             }
             return reader;
         }
