@@ -37,6 +37,7 @@ namespace DalviVia.Services.DeviceHub
                 {
                     _process.Kill();
                 }
+                _process.Dispose();
             }
             catch (Exception e)
             {
@@ -47,7 +48,8 @@ namespace DalviVia.Services.DeviceHub
         public void Start()
         {
             // Output is redirected so the host's stdout and stderr lines can be logged;
-            // EnableRaisingEvents is needed for Exited to fire.
+            // EnableRaisingEvents is needed for Exited to fire. A previous host's process is released first.
+            _process?.Dispose();
             _process = new Process()
             {
                 StartInfo = new ProcessStartInfo
@@ -104,9 +106,13 @@ namespace DalviVia.Services.DeviceHub
 
         private void Restart()
         {
-            // Blocks the Exited callback for half a second, then builds a new process and
-            // reattaches all handlers.
+            // Blocks the Exited callback for half a second, then, unless disposal began meanwhile,
+            // builds a new process and reattaches all handlers.
             Thread.Sleep(500);
+            if (_isDisposing)
+            {
+                return;
+            }
             Start();
         }
 
