@@ -16,11 +16,11 @@ namespace DalviVia.Services
 
         public void Start()
         {
-            // The server is built and started on a background thread, so Start returns at once and
-            // the thread will not keep the app alive on exit.
+            // The server is built here, so Send and Dispose find it at once, and started on a
+            // background thread, so Start returns at once and the thread will not keep the app alive on exit.
+            _server = new NamedPipeServer<string>("idscannet-wf-pipe");
             new Thread(() =>
             {
-                _server = new NamedPipeServer<string>("idscannet-wf-pipe");
                 _server.Error += exception => ErrorHelper.Instance.ProcessException(exception);
                 _server.ClientDisconnected += connection => { };
                 _server.ClientConnected += connection => { ClientConnected?.Invoke(this, EventArgs.Empty); };
