@@ -166,9 +166,10 @@ namespace SELVARIA.UICommands
                     
                     ReceiverPerem[j].Start(ports.ElementAt(j));
                 }
-                // Waits a fixed 250 ms without joining the threads. A reply after that is missed
-                // here, though the thread may still write COM_Eseek later.
-                Thread.Sleep(TimeWait + 100);
+                // Waits for every probe to answer or time out, so a late reply is not missed and
+                // no probe still holds its port or writes COM_Eseek afterwards.
+                foreach (Thread receiver in ReceiverPerem)
+                    receiver.Join();
             }
             catch (Exception ex)
             {
