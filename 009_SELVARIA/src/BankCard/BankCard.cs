@@ -17,6 +17,8 @@ namespace SELVARIA.BankCard
         #region Public methods
         public ParserResult Parse(string normalizedText, string scannedText)
         {
+            // Each parse starts a dictionary of its own, so a second card on this instance adds no duplicate keys.
+            _fields = new Dictionary<string, string>();
             try
             {
                 // The account number is 7 to 19 digits, which is the same total length range that
@@ -140,6 +142,7 @@ namespace SELVARIA.BankCard
 		#region Public methods
 		public ParserResult Parse(string normalizedText, string scannedText)
 		{
+			_fields = new Dictionary<string, string>();
 			try
 			{
 			    const string expression =

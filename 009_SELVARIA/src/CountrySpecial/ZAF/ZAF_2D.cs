@@ -180,6 +180,8 @@ namespace SELVARIA.CountrySpecial.ZAF
 
         public ParserResult Parse(string normalizedText, string scannedText)
         {
+            // Each parse starts a dictionary of its own, so no field of an earlier document stays.
+            _fields = new Dictionary<string, string>();
             try
             {
                 var tokens = scannedText.Split(new[] { '|' });
