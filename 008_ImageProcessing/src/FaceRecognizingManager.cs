@@ -36,13 +36,15 @@ namespace ImageProcessing
         /// </summary>
         public void Dispose()
         {
-            queue.Clear();
+            lock (queue)
+                queue.Clear();
         }
 
         private void StartQueueManager()
         {
-            // A running worker drains everything queued, so no second worker is started.
-            if (_queueManager != null && _queueManager.Status == TaskStatus.Running)
+            // Called under the queue lock. A worker is kept in _queueManager until it finds the queue
+            // empty; it drains everything queued, so no second worker is started.
+            if (_queueManager != null)
                 return;
 
             Console.WriteLine("Manager Init");
@@ -50,13 +52,32 @@ namespace ImageProcessing
             _queueManager = new Task(() =>
             {
                 // The worker stops once the queue is empty, and the next CaptureFace starts a new
-                // one.
-                while (queue.Count > 0)
+                // one. A job that fails does not stop it.
+                while (true)
                 {
+                    DataHelper job;
+                    lock (queue)
+                    {
+                        if (queue.Count == 0)
+                        {
+                            _queueManager = null;
+                            break;
+                        }
+                        job = queue.Dequeue();
+                    }
+
                     var startTime = DateTime.Now;
                     Console.WriteLine("Start face capturing: " + startTime);
 
-                    Recognizer.CaptureFaceAndSaveIfOk(queue.Dequeue());
+                    try
+                    {
+                        Recognizer.CaptureFaceAndSaveIfOk(job);
+                    }
+                    catch (Exception e)
+                    {
+                        // A source image that cannot be deleted ends its own job only.
+                        ImageSaver.ShowNotificationError(e.Message, "The face job failed!");
+                    }
 
                     Console.WriteLine("Total Capturing Time: " + DateTime.Now.Subtract(startTime));
                     Thread.Sleep(250);
@@ -84,12 +105,15 @@ namespace ImageProcessing
             }
 
             var dataHelper = new DataHelper(pathCard.GetFullPath(), path.GetFullPath(), isDeleteSource);
-            queue.Enqueue(dataHelper);
+            lock (queue)
+            {
+                queue.Enqueue(dataHelper);
 
-            // Only the job that makes the queue non-empty starts a worker. Later jobs are picked
-            // up by the running loop.
-            if (queue.Count == 1)
-                StartQueueManager();
+                // Only the job that makes the queue non-empty starts a worker, unless one is still
+                // running. Later jobs are picked up by the running loop.
+                if (queue.Count == 1)
+                    StartQueueManager();
+            }
         }  
     }
 }

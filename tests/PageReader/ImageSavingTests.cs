@@ -156,6 +156,50 @@ namespace WizzForms.Tests.PageReader
             Assert.Equal(new[] { "ANN_LEE_T_Back.jpg", "ANN_LEE_T_Front.jpg", "faces/ANN_LEE_T.jpg" }, Saved());
         }
 
+        [Fact]
+        public void FaceJobsRunAfterAFailedJobAndWhenQueuedAsTheWorkerStops()
+        {
+            string faces = Path.Combine(Folder, "faces");
+            Directory.CreateDirectory(Folder);
+            File.WriteAllBytes(Path.Combine(Folder, "page.jpg"), Jpeg(400, 250));
+            Action<string> face = name => FaceRecognizingManager.Manager.CaptureFace(new FileHelper(Folder, "page.jpg"), new FileHelper(faces, name), false);
+            TextWriter console = Console.Out;
+            int stops = 0;
+            // The worker prints this line once it found the queue empty: a job queued then is run too.
+            Console.SetOut(new LineHook("Stop Face Capturing Manager", () => { if (Interlocked.Increment(ref stops) == 1) face("late.jpg"); }));
+            try
+            {
+                // A /proc file exists but cannot be deleted, as a locked scan.
+                FaceRecognizingManager.Manager.CaptureFace(new FileHelper("/proc/self", "cmdline"), new FileHelper(faces, "locked.jpg"), true);
+                face("next.jpg");
+                for (int i = 0; i < 100 && stops < 2; i++)
+                    Thread.Sleep(100);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Equal(new[] { "faces/late.jpg", "faces/next.jpg", "page.jpg" }, Saved());
+        }
+
+        sealed class LineHook : StringWriter
+        {
+            readonly string start;
+            readonly Action hook;
+
+            public LineHook(string start, Action hook)
+            {
+                this.start = start;
+                this.hook = hook;
+            }
+
+            public override void WriteLine(string value)
+            {
+                if (value.StartsWith(start, StringComparison.Ordinal))
+                    hook();
+            }
+        }
+
         static void OnUiThread(Action action)
         {
             Exception error = null;
