@@ -125,7 +125,7 @@ namespace SELVARIA.Shared
 			}
 			public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
 			{
-				return new StandardValuesCollection(new int[] { 4, 5, 6, 7, 8 });
+				return new StandardValuesCollection(new int[] { 5, 6, 7, 8 });
 			}
 			public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
 			{
