@@ -123,13 +123,12 @@ namespace SELVARIA.Parsers
             var card = result.Parse();
             // When the reader result cannot be parsed, the null card is published as
             // CardParsingError with the raw text, so subscribers still learn of that scan.
+            PublishResult(result.RawResult, card);
             if (card == null)
             {
-                PublishResult(result.RawResult, card);
                 return;
             }
 
-            PublishResult(result.RawResult, card);
             Logger.Instance.Write("CardIssuingService.Process() IcardReaderResult - ok");
         }
 
