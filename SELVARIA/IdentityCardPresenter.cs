@@ -1175,7 +1175,7 @@ namespace SELVARIA
       {
         try
         {
-          string postalCode = GetPostaCode();
+          string postalCode = GetPostalCode();
           GetSchema()?.PostalCode(this, ref postalCode);
           return postalCode.AsEncodedOrEmpty();
         }
@@ -1188,7 +1188,7 @@ namespace SELVARIA
     }
 
 
-    private string GetPostaCode()
+    private string GetPostalCode()
     {
       // An explicit postal code tag, mailing first, wins. Only without one is the code taken from
       // the text that follows the city and jurisdiction at the end of the address line.
