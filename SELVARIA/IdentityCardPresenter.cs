@@ -19,7 +19,7 @@ namespace SELVARIA
   public class IdentityCardPresenter : ISupportedFields, IAamvaDriverLicense
   {
     private readonly Dictionary<string, string> _parsed;
-    private static readonly Dictionary<string, string> _dlinn;
+    private static readonly Dictionary<string, string> _iinJurisdictionName;
     private static readonly Dictionary<string, string> _jciin;
     private static readonly Dictionary<string, string> _iinjc;
     private static readonly Dictionary<string, Schema> _schemas;
@@ -30,7 +30,7 @@ namespace SELVARIA
       suffixes = new[] { "JR", "SR", "JR.", "SR.", "II", "III", "IV", "MD", "PHD", "PH.D", "M.D.", "4TH", "2ND", "3RD", "1ST", "4TH", "5TH", "6TH", "7TH", "VII", "8TH", "VIII", "9TH" };
       nameSeparators = new[] { ',', '$', '@', ' ', '\\', '/', '-', '^', '\t', '\n', '\r' };
 
-      _dlinn = new Dictionary<string, string>();
+      _iinJurisdictionName = new Dictionary<string, string>();
       _jciin = new Dictionary<string, string>();
       _iinjc = new Dictionary<string, string>();
 
@@ -45,7 +45,7 @@ namespace SELVARIA
           {
             // Every line must give three distinct lookups. A repeated key in any column makes Add
             // throw during type initialization.
-            _dlinn.Add(tokens[0], tokens[2]);
+            _iinJurisdictionName.Add(tokens[0], tokens[2]);
             _jciin.Add(tokens[1], tokens[0]);
             _iinjc.Add(tokens[0], tokens[1]);
           }
@@ -1019,7 +1019,7 @@ namespace SELVARIA
         {
           // An IIN tag is reported as encoded only if it appears in the IIN table. Otherwise the
           // IIN is inferred from the jurisdiction code when possible.
-          if (_dlinn.ContainsKey(iin))
+          if (_iinJurisdictionName.ContainsKey(iin))
             return iin.AsEncodedOrEmpty();
         }
 
