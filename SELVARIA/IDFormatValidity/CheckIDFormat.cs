@@ -118,7 +118,7 @@ namespace SELVARIA.IDFormatValidity
 
             if (licNum != null)
             {
-                return MatchFomatPattern(licNum, matchedRecords);
+                return MatchFormatPattern(licNum, matchedRecords);
             }
 
             return default(bool?);
@@ -129,7 +129,7 @@ namespace SELVARIA.IDFormatValidity
         /// License:     S0425-19145 --> format matched. 
         /// License: L00000000189 --> doesn't match
         /// </summary>
-        private static bool? MatchFomatPattern(string licenseNumber, IEnumerable<IDFormat> formats)
+        private static bool? MatchFormatPattern(string licenseNumber, IEnumerable<IDFormat> formats)
         {
             var normalized = licenseNumber.Replace("-", "").Replace(" ", "");
 
