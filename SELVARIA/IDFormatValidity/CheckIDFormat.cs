@@ -41,7 +41,7 @@ namespace SELVARIA.IDFormatValidity
 
         private static List<IDFormat> LoadFormats()
         {
-            var format = new List<IDFormat>();
+            var formats = new List<IDFormat>();
 
             foreach (
                 var line in
@@ -57,9 +57,9 @@ namespace SELVARIA.IDFormatValidity
                 }
 
                 var jc = fields[0].Trim();
-                int itype;
+                int parsedYear;
                 // A non-numeric year column is stored as null.
-                int? year = int.TryParse(fields[1].Trim(), out itype) ? itype : (int?)null;
+                int? year = int.TryParse(fields[1].Trim(), out parsedYear) ? parsedYear : (int?)null;
                 var type = fields[2].Trim();
                 // Dashes and spaces are removed so patterns compare by length against normalized
                 // numbers.
@@ -69,7 +69,7 @@ namespace SELVARIA.IDFormatValidity
                 // A row naming no known rule gets a default RuleInfo whose Instance is null.
                 var rule = _rules.FirstOrDefault(r => r.RuleName.Equals(ruleName, StringComparison.InvariantCultureIgnoreCase));
 
-                format.Add(new IDFormat
+                formats.Add(new IDFormat
                 {
                     JC = jc,
                     Year = year,
@@ -79,7 +79,7 @@ namespace SELVARIA.IDFormatValidity
                 });
             }
 
-            return format;
+            return formats;
         }
 
         /// <summary>
