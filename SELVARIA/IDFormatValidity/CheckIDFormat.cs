@@ -180,13 +180,12 @@ namespace SELVARIA.IDFormatValidity
         public LicenseAnalyzerResult Run(IAamvaDriverLicense idCard, string countryCode = null)
         {
             var checkRes = Check(idCard, countryCode);
-            var res = new LicenseAnalyzerResult
+            return new LicenseAnalyzerResult
             {
                 Validated = checkRes.HasValue,
                 IsValid = checkRes,
                 Issues = (checkRes.HasValue && !checkRes.Value) ? new[] { "INVALIDNUMFORMAT" } : null
             };
-            return res;
         }
     }
 }
