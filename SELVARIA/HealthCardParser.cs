@@ -31,7 +31,7 @@ namespace SELVARIA
         {
             // Only types marked with HealthCardParserAttribute in this assembly are used; each
             // needs a public parameterless constructor for CreateInstance.
-            var tmp =  from type in Assembly.GetExecutingAssembly().GetTypes()
+            return from type in Assembly.GetExecutingAssembly().GetTypes()
                       let attr = (IParserAttribute)Attribute.GetCustomAttribute(type, typeof(HealthCardParserAttribute))
                       where attr != null
                       let parser = (IParser)Assembly.GetExecutingAssembly().CreateInstance(type.FullName)
@@ -40,8 +40,6 @@ namespace SELVARIA
                           Guid = new Guid(attr.Guid),
                           Version = attr.Version
                       };
-
-            return tmp;
         }
 
         class ParserInfo : IComparable<ParserInfo>
