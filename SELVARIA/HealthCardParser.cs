@@ -77,13 +77,13 @@ namespace SELVARIA
 
             // Every parser runs on every scan; a null result means that parser did not recognise
             // the text.
-            var riv =
+            var recognized =
                 from p in _parsers.Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
                 where p.r != null
                 orderby p.r.ParcedFields.Length descending
                 select new { p.pi.Version, p.pi.Guid, r = p.r };
 
-            var result = riv.ToArray().Select(pr =>
+            var result = recognized.ToArray().Select(pr =>
                                               new { Spec = pr.Version, Guid = pr.Guid, Result = pr.r }).FirstOrDefault();
             if (result != null)
             {
@@ -107,13 +107,13 @@ namespace SELVARIA
 
             var normalized_text = NormalizeScan(scanned_text).ToUpper();
 
-            var riv =
+            var recognized =
                 from p in _parsers.Select(pi => new { pi, r = pi.Parser.Parse(normalized_text, scanned_text) })
                 where p.r != null
                 orderby p.r.ParcedFields.Length descending
                 select new { p.pi.Version, p.pi.Guid, r = p.r };
 
-            var result = riv.Select(pr =>
+            var result = recognized.Select(pr =>
                                               new { Spec = pr.Version, Guid = pr.Guid, Result = pr.r }).FirstOrDefault();
             if (result != null)
             {
