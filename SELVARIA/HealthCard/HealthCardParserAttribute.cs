@@ -10,9 +10,9 @@ namespace SELVARIA.HealthCard
     {
         private readonly string _version;
 
-        public HealthCardParserAttribute(string positionalString)
+        public HealthCardParserAttribute(string version)
         {
-            _version = positionalString;
+            _version = version;
         }
 
         public string Version
