@@ -27,13 +27,13 @@ namespace SELVARIA
         {
             // Prefers the DescriptionAttribute on CommonParser and falls back to the assembly
             // name.
-            var att = typeof(CommonParser);
-            var description = (DescriptionAttribute)Attribute.GetCustomAttribute(att, typeof(DescriptionAttribute));
+            var type = typeof(CommonParser);
+            var description = (DescriptionAttribute)Attribute.GetCustomAttribute(type, typeof(DescriptionAttribute));
 
             if (description != null)
                 return description.Description;
 
-            return att.Assembly.GetName().Name;
+            return type.Assembly.GetName().Name;
         }
     }
 }
