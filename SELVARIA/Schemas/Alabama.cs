@@ -13,7 +13,7 @@ namespace SELVARIA.Schemas
         /// Expects five comma-separated fields: first, middle, prefix, last, suffix. First and last
         /// must be non-empty. The other three may be empty, but all four commas are required.
         /// </summary>
-        const string namePattern = @"^(?<fn>[^,]+),(?<mn>[^,]*),(?<poutix>[^,]*),(?<ln>[^,]+),(?<suffix>[^,]*)$";
+        const string namePattern = @"^(?<fn>[^,]+),(?<mn>[^,]*),(?<prefix>[^,]*),(?<ln>[^,]+),(?<suffix>[^,]*)$";
 
         /// <summary>
         /// Only an 8-character number is accepted. The first two digits become a letter. Example:
@@ -93,7 +93,7 @@ namespace SELVARIA.Schemas
             var match = System.Text.RegularExpressions.Regex.Match(proxy.GetAnyValue("Name"), namePattern);
             if (match.Success)
             {
-                result = match.Groups["poutix"].Value;
+                result = match.Groups["prefix"].Value;
                 return true;
             }
 
