@@ -10,12 +10,12 @@ namespace SELVARIA
 		/// Clamps a day to the month length, e.g. year "2023", month "02", day "31" gives "28";
 		/// non-numeric input throws.
 		/// </summary>
-		public static string ValidateDaysInMonth (string eyy, string emm, string dd)
+		public static string ValidateDaysInMonth (string year, string month, string day)
 		{	
-			int daysInMonth = DateTime.DaysInMonth(int.Parse (eyy), int.Parse(emm));
-			dd = int.Parse(dd) > daysInMonth ? daysInMonth.ToString(CultureInfo.InvariantCulture) : dd;
+			int daysInMonth = DateTime.DaysInMonth(int.Parse (year), int.Parse(month));
+			day = int.Parse(day) > daysInMonth ? daysInMonth.ToString(CultureInfo.InvariantCulture) : day;
 			
-			return dd;
+			return day;
 		}
 		
 		public static bool TryParseExact (this string dts, string format, IFormatProvider fp, 
