@@ -140,13 +140,13 @@ namespace SELVARIA
         // Every type in this assembly that carries SchemaAttribute is created by name. It
         // therefore needs a public parameterless constructor and must derive from Schema, or the
         // cast fails.
-        var schema = (SchemaAttribute)Attribute.GetCustomAttribute(type, typeof(SchemaAttribute));
-        if (schema != null)
+        var attribute = (SchemaAttribute)Attribute.GetCustomAttribute(type, typeof(SchemaAttribute));
+        if (attribute != null)
         {
-          var o = (Schema)Assembly.GetExecutingAssembly().CreateInstance(type.FullName);
+          var schema = (Schema)Assembly.GetExecutingAssembly().CreateInstance(type.FullName);
           // Each jurisdiction code may have only one schema. A duplicate makes Add throw inside
           // the static constructor, and then the whole type becomes unusable.
-          set.Add(schema.JC, o);
+          set.Add(attribute.JC, schema);
         }
       }
 
