@@ -303,9 +303,7 @@ namespace SELVARIA.MagneticStripe
                 var reuslt = (m.Groups[1].Value + m.Groups[2].Value).Trim();
                 if (!string.IsNullOrEmpty(reuslt))
                 {
-                    // Uses a string key rather than AamvaFields.LicenseNumber, which the failure
-                    // path uses.
-                    _fields.Add("LicenseNumber", reuslt);
+                    _fields.Add(AamvaFields.LicenseNumber, reuslt);
                     return;
                 }
             }

@@ -303,7 +303,7 @@ namespace SELVARIA.MagneticStripe
                 var lic = m.Groups[1].Value.Trim();
                 if (!string.IsNullOrEmpty(lic))
                 {
-                    _fields.Add("LicenseNumber", lic);
+                    _fields.Add(AamvaFields.LicenseNumber, lic);
                     return;
                 }
             }
