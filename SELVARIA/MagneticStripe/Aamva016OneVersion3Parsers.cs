@@ -456,18 +456,18 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 DateTime dt;
-                var mmdya = m.Groups[1].Value;
+                var yy = m.Groups[1].Value;
                 var mm = m.Groups[2].Value;
-                var dya = m.Groups[3].Value;
+                var birthMonth = m.Groups[3].Value;
                 var dd = m.Groups[4].Value;
                 var mmI = int.Parse(mm);
                 // A zero month or zero year returns without recording a failure. A month above 12
                 // is only allowed when it is one of the codes 77, 88 or 99.
-                if (int.Parse(mm) == 0 || int.Parse(mmdya) == 0 || mmI > 12 && (mmI != 77 && mmI != 88 && mmI != 99))
+                if (int.Parse(mm) == 0 || int.Parse(yy) == 0 || mmI > 12 && (mmI != 77 && mmI != 88 && mmI != 99))
                     return;
                 // The century comes from the current year. In 2031 with year digits "35", this
                 // gives "20" + "35" = "2035".
-                var yyyy = (DateTime.Now.Year/100).ToString(CultureInfo.InvariantCulture) + mmdya;
+                var yyyy = (DateTime.Now.Year/100).ToString(CultureInfo.InvariantCulture) + yy;
                 var s = string.Empty;
                 switch (mm)
                 {
@@ -478,7 +478,7 @@ namespace SELVARIA.MagneticStripe
                     case "88":
                         // Code 88 builds day 1 of the birth month in the expiry year, then adds
                         // one month. For example, 2035, month 04 gives 20350501.
-                        s = string.Concat(yyyy, dya, "01");
+                        s = string.Concat(yyyy, birthMonth, "01");
                         if (DateTimeExtension.TryParseExact(s, "yyyyMMdd", null, DateTimeStyles.None, out dt))
                         {
                             dt = dt.AddMonths(1);
@@ -489,9 +489,9 @@ namespace SELVARIA.MagneticStripe
                     case "99":
                         // Code 99 expires on the birthday in the expiry year. The day is passed
                         // through ValidateDaysInMonth before parsing.
-                        dd = DateTimeExtension.ValidateDaysInMonth(yyyy, dya, dd);
+                        dd = DateTimeExtension.ValidateDaysInMonth(yyyy, birthMonth, dd);
 
-                        s = yyyy + dya + dd;
+                        s = yyyy + birthMonth + dd;
                         if (DateTimeExtension.TryParseExact(s, "yyyyMMdd", null, DateTimeStyles.None, out dt))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, dt.ToString("yyyyMMdd"));

@@ -111,15 +111,15 @@ namespace SELVARIA.MagneticStripe
             var m = Regex.Match(_track2, @"^;\d{6}\d{1,13}=(\d{2})(\d{2})\d{4}(\d{2})(\d{2})");
             if (m.Success)
             {
-                var hiY = m.Groups[1].Value;
+                var year = m.Groups[1].Value;
                 var month = m.Groups[2].Value;
-                var lowY = m.Groups[3].Value;
+                var birthMonth = m.Groups[3].Value;
                 var day = m.Groups[4].Value;
                 
                 // Read in 2024, "27" becomes "2027".
-                hiY = (DateTime.Now.Year / 100).ToString(System.Globalization.CultureInfo.InvariantCulture) + hiY;
+                year = (DateTime.Now.Year / 100).ToString(System.Globalization.CultureInfo.InvariantCulture) + year;
                 var monthInt = int.Parse(month);
-                if (int.Parse(month) == 0 || int.Parse(hiY) == 0 || (monthInt > 12 &&
+                if (int.Parse(month) == 0 || int.Parse(year) == 0 || (monthInt > 12 &&
                     monthInt != 77 && monthInt != 88 && monthInt != 99)) 
                     return; // silence fail
                 
@@ -130,7 +130,7 @@ namespace SELVARIA.MagneticStripe
                         return;
                     case "88":
                         DateTime expd1;
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + "01", "yyyyMMdd",
+                        if (DateTimeExtension.TryParseExact(year + birthMonth + "01", "yyyyMMdd",
                                 null, System.Globalization.DateTimeStyles.None, out expd1))
                         {
                             expd1 = expd1.AddMonths(1);
@@ -139,9 +139,9 @@ namespace SELVARIA.MagneticStripe
                         }
                         break;
                     case "99":
-                        day = DateTimeExtension.ValidateDaysInMonth(hiY, lowY, day);
+                        day = DateTimeExtension.ValidateDaysInMonth(year, birthMonth, day);
                         DateTime expd2;
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + day, "yyyyMMdd",
+                        if (DateTimeExtension.TryParseExact(year + birthMonth + day, "yyyyMMdd",
                                 null, System.Globalization.DateTimeStyles.None, out expd2))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, expd2.ToString("yyyyMMdd"));
@@ -149,9 +149,9 @@ namespace SELVARIA.MagneticStripe
                         }
                         break;
                     default:
-                        day = DateTimeExtension.ValidateDaysInMonth(hiY, month, day);
+                        day = DateTimeExtension.ValidateDaysInMonth(year, month, day);
                         DateTime expd3;
-                        if (DateTimeExtension.TryParseExact(hiY + month + day, "yyyyMMdd",
+                        if (DateTimeExtension.TryParseExact(year + month + day, "yyyyMMdd",
                                 null, System.Globalization.DateTimeStyles.None, out expd3))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, expd3.ToString("yyyyMMdd"));

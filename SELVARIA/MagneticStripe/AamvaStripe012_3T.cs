@@ -76,13 +76,13 @@ namespace SELVARIA.MagneticStripe
             if (m.Success)
             {
                 string existsYear = m.Groups[1].Value;
-                string envdateMM = m.Groups[2].Value;
-                string day = m.Groups[3].Value;
-                string envdateDD = m.Groups[4].Value;
-                int mm = int.Parse(envdateMM);
+                string expiryMonth = m.Groups[2].Value;
+                string birthMonth = m.Groups[3].Value;
+                string birthDay = m.Groups[4].Value;
+                int mm = int.Parse(expiryMonth);
                 // Zero month or zero year means no usable expiry and the field is left out without
                 // being marked failed.
-                if (int.Parse(envdateMM) == 0 || int.Parse(existsYear) == 0 || (mm > 12 && mm != 77 && mm != 88 && mm != 99))
+                if (int.Parse(expiryMonth) == 0 || int.Parse(existsYear) == 0 || (mm > 12 && mm != 77 && mm != 88 && mm != 99))
                 {
                     return;
                 }
@@ -92,7 +92,7 @@ namespace SELVARIA.MagneticStripe
                 int cc = (DateTime.Now.Year) / 100;
                 existsYear = cc + existsYear;
 
-                switch (envdateMM)
+                switch (expiryMonth)
                 {
                     // Month 77 stands for no expiry and is stored as the maximum date, "99991231".
                     case "77": // expiration date does not exist
@@ -100,7 +100,7 @@ namespace SELVARIA.MagneticStripe
                         return;
                     case "88": // expiration date and day are not available.  expiration = existsYear + existsMM + existsDD + 1 month
                         DateTime value;
-                        if (DateTimeExtension.TryParseExact(existsYear + day + "01", "yyyyMMdd", null, DateTimeStyles.None, out value))
+                        if (DateTimeExtension.TryParseExact(existsYear + birthMonth + "01", "yyyyMMdd", null, DateTimeStyles.None, out value))
                         {
                             value = value.AddMonths(1);
                             _fields.Add(AamvaFields.ExpirationDate, value.ToString("yyyyMMdd"));
@@ -110,9 +110,9 @@ namespace SELVARIA.MagneticStripe
                     case "99": // expiration day is not available, use exists day.
                         // For 99 the birth month replaces the expiry month and the birth day is
                         // clamped to that month's length.
-                        envdateDD = DateTimeExtension.ValidateDaysInMonth(existsYear, day, envdateDD);
+                        birthDay = DateTimeExtension.ValidateDaysInMonth(existsYear, birthMonth, birthDay);
 
-                        if (DateTimeExtension.TryParseExact(existsYear + day + envdateDD, "yyyyMMdd", null, DateTimeStyles.None, out value))
+                        if (DateTimeExtension.TryParseExact(existsYear + birthMonth + birthDay, "yyyyMMdd", null, DateTimeStyles.None, out value))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, value.ToString("yyyyMMdd"));
                             return;
@@ -121,9 +121,9 @@ namespace SELVARIA.MagneticStripe
                     default: // normal exp date parse.
                         // Clamps the birth day to the expiry month's length, so a 31st birthday
                         // with expiry in April yields the 30th.
-                        envdateDD = DateTimeExtension.ValidateDaysInMonth(existsYear, envdateMM, envdateDD);
+                        birthDay = DateTimeExtension.ValidateDaysInMonth(existsYear, expiryMonth, birthDay);
 
-                        if (DateTimeExtension.TryParseExact(existsYear + envdateMM + envdateDD, "yyyyMMdd", null, DateTimeStyles.None, out value))
+                        if (DateTimeExtension.TryParseExact(existsYear + expiryMonth + birthDay, "yyyyMMdd", null, DateTimeStyles.None, out value))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, value.ToString("yyyyMMdd"));
                             return;

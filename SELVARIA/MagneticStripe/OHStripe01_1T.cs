@@ -73,27 +73,27 @@ namespace SELVARIA.MagneticStripe
         }
 
         /// <summary>
-        /// After "=" come two year digits and the month code, then four skipped digits, lowY and
-        /// day. ParseBirthdate reads these last three as birth year, birth month and birth day.
+        /// After "=" come two year digits and the month code, then four skipped digits, birthMonth
+        /// and day. ParseBirthdate reads these last three as birth year, birth month and birth day.
         /// </summary>
         protected override void ParseExpirationDate()
         {
             var m = Regex.Match(_track1, @"\^\d{6}\d{1,13}=(\d{2})(\d{2})\d{4}(\d{2})(\d{2})");
             if (m.Success)
             {                
-                var hiY = m.Groups[1].Value;
+                var year = m.Groups[1].Value;
                 var month = m.Groups[2].Value;
-                var lowY = m.Groups[3].Value;
+                var birthMonth = m.Groups[3].Value;
                 var day = m.Groups[4].Value;
                 var intm = int.Parse(month);
 
                 // A 00 month or year pair, or a month above 12 other than 77, 88 and 99, returns
                 // without adding the field to either list.
-                if (int.Parse(month) == 0 || int.Parse(hiY) == 0 || (intm > 12 &&
+                if (int.Parse(month) == 0 || int.Parse(year) == 0 || (intm > 12 &&
                     intm != 77 && intm !=88 && intm != 99)) return;
 
                 // The pair is put in the current century. Read in 2024, "27" becomes "2027".
-                hiY = (DateTime.Now.Year / 100).ToString() + hiY;
+                year = (DateTime.Now.Year / 100).ToString() + year;
                 switch (month)
                 {
                     // Month code 77 stores DateTime.MaxValue, written as "99991231".
@@ -102,9 +102,9 @@ namespace SELVARIA.MagneticStripe
                         return;
                     case "88":
                         DateTime expd1;     
-                        // Uses the year, the lowY pair as month and day 1, then moves the date one
-                        // month on.
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + "01", "yyyyMMdd", 
+                        // Uses the year, the birthMonth pair as month and day 1, then moves the date
+                        // one month on.
+                        if (DateTimeExtension.TryParseExact(year + birthMonth + "01", "yyyyMMdd", 
                                 null, System.Globalization.DateTimeStyles.None , out expd1))
                         {
                             expd1 = expd1.AddMonths(1);
@@ -113,11 +113,11 @@ namespace SELVARIA.MagneticStripe
                         }
                         break;
                     case "99":
-                        // Month code 99 takes the month from the lowY pair and the day from the
-                        // last pair.
-                        day = DateTimeExtension.ValidateDaysInMonth(hiY, lowY, day);
+                        // Month code 99 takes the month from the birthMonth pair and the day from
+                        // the last pair.
+                        day = DateTimeExtension.ValidateDaysInMonth(year, birthMonth, day);
                         DateTime expd2;
-                        if (DateTimeExtension.TryParseExact(hiY + lowY + day, "yyyyMMdd", 
+                        if (DateTimeExtension.TryParseExact(year + birthMonth + day, "yyyyMMdd", 
                                 null, System.Globalization.DateTimeStyles.None, out expd2))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, expd2.ToString("yyyyMMdd"));
@@ -125,10 +125,10 @@ namespace SELVARIA.MagneticStripe
                         }
                         break;
                     default:
-                        day = DateTimeExtension.ValidateDaysInMonth(hiY, month, day);
+                        day = DateTimeExtension.ValidateDaysInMonth(year, month, day);
                         DateTime expd3;
                         // For example, year "2027", month "12" and day "15" give "20271215".
-                        if (DateTimeExtension.TryParseExact(hiY + month + day, "yyyyMMdd", 
+                        if (DateTimeExtension.TryParseExact(year + month + day, "yyyyMMdd", 
                                 null, System.Globalization.DateTimeStyles.None, out expd3))
                         {
                             _fields.Add(AamvaFields.ExpirationDate, expd3.ToString("yyyyMMdd"));
