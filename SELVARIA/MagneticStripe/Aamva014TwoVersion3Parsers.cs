@@ -21,8 +21,8 @@ namespace SELVARIA.MagneticStripe
 
             try
             {
-                // Splitting on '?' leaves a trailing piece after the last sentinel. Line 25 drops
-                // pieces that hold only line breaks, so tracks[0..2] are the first three real
+                // Splitting on '?' leaves a trailing piece after the last sentinel. The Where below
+                // drops pieces that hold only line breaks, so tracks[0..2] are the first three real
                 // tracks.
                 var tracks = Regex.Split(normalizedText, @"\?", RegexOptions.Compiled);
                 tracks = tracks.Where(t => !string.IsNullOrEmpty(t.Replace("\r", "").Replace("\n", ""))).ToArray();
