@@ -103,19 +103,19 @@ namespace SELVARIA.CountrySpecial.Bermuda
                 ParseHeader();
                 CreateDictionary();
                 ParseFields(_elements);
-                var parserResult = new IdentityCardPresenter(_fields);
+                var presenter = new IdentityCardPresenter(_fields);
 
                 // Only cards whose parsed CountryCode is "BMU" are accepted; a missing key throws
                 // and ends with a null result.
-                return _fields["CountryCode"] != "BMU" ? null : new ParserResult(parserResult, _fields.Keys.ToArray(), _failed.ToArray());
+                return _fields["CountryCode"] != "BMU" ? null : new ParserResult(presenter, _fields.Keys.ToArray(), _failed.ToArray());
             }
             catch (ParserException pe)
             {
                 Error(indentLevel, pe);
             }
-            catch (Exception polaEx)
+            catch (Exception ex)
             {
-                Error(indentLevel, polaEx);
+                Error(indentLevel, ex);
             }
             return null;
         }
@@ -190,13 +190,13 @@ namespace SELVARIA.CountrySpecial.Bermuda
                 if (m.Success)
                 {
                     var dd = Format(m.Groups["dd"].Value);
-                    var mm = m.Groups["mmm"].Value;
+                    var mmm = m.Groups["mmm"].Value;
                     var yyyy = m.Groups["yyyy"].Value;
 
                     // An unknown month abbreviation throws KeyNotFoundException, which makes Parse
                     // return null.
-                    var mmm = _months[mm.ToUpperInvariant()];
-                    value = yyyy + mmm + dd;
+                    var mm = _months[mmm.ToUpperInvariant()];
+                    value = yyyy + mm + dd;
                 }
             }
 
