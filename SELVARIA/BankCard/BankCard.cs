@@ -86,7 +86,7 @@ namespace SELVARIA.BankCard
                 _fields.Add(AamvaFields.LastName, lastName);
                 // The month is written from the original two-character text so that it keeps its
                 // leading zero. For example, 2025, "05" and 31 give "20250531".
-                _fields.Add(AamvaFields.ExpirationDate, string.Format(string.Format(@"{0}{1}{2}", yearNumber, licenseMonth, day)));
+                _fields.Add(AamvaFields.ExpirationDate, string.Format(@"{0}{1}{2}", yearNumber, licenseMonth, day));
                 _fields.Add(AamvaFields.LicenseNumber, pan.Value);
                 _fields.Add("DTYPE", "CC");
                 // The IIN is the six-digit prefix that PrimaryAccountNumber builds as "member". It
@@ -206,7 +206,7 @@ namespace SELVARIA.BankCard
 
 				_fields.Add(AamvaFields.FirstName, firstName);
 				_fields.Add(AamvaFields.LastName, lastName);
-                _fields.Add(AamvaFields.ExpirationDate, string.Format(string.Format(@"{0}{1}{2}", yearNumber, licenseMonth, day)));
+                _fields.Add(AamvaFields.ExpirationDate, string.Format(@"{0}{1}{2}", yearNumber, licenseMonth, day));
 				_fields.Add(AamvaFields.LicenseNumber, pan.Value);
                 _fields.Add("DTYPE", "CC");
 				if (!string.IsNullOrWhiteSpace(pan.IssuerIdentifierNumber))
