@@ -51,12 +51,12 @@ namespace SELVARIA.UICommands
         /// </summary>
         private bool isCompareReader(Reader reader)
         {
-            bool f = reader.PortName.CompareTo(string.Empty) != 0;
-            bool n = reader.DisplayName.CompareTo(UICommands_Resources._2D_Barcode_Scanner) == 0;
-            bool v = cfg.BarcodeDevice.CompareTo(cfg.ReadingDevice) == 0;
+            bool hasPort = reader.PortName.CompareTo(string.Empty) != 0;
+            bool isBarcodeScanner = reader.DisplayName.CompareTo(UICommands_Resources._2D_Barcode_Scanner) == 0;
+            bool samePorts = cfg.BarcodeDevice.CompareTo(cfg.ReadingDevice) == 0;
 
-            bool j = cfg.BarcodeDevice == string.Empty || cfg.ReadingDevice == string.Empty;
-            return !(f && n && v) || j;
+            bool anyPortUnset = cfg.BarcodeDevice == string.Empty || cfg.ReadingDevice == string.Empty;
+            return !(hasPort && isBarcodeScanner && samePorts) || anyPortUnset;
         }
 
 
