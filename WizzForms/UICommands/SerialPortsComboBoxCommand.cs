@@ -22,7 +22,7 @@ namespace SELVARIA.UICommands
     {   
         private WorkItem _wi;
         private Reader _reader;
-        private string COM_Eseek;
+        private string _eseekPort;
         
         private MainWorkItemBaseSettings cfg = MainWorkItemBaseSettings.Default;
 
@@ -77,16 +77,16 @@ namespace SELVARIA.UICommands
                 bool firstDeviceSearch = cfg.BarcodeDevice == string.Empty && cfg.ReadingDevice == string.Empty;
                 if (DefaultItem == null && firstDeviceSearch)
                 {
-                    string Eseek_COM_port = NewEseekDevice();
-                    if (Eseek_COM_port != String.Empty)
-                        if (MessageBox.Show("ESeek scanner/reader has been found on COM-Port #" + Eseek_COM_port.Replace("COM", "") + 
+                    string eseekPort = FindEseekPort();
+                    if (eseekPort != String.Empty)
+                        if (MessageBox.Show("ESeek scanner/reader has been found on COM-Port #" + eseekPort.Replace("COM", "") + 
                             ". Would you like to use this device ? ", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             // If the probed port is not among availablePorts, DefaultItem stays
                             // null even though PortName is set.
-                            var comp = availablePorts.FirstOrDefault(info => info.Name == Eseek_COM_port);
+                            var comp = availablePorts.FirstOrDefault(info => info.Name == eseekPort);
                             DefaultItem = comp;
-                            _reader.PortName = Eseek_COM_port;
+                            _reader.PortName = eseekPort;
                             // Firing Initialize lets the device layer reopen the reader on the new
                             // port.
                             _wi.EventTopics["event://Device/Initialize"].Fire(this, new DataEventArgs<Reader>(_reader), _wi, PublicationScope.WorkItem);
@@ -146,9 +146,9 @@ namespace SELVARIA.UICommands
         /// Probes every port not already set for a device, one thread per port, and returns the
         /// last port that answered or empty.
         /// </summary>
-        private string NewEseekDevice()
+        private string FindEseekPort()
         {
-            COM_Eseek = String.Empty;
+            _eseekPort = String.Empty;
             List<string> ports = SerialPort.GetPortNames().ToList();
             if (ports.Contains(cfg.ReadingDevice))
                 ports.Remove(cfg.ReadingDevice);
@@ -167,16 +167,16 @@ namespace SELVARIA.UICommands
                     ReceiverPerem[j].Start(ports.ElementAt(j));
                 }
                 // Waits for every probe to answer or time out, so a late reply is not missed and
-                // no probe still holds its port or writes COM_Eseek afterwards.
+                // no probe still holds its port or writes _eseekPort afterwards.
                 foreach (Thread receiver in ReceiverPerem)
                     receiver.Join();
             }
             catch (Exception ex)
             {
-                COM_Eseek = String.Empty;
+                _eseekPort = String.Empty;
             }
 
-            return COM_Eseek;
+            return _eseekPort;
 
         }
 
@@ -227,7 +227,7 @@ namespace SELVARIA.UICommands
                 return;
             }
             // Several threads can write this field; whichever writes last wins.
-            COM_Eseek = port;
+            _eseekPort = port;
             if (serialPort1.IsOpen)
                 serialPort1.Close();
         }
