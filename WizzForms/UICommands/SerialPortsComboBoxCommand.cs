@@ -154,22 +154,22 @@ namespace SELVARIA.UICommands
                 ports.Remove(cfg.ReadingDevice);
             if (ports.Contains(cfg.BarcodeDevice))
                 ports.Remove(cfg.BarcodeDevice);
-            int PortCOUNT = ports.Count;
+            int portCount = ports.Count;
             // With no spare ports, no threads start and the result is empty after the wait.
-            Thread[] ReceiverPerem = new Thread[PortCOUNT];
+            Thread[] probes = new Thread[portCount];
             try
             {
-                for (int j = 0; j < PortCOUNT; j++)
+                for (int j = 0; j < portCount; j++)
                 {
-                    ReceiverPerem[j] = new Thread(new ParameterizedThreadStart(Resiver));
-                    ReceiverPerem[j].Name = "Thr" + j.ToString();
+                    probes[j] = new Thread(new ParameterizedThreadStart(ProbePort));
+                    probes[j].Name = "Thr" + j.ToString();
                     
-                    ReceiverPerem[j].Start(ports.ElementAt(j));
+                    probes[j].Start(ports.ElementAt(j));
                 }
                 // Waits for every probe to answer or time out, so a late reply is not missed and
                 // no probe still holds its port or writes _eseekPort afterwards.
-                foreach (Thread receiver in ReceiverPerem)
-                    receiver.Join();
+                foreach (Thread probe in probes)
+                    probe.Join();
             }
             catch (Exception ex)
             {
@@ -184,20 +184,20 @@ namespace SELVARIA.UICommands
         /// Opens the port at 9600 8N1, sends a framed SERIAL query, and records the port if two
         /// characters come back within the 500 ms read timeout.
         /// </summary>
-        private void Resiver(object arg)
+        private void ProbePort(object arg)
         {                        
             string port = arg.ToString();
 
-            SerialPort serialPort1 = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
+            SerialPort serialPort = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
             bool fail = false;
             try
             {
-                serialPort1.ReadTimeout = 500;
-                serialPort1.WriteTimeout = 500;
-                serialPort1.Open();
-                char ch = (char)0x01;
-                char ch4 = (char)0x04;
-                serialPort1.WriteLine(ch.ToString() + "<SERIAL:>" + ch4.ToString());
+                serialPort.ReadTimeout = 500;
+                serialPort.WriteTimeout = 500;
+                serialPort.Open();
+                char soh = (char)0x01;
+                char eot = (char)0x04;
+                serialPort.WriteLine(soh.ToString() + "<SERIAL:>" + eot.ToString());
             }
             catch (TimeoutException TE)
             {
@@ -209,27 +209,27 @@ namespace SELVARIA.UICommands
             }
             if (fail)
             {
-                if (serialPort1.IsOpen)
-                    serialPort1.Close();
+                if (serialPort.IsOpen)
+                    serialPort.Close();
                 return;
             }
             string InputData = "";
                                
             try
             {
-                InputData += ((char)serialPort1.ReadChar()).ToString();
-                InputData += ((char)serialPort1.ReadChar()).ToString();
+                InputData += ((char)serialPort.ReadChar()).ToString();
+                InputData += ((char)serialPort.ReadChar()).ToString();
             }
             catch (Exception e)
             {
-                if (serialPort1.IsOpen)
-                    serialPort1.Close();
+                if (serialPort.IsOpen)
+                    serialPort.Close();
                 return;
             }
             // Several threads can write this field; whichever writes last wins.
             _eseekPort = port;
-            if (serialPort1.IsOpen)
-                serialPort1.Close();
+            if (serialPort.IsOpen)
+                serialPort.Close();
         }
         
     }
