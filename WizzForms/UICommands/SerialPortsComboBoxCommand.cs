@@ -84,8 +84,7 @@ namespace SELVARIA.UICommands
                         {
                             // If the probed port is not among availablePorts, DefaultItem stays
                             // null even though PortName is set.
-                            var comp = availablePorts.FirstOrDefault(info => info.Name == eseekPort);
-                            DefaultItem = comp;
+                            DefaultItem = availablePorts.FirstOrDefault(info => info.Name == eseekPort);
                             _reader.PortName = eseekPort;
                             // Firing Initialize lets the device layer reopen the reader on the new
                             // port.
