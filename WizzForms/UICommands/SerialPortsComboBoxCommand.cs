@@ -108,22 +108,22 @@ namespace SELVARIA.UICommands
             if (string.IsNullOrEmpty(item.Name))
                 return true;
 
-            int exitcode = 0;
+            int readerNumber = 0;
 
             if (_reader.Equals(Reader.BarcodeScanner) && item.Name.Equals(Reader.MagneticStripeReader.PortName))
             {
-                // The code passed into the message is 2 when the stripe reader owns the port and 1
+                // The number passed into the message is 2 when the stripe reader owns the port and 1
                 // when the barcode scanner does.
-                exitcode = 2;
+                readerNumber = 2;
             }
             if (_reader.Equals(Reader.MagneticStripeReader) && item.Name.Equals(Reader.BarcodeScanner.PortName))
             {
-                exitcode = 1;
+                readerNumber = 1;
             }
 
-            if (exitcode != 0)
+            if (readerNumber != 0)
             {
-                MessageBox.Show(string.Format(Properties.Resources.DuplicatePortSelection, exitcode), "WizzForms: COM-port selection error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(string.Format(Properties.Resources.DuplicatePortSelection, readerNumber), "WizzForms: COM-port selection error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
 
