@@ -340,12 +340,12 @@ namespace SELVARIA.MainWorkItemBase
 
 
 
-                ToolStripMenuItem dew = menuItem as ToolStripMenuItem;
+                ToolStripMenuItem subMenu = menuItem as ToolStripMenuItem;
 
-                if (dew != null)
+                if (subMenu != null)
                 {
 
-                    RefreshMenuItem(dew);
+                    RefreshMenuItem(subMenu);
 
                 }
 
