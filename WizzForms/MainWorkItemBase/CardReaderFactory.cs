@@ -58,10 +58,10 @@ namespace SELVARIA.MainWorkItemBase
             return null;
         }
 
-        public static global::Shared.CardReader CreateReader(eReader key, Action<object> DataLoaded)
+        public static global::Shared.CardReader CreateReader(eReader key, Action<object> dataLoaded)
         {
-            var _dllName = ReaderCoresponding[key].Key;
-            var _typeName = ReaderCoresponding[key].Value;
+            var assemblyName = ReaderCoresponding[key].Key;
+            var typeName = ReaderCoresponding[key].Value;
 
             global::Shared.CardReader reader = null;
             try
@@ -69,18 +69,18 @@ namespace SELVARIA.MainWorkItemBase
                 // Loads the reader by name at runtime, so the assembly has to be resolvable next
                 // to the application. Load or activation failures are logged, and the method
                 // returns null.
-                var _type = Activator.CreateInstance(Assembly.Load(_dllName).GetType(_typeName));
-                if(_type != null)
+                var instance = Activator.CreateInstance(Assembly.Load(assemblyName).GetType(typeName));
+                if(instance != null)
                 {
-                    Console.WriteLine(_type.ToString());
+                    Console.WriteLine(instance.ToString());
                 }
                 else
                 {
-                    Console.WriteLine(_typeName + " = Null");
+                    Console.WriteLine(typeName + " = Null");
                 }
                 // If the loaded type is not a CardReader, this cast throws, and the catch block
                 // returns null.
-                reader = (global::Shared.CardReader)_type;
+                reader = (global::Shared.CardReader)instance;
                 // A Regula reader that comes up disabled is discarded. Other readers are enabled
                 // below whatever their starting state.
                 if (key == eReader.RegulaReader && reader != null && !reader.Enabled)
@@ -92,10 +92,10 @@ namespace SELVARIA.MainWorkItemBase
                 if (reader != null)
                 { 
                     // The Loaded handler is attached before Enabled is set, so data arriving as
-                    // soon as the reader is enabled still reaches DataLoaded.
+                    // soon as the reader is enabled still reaches dataLoaded.
                     reader.Loaded += new global::Shared.CardReader.LoadedEventHandler(data =>
                     { 
-                        DataLoaded.Invoke(data);
+                        dataLoaded.Invoke(data);
                     }); 
                     reader.Enabled = true; 
                 }                
