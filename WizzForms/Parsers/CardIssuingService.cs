@@ -181,12 +181,12 @@ namespace SELVARIA.Parsers
             return normalizedData;
         }
 
-        private string NormalizeData(string rowData, string surname, string name)
+        private string NormalizeData(string rawData, string surname, string name)
         {
             // Only reached when the precheck found exactly three caret-separated fields, so index
             // 2 always exists. For "%B123^DOE JOHN^2501" the result is "%B123^DOE/JOHN^2501".
-            string[] _arrey = rowData.Split('^');
-            return _arrey[0] + "^" + surname + "/" + name + "^" + _arrey[2];
+            string[] fields = rawData.Split('^');
+            return fields[0] + "^" + surname + "/" + name + "^" + fields[2];
         }
 
         /// <summary>
@@ -194,26 +194,26 @@ namespace SELVARIA.Parsers
         /// has no slash in the name field. Such input gets its name field rewritten with a slash
         /// before parsing.
         /// </summary>
-        private bool FirstCheckingCreditCardForSpace(string rowData)
+        private bool FirstCheckingCreditCardForSpace(string rawData)
         {
-            if(string.IsNullOrEmpty(rowData))
+            if(string.IsNullOrEmpty(rawData))
             {
                 return false;
             }
-            if(rowData.Length < 2)
+            if(rawData.Length < 2)
             {
                 return false;
             }
-            if(!rowData.StartsWith("%B"))
+            if(!rawData.StartsWith("%B"))
             {
                 return false;
             }
-            var _arrey = rowData.Split('^');
-            if(_arrey.Length != 3)
+            var fields = rawData.Split('^');
+            if(fields.Length != 3)
             {
                 return false;
             }
-            return !_arrey[1].Contains("/");
+            return !fields[1].Contains("/");
         }
     }
 }
