@@ -33,10 +33,10 @@ namespace SELVARIA.UICommands
                 var item = new ToolStripMenuItemEx(command);
                 // Keeps the dropdown open after an item is clicked, so the user can flip several
                 // toggles in a row.
-                item.DropDown.Closing += (o, t) =>
+                item.DropDown.Closing += (sender, e) =>
                 {
-                    if (t.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
-                        t.Cancel = true;
+                    if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
+                        e.Cancel = true;
                 };
                 foreach (var c in command.Items)
                 {

@@ -21,7 +21,7 @@ namespace DalviVia.Services.DeviceHub
             _interprocessCommunicationService = interprocessCommunicationService;
             _dataLoaded = dataLoaded;
             // Each pipe message is handled through ProcessMessage, which reports its own failures.
-            _interprocessCommunicationService.MessageReceived += (sender, b) => { ProcessMessage(b.Data); };
+            _interprocessCommunicationService.MessageReceived += (sender, e) => { ProcessMessage(e.Data); };
         }
 
         /// <summary>
