@@ -34,11 +34,11 @@ namespace SELVARIA.UICommands
         {
             // The dialog opens with the current delay, and the setting changes only when it closes
             // with OK.
-            SetNumber set = new SetNumber(cfg.DelayReady);
-            set.Owner = _wi.Services.Get<Form>();
-            if (set.ShowDialog() == DialogResult.OK)
+            SetNumber dialog = new SetNumber(cfg.DelayReady);
+            dialog.Owner = _wi.Services.Get<Form>();
+            if (dialog.ShowDialog() == DialogResult.OK)
             {
-                cfg.DelayReady = set.Number;
+                cfg.DelayReady = dialog.Number;
                 cfg.Save(true);
             }
         }
