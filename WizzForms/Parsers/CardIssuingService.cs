@@ -45,7 +45,7 @@ namespace SELVARIA.Parsers
             var stringData = data as string;
             if(stringData != null)
             {
-                string normalizedData = PreHandleTextRowDataForCrdCards(stringData);
+                string normalizedData = PreHandleTextRawDataForCreditCards(stringData);
                 Process(normalizedData);
             }
 
@@ -152,7 +152,7 @@ namespace SELVARIA.Parsers
         /// Any failure in the name rewrite is swallowed, and the original text is returned so
         /// parsing still runs.
         /// </summary>
-        private string PreHandleTextRowDataForCrdCards(string text)
+        private string PreHandleTextRawDataForCreditCards(string text)
         {
             string normalizedData = text;
 
