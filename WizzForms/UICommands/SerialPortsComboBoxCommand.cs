@@ -22,7 +22,7 @@ namespace SELVARIA.UICommands
     {   
         private WorkItem _wi;
         private Reader _reader;
-        private string COM_Eseek;
+        private string _eseekPort;
         
         private MainWorkItemBaseSettings cfg = MainWorkItemBaseSettings.Default;
 
@@ -51,12 +51,12 @@ namespace SELVARIA.UICommands
         /// </summary>
         private bool isCompareReader(Reader reader)
         {
-            bool f = reader.PortName.CompareTo(string.Empty) != 0;
-            bool n = reader.DisplayName.CompareTo(UICommands_Resources._2D_Barcode_Scanner) == 0;
-            bool v = cfg.BarcodeDevice.CompareTo(cfg.ReadingDevice) == 0;
+            bool hasPort = reader.PortName.CompareTo(string.Empty) != 0;
+            bool isBarcodeScanner = reader.DisplayName.CompareTo(UICommands_Resources._2D_Barcode_Scanner) == 0;
+            bool samePorts = cfg.BarcodeDevice.CompareTo(cfg.ReadingDevice) == 0;
 
-            bool j = cfg.BarcodeDevice == string.Empty || cfg.ReadingDevice == string.Empty;
-            return !(f && n && v) || j;
+            bool anyPortUnset = cfg.BarcodeDevice == string.Empty || cfg.ReadingDevice == string.Empty;
+            return !(hasPort && isBarcodeScanner && samePorts) || anyPortUnset;
         }
 
 
@@ -77,16 +77,15 @@ namespace SELVARIA.UICommands
                 bool firstDeviceSearch = cfg.BarcodeDevice == string.Empty && cfg.ReadingDevice == string.Empty;
                 if (DefaultItem == null && firstDeviceSearch)
                 {
-                    string Eseek_COM_port = NewEseekDevice();
-                    if (Eseek_COM_port != String.Empty)
-                        if (MessageBox.Show("ESeek scanner/reader has been found on COM-Port #" + Eseek_COM_port.Replace("COM", "") + 
+                    string eseekPort = FindEseekPort();
+                    if (eseekPort != String.Empty)
+                        if (MessageBox.Show("ESeek scanner/reader has been found on COM-Port #" + eseekPort.Replace("COM", "") + 
                             ". Would you like to use this device ? ", "", MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
                             // If the probed port is not among availablePorts, DefaultItem stays
                             // null even though PortName is set.
-                            var comp = availablePorts.FirstOrDefault(info => info.Name == Eseek_COM_port);
-                            DefaultItem = comp;
-                            _reader.PortName = Eseek_COM_port;
+                            DefaultItem = availablePorts.FirstOrDefault(info => info.Name == eseekPort);
+                            _reader.PortName = eseekPort;
                             // Firing Initialize lets the device layer reopen the reader on the new
                             // port.
                             _wi.EventTopics["event://Device/Initialize"].Fire(this, new DataEventArgs<Reader>(_reader), _wi, PublicationScope.WorkItem);
@@ -109,22 +108,22 @@ namespace SELVARIA.UICommands
             if (string.IsNullOrEmpty(item.Name))
                 return true;
 
-            int exitcode = 0;
+            int readerNumber = 0;
 
             if (_reader.Equals(Reader.BarcodeScanner) && item.Name.Equals(Reader.MagneticStripeReader.PortName))
             {
-                // The code passed into the message is 2 when the stripe reader owns the port and 1
+                // The number passed into the message is 2 when the stripe reader owns the port and 1
                 // when the barcode scanner does.
-                exitcode = 2;
+                readerNumber = 2;
             }
             if (_reader.Equals(Reader.MagneticStripeReader) && item.Name.Equals(Reader.BarcodeScanner.PortName))
             {
-                exitcode = 1;
+                readerNumber = 1;
             }
 
-            if (exitcode != 0)
+            if (readerNumber != 0)
             {
-                MessageBox.Show(string.Format(Properties.Resources.DuplicatePortSelection, exitcode), "WizzForms: COM-port selection error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(string.Format(Properties.Resources.DuplicatePortSelection, readerNumber), "WizzForms: COM-port selection error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
 
@@ -146,37 +145,37 @@ namespace SELVARIA.UICommands
         /// Probes every port not already set for a device, one thread per port, and returns the
         /// last port that answered or empty.
         /// </summary>
-        private string NewEseekDevice()
+        private string FindEseekPort()
         {
-            COM_Eseek = String.Empty;
+            _eseekPort = String.Empty;
             List<string> ports = SerialPort.GetPortNames().ToList();
             if (ports.Contains(cfg.ReadingDevice))
                 ports.Remove(cfg.ReadingDevice);
             if (ports.Contains(cfg.BarcodeDevice))
                 ports.Remove(cfg.BarcodeDevice);
-            int PortCOUNT = ports.Count;
+            int portCount = ports.Count;
             // With no spare ports, no threads start and the result is empty after the wait.
-            Thread[] ReceiverPerem = new Thread[PortCOUNT];
+            Thread[] probes = new Thread[portCount];
             try
             {
-                for (int j = 0; j < PortCOUNT; j++)
+                for (int j = 0; j < portCount; j++)
                 {
-                    ReceiverPerem[j] = new Thread(new ParameterizedThreadStart(Resiver));
-                    ReceiverPerem[j].Name = "Thr" + j.ToString();
+                    probes[j] = new Thread(new ParameterizedThreadStart(ProbePort));
+                    probes[j].Name = "Thr" + j.ToString();
                     
-                    ReceiverPerem[j].Start(ports.ElementAt(j));
+                    probes[j].Start(ports.ElementAt(j));
                 }
                 // Waits for every probe to answer or time out, so a late reply is not missed and
-                // no probe still holds its port or writes COM_Eseek afterwards.
-                foreach (Thread receiver in ReceiverPerem)
-                    receiver.Join();
+                // no probe still holds its port or writes _eseekPort afterwards.
+                foreach (Thread probe in probes)
+                    probe.Join();
             }
             catch (Exception ex)
             {
-                COM_Eseek = String.Empty;
+                _eseekPort = String.Empty;
             }
 
-            return COM_Eseek;
+            return _eseekPort;
 
         }
 
@@ -184,20 +183,20 @@ namespace SELVARIA.UICommands
         /// Opens the port at 9600 8N1, sends a framed SERIAL query, and records the port if two
         /// characters come back within the 500 ms read timeout.
         /// </summary>
-        private void Resiver(object arg)
+        private void ProbePort(object arg)
         {                        
             string port = arg.ToString();
 
-            SerialPort serialPort1 = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
+            SerialPort serialPort = new SerialPort(port, 9600, Parity.None, 8, StopBits.One);
             bool fail = false;
             try
             {
-                serialPort1.ReadTimeout = 500;
-                serialPort1.WriteTimeout = 500;
-                serialPort1.Open();
-                char ch = (char)0x01;
-                char ch4 = (char)0x04;
-                serialPort1.WriteLine(ch.ToString() + "<SERIAL:>" + ch4.ToString());
+                serialPort.ReadTimeout = 500;
+                serialPort.WriteTimeout = 500;
+                serialPort.Open();
+                char soh = (char)0x01;
+                char eot = (char)0x04;
+                serialPort.WriteLine(soh.ToString() + "<SERIAL:>" + eot.ToString());
             }
             catch (TimeoutException TE)
             {
@@ -209,27 +208,27 @@ namespace SELVARIA.UICommands
             }
             if (fail)
             {
-                if (serialPort1.IsOpen)
-                    serialPort1.Close();
+                if (serialPort.IsOpen)
+                    serialPort.Close();
                 return;
             }
             string InputData = "";
                                
             try
             {
-                InputData += ((char)serialPort1.ReadChar()).ToString();
-                InputData += ((char)serialPort1.ReadChar()).ToString();
+                InputData += ((char)serialPort.ReadChar()).ToString();
+                InputData += ((char)serialPort.ReadChar()).ToString();
             }
             catch (Exception e)
             {
-                if (serialPort1.IsOpen)
-                    serialPort1.Close();
+                if (serialPort.IsOpen)
+                    serialPort.Close();
                 return;
             }
             // Several threads can write this field; whichever writes last wins.
-            COM_Eseek = port;
-            if (serialPort1.IsOpen)
-                serialPort1.Close();
+            _eseekPort = port;
+            if (serialPort.IsOpen)
+                serialPort.Close();
         }
         
     }
