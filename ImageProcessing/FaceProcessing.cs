@@ -16,14 +16,14 @@ namespace ImageProcessing
         [HandleProcessCorruptedStateExceptions]
         internal void CaptureFaceAndSaveIfOk(DataHelper data)
         {
-            bool val = false;
+            bool saved = false;
 
             try
             {
                 using (FaceMasterWrapper wrapper = new FaceMasterWrapper())
                 {
                     // False means no face was found and nothing was saved.
-                    val = wrapper.RecognizeFaceImage(data.pathIN, data.pathOUT);
+                    saved = wrapper.RecognizeFaceImage(data.pathIN, data.pathOUT);
                 }
             }
             catch (Exception e)
@@ -42,7 +42,7 @@ namespace ImageProcessing
                 return;
             }
             
-            if (val)
+            if (saved)
             {
                 ImageSaver.ShowNotification("Image Face with name " + data.pathOUT + " has been saved.", "Scan face completed");
             }
