@@ -175,7 +175,7 @@ namespace ImageProcessing
         /// Handler for OK. The button's DialogResult closes the dialog after this runs, and Cancel
         /// saves nothing.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void OkButton_Click(object sender, EventArgs e)
         {
             string format = this.TemplateConstructor[TypeField.Format];
             if (format != ExternalConfig.TypeSaveFormat)
@@ -353,7 +353,7 @@ namespace ImageProcessing
             this.OkButton.TabIndex = 7;
             this.OkButton.Text = "OK";
             this.OkButton.UseVisualStyleBackColor = true;
-            this.OkButton.Click += new System.EventHandler(this.button1_Click);
+            this.OkButton.Click += new System.EventHandler(this.OkButton_Click);
             // 
             // button2
             // 
