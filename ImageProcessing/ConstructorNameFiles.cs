@@ -46,11 +46,11 @@ namespace ImageProcessing
             comboBox4.SelectedItem = this.TemplateConstructor[TypeField.Separator2];
             comboBox5.SelectedItem = this.TemplateConstructor[TypeField.Text3];
 
-            // The type list has to be filled before GetKey. Until then GetKey finds no match and
+            // The type list has to be filled before GetLabel. Until then GetLabel finds no match and
             // no file type gets selected.
             this.TemplateHandler.InitialTransformTypeFile();        
 
-            comboFileType.SelectedItem = this.TemplateHandler.GetKey(ExternalConfig.TypeSaveFormat);          
+            comboFileType.SelectedItem = this.TemplateHandler.GetLabel(ExternalConfig.TypeSaveFormat);          
         }
 
         Dictionary<TypeField, string> TemplateConstructor;
@@ -97,7 +97,7 @@ namespace ImageProcessing
             string item = (string)((ComboBox)sender).SelectedItem;
             // The label is mapped back to its extension, for example ".*jpg(progressive)" to
             // ".pjpg".
-            this.TemplateConstructor[TypeField.Format] = this.TemplateHandler.GetValue(item);
+            this.TemplateConstructor[TypeField.Format] = this.TemplateHandler.GetExtension(item);
             this.RefreshTempateString();
         }
 

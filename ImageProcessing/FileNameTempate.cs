@@ -204,16 +204,16 @@ namespace ImageProcessing
         }
         
         /// <summary>
-        /// Extension to label lookup, returning an empty string when nothing matches. GetValue is
+        /// Extension to label lookup, returning an empty string when nothing matches. GetExtension is
         /// the reverse.
         /// </summary>
-        public string GetKey(string key) 
+        public string GetLabel(string extension) 
         { 
             var result = string.Empty;
             
             foreach (var item in this.TransformType)
             {
-                if (item.Key == key)
+                if (item.Key == extension)
                 {
                     result = item.Value;
                     break;
@@ -223,13 +223,13 @@ namespace ImageProcessing
             return result;
         }
 
-        public string GetValue(string val)
+        public string GetExtension(string label)
         {
             var result = string.Empty;
 
             foreach (var item in this.TransformType)
             {
-                if (item.Value == val)
+                if (item.Value == label)
                 {
                     result = item.Key;
                     break;
