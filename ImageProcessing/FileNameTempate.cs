@@ -190,17 +190,11 @@ namespace ImageProcessing
         /// </summary>
         public void InitialTransformTypeFile() 
         {
-            var ItemjpgType = new KeyValuePair<string, string>(".jpg", ".*jpg(standart)");
-            var ItemjpgpType = new KeyValuePair<string, string>(".pjpg", ".*jpg(progressive)");
-            var ItempngType = new KeyValuePair<string, string>(".png", ".*png");
-            var ItembmpType = new KeyValuePair<string, string>(".bmp", ".*bmp");
-            var ItemtiffType = new KeyValuePair<string, string>(".tiff", ".*tiff");
-
-            this.TransformType.Add(ItemjpgType);
-            this.TransformType.Add(ItemjpgpType);
-            this.TransformType.Add(ItempngType);
-            this.TransformType.Add(ItembmpType);
-            this.TransformType.Add(ItemtiffType);
+            this.TransformType.Add(new KeyValuePair<string, string>(".jpg", ".*jpg(standart)"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".pjpg", ".*jpg(progressive)"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".png", ".*png"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".bmp", ".*bmp"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".tiff", ".*tiff"));
         }
         
         /// <summary>
