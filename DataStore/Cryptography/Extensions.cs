@@ -59,16 +59,16 @@ namespace DataStore.Cryptography
                     provider.IV = Convert.FromBase64String(Resources.Second);
                     //Encrypt the input stream
                     var encryptor = provider.CreateEncryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream())
+                    using (var memoryStream = new MemoryStream())
                     {
-                        using (var crystream = new CryptoStream(memousr, encryptor, CryptoStreamMode.Write))
-                        using (var writer = new StreamWriter(crystream))
+                        using (var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
+                        using (var writer = new StreamWriter(cryptoStream))
                         {
                             string result1 = text.ToHexadecimal();
                             writer.Write(string.Format("{0}{1}", Resources.CodeSequence, result1));
                         }
 
-                        result = memousr.ToArray();
+                        result = memoryStream.ToArray();
                     }
                 }
                 return Convert.ToBase64String(result);
@@ -100,9 +100,9 @@ namespace DataStore.Cryptography
                     provider.Key = Convert.FromBase64String(Resources.First);
                     provider.IV = Convert.FromBase64String(Resources.Second);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream(raw))
-                    using (var crystream = new CryptoStream(memousr, decryptor, CryptoStreamMode.Read))
-                    using (var reader = new StreamReader(crystream))
+                    using (var memoryStream = new MemoryStream(raw))
+                    using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(cryptoStream))
                     {
                         string result = reader.ReadToEnd();
                         sret = result.StartsWith(Resources.CodeSequence) ? result.Replace(Resources.CodeSequence, string.Empty).FromHexadecimal() : text;
@@ -130,9 +130,9 @@ namespace DataStore.Cryptography
                     provider.Key = Convert.FromBase64String(Resources.First);
                     provider.IV = Convert.FromBase64String(Resources.Second);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream(raw))
-                    using (var crystream = new CryptoStream(memousr, decryptor, CryptoStreamMode.Read))
-                    using (var reader = new StreamReader(crystream))
+                    using (var memoryStream = new MemoryStream(raw))
+                    using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(cryptoStream))
                     {
                         result = reader.ReadToEnd().StartsWith(Resources.CodeSequence);
                     }
