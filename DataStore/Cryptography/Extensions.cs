@@ -64,8 +64,7 @@ namespace DataStore.Cryptography
                         using (var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
                         using (var writer = new StreamWriter(cryptoStream))
                         {
-                            string result1 = text.ToHexadecimal();
-                            writer.Write(string.Format("{0}{1}", Resources.CodeSequence, result1));
+                            writer.Write(string.Format("{0}{1}", Resources.CodeSequence, text.ToHexadecimal()));
                         }
 
                         result = memoryStream.ToArray();
