@@ -55,8 +55,8 @@ namespace DataStore.Cryptography
             {
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     //Encrypt the input stream
                     var encryptor = provider.CreateEncryptor(provider.Key, provider.IV);
                     using (var memoryStream = new MemoryStream())
@@ -96,8 +96,8 @@ namespace DataStore.Cryptography
                 string sret;
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
                     using (var memoryStream = new MemoryStream(raw))
                     using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
@@ -126,8 +126,8 @@ namespace DataStore.Cryptography
 
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
                     using (var memoryStream = new MemoryStream(raw))
                     using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))

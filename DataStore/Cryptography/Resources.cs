@@ -4,8 +4,8 @@ namespace DataStore.Cryptography
 {
     public class Resources
     {
-        internal const string First = "<BASE64_ENCRYPTION_KEY>";
-        internal const string Second = "<BASE64_ENCRYPTION_IV>";
+        internal const string Key = "<BASE64_ENCRYPTION_KEY>";
+        internal const string IV = "<BASE64_ENCRYPTION_IV>";
         internal const string CodeSequence = "cryptocode.";
     } 
 }
