@@ -11,7 +11,7 @@ namespace DataStore.CsvImport
     /// </summary>
     public class CustomCsv
     {
-        private static readonly string FilePatternScv = "";
+        private static readonly string FilePatternCsv = "";
         private const string FieldTimeScan = "\"Scan Date time\"";
         private const string FieldFullName = "\"Full Name\"";
         private const string FieldFirstName = "\"First Name\"";
@@ -43,7 +43,7 @@ namespace DataStore.CsvImport
         {
             //Init path to pattern file:
             var directoryRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Nautilus", "WizzForms");
-            FilePatternScv = Path.Combine(directoryRoot, "CustomFormatForCsv.txt");
+            FilePatternCsv = Path.Combine(directoryRoot, "CustomFormatForCsv.txt");
             //Delete old pattern file
             var oldPath = Path.Combine(directoryRoot, "CustomCsv.txt");
             if (File.Exists(oldPath))
@@ -62,11 +62,11 @@ namespace DataStore.CsvImport
         /// </summary>
         private static void CheckDefaultFile()
         {
-            if (!File.Exists(FilePatternScv))
+            if (!File.Exists(FilePatternCsv))
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(FilePatternScv));
+                Directory.CreateDirectory(Path.GetDirectoryName(FilePatternCsv));
                 var str = "\"Scan Date time\",\"Full Name\",\"First Name\",\"Middle Name\",\"Last Name\",\"IIN\",\"Birthdate\",\"ID Number\",\"Expiration Date\",\"Age\",\"Eyes Color\",\"Height\",\"Weight\",\"Gender\",\"Hair Color\",\"Middle Initial\",\"Class Of Drivers License\",\"Country\",\"City\",\"Address\",\"Postal Code\",\"Issued By\",\"Issue Date\",\"Jurisdiction Code\"";
-                File.WriteAllText(FilePatternScv, str);
+                File.WriteAllText(FilePatternCsv, str);
             }
         }
 
@@ -76,7 +76,7 @@ namespace DataStore.CsvImport
         /// <param name="dst">The dst.</param>
         public void CreateHead(string dst)
         {
-            File.AppendAllText(dst, File.ReadAllText(FilePatternScv) + Environment.NewLine);
+            File.AppendAllText(dst, File.ReadAllText(FilePatternCsv) + Environment.NewLine);
         }
         /// <summary>
         /// Creates the row.
@@ -85,7 +85,7 @@ namespace DataStore.CsvImport
         /// <returns></returns>
         public string CreateRow(Card card)
         {
-            return File.ReadAllText(FilePatternScv)
+            return File.ReadAllText(FilePatternCsv)
                 .Replace(FieldTimeScan, string.Format("\"{0:MM/dd/yyyy HH:mm:ss}\"", DateTime.Now).ToString(CultureInfo.CurrentCulture))
                 .Replace(FieldFullName, FormatString(card.FullName))
                 .Replace(FieldFirstName, FormatString(card.FirstName))
@@ -144,7 +144,7 @@ namespace DataStore.CsvImport
         public static void ShowEditor()
         {
             CheckDefaultFile();
-            System.Diagnostics.Process.Start(FilePatternScv);
+            System.Diagnostics.Process.Start(FilePatternCsv);
         }
     }
 }
