@@ -46,11 +46,11 @@ namespace ImageProcessing
             comboBox4.SelectedItem = this.TemplateConstructor[TypeField.Separator2];
             comboBox5.SelectedItem = this.TemplateConstructor[TypeField.Text3];
 
-            // The type list has to be filled before GetKey. Until then GetKey finds no match and
+            // The type list has to be filled before GetLabel. Until then GetLabel finds no match and
             // no file type gets selected.
             this.TemplateHandler.InitialTransformTypeFile();        
 
-            comboFileType.SelectedItem = this.TemplateHandler.GetKey(ExternalConfig.TypeSaveFormat);          
+            comboFileType.SelectedItem = this.TemplateHandler.GetLabel(ExternalConfig.TypeSaveFormat);          
         }
 
         Dictionary<TypeField, string> TemplateConstructor;
@@ -97,7 +97,7 @@ namespace ImageProcessing
             string item = (string)((ComboBox)sender).SelectedItem;
             // The label is mapped back to its extension, for example ".*jpg(progressive)" to
             // ".pjpg".
-            this.TemplateConstructor[TypeField.Format] = this.TemplateHandler.GetValue(item);
+            this.TemplateConstructor[TypeField.Format] = this.TemplateHandler.GetExtension(item);
             this.RefreshTempateString();
         }
 
@@ -175,7 +175,7 @@ namespace ImageProcessing
         /// Handler for OK. The button's DialogResult closes the dialog after this runs, and Cancel
         /// saves nothing.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void OkButton_Click(object sender, EventArgs e)
         {
             string format = this.TemplateConstructor[TypeField.Format];
             if (format != ExternalConfig.TypeSaveFormat)
@@ -353,7 +353,7 @@ namespace ImageProcessing
             this.OkButton.TabIndex = 7;
             this.OkButton.Text = "OK";
             this.OkButton.UseVisualStyleBackColor = true;
-            this.OkButton.Click += new System.EventHandler(this.button1_Click);
+            this.OkButton.Click += new System.EventHandler(this.OkButton_Click);
             // 
             // button2
             // 

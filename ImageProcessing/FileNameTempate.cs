@@ -190,30 +190,24 @@ namespace ImageProcessing
         /// </summary>
         public void InitialTransformTypeFile() 
         {
-            var ItemjpgType = new KeyValuePair<string, string>(".jpg", ".*jpg(standart)");
-            var ItemjpgpType = new KeyValuePair<string, string>(".pjpg", ".*jpg(progressive)");
-            var ItempngType = new KeyValuePair<string, string>(".png", ".*png");
-            var ItembmpType = new KeyValuePair<string, string>(".bmp", ".*bmp");
-            var ItemtiffType = new KeyValuePair<string, string>(".tiff", ".*tiff");
-
-            this.TransformType.Add(ItemjpgType);
-            this.TransformType.Add(ItemjpgpType);
-            this.TransformType.Add(ItempngType);
-            this.TransformType.Add(ItembmpType);
-            this.TransformType.Add(ItemtiffType);
+            this.TransformType.Add(new KeyValuePair<string, string>(".jpg", ".*jpg(standart)"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".pjpg", ".*jpg(progressive)"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".png", ".*png"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".bmp", ".*bmp"));
+            this.TransformType.Add(new KeyValuePair<string, string>(".tiff", ".*tiff"));
         }
         
         /// <summary>
-        /// Extension to label lookup, returning an empty string when nothing matches. GetValue is
+        /// Extension to label lookup, returning an empty string when nothing matches. GetExtension is
         /// the reverse.
         /// </summary>
-        public string GetKey(string key) 
+        public string GetLabel(string extension) 
         { 
             var result = string.Empty;
             
             foreach (var item in this.TransformType)
             {
-                if (item.Key == key)
+                if (item.Key == extension)
                 {
                     result = item.Value;
                     break;
@@ -223,13 +217,13 @@ namespace ImageProcessing
             return result;
         }
 
-        public string GetValue(string val)
+        public string GetExtension(string label)
         {
             var result = string.Empty;
 
             foreach (var item in this.TransformType)
             {
-                if (item.Value == val)
+                if (item.Value == label)
                 {
                     result = item.Key;
                     break;

@@ -55,20 +55,19 @@ namespace DataStore.Cryptography
             {
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     //Encrypt the input stream
                     var encryptor = provider.CreateEncryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream())
+                    using (var memoryStream = new MemoryStream())
                     {
-                        using (var crystream = new CryptoStream(memousr, encryptor, CryptoStreamMode.Write))
-                        using (var writer = new StreamWriter(crystream))
+                        using (var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
+                        using (var writer = new StreamWriter(cryptoStream))
                         {
-                            string result1 = text.ToHexadecimal();
-                            writer.Write(string.Format("{0}{1}", Resources.CodeSequence, result1));
+                            writer.Write(string.Format("{0}{1}", Resources.CodeSequence, text.ToHexadecimal()));
                         }
 
-                        result = memousr.ToArray();
+                        result = memoryStream.ToArray();
                     }
                 }
                 return Convert.ToBase64String(result);
@@ -97,12 +96,12 @@ namespace DataStore.Cryptography
                 string sret;
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream(raw))
-                    using (var crystream = new CryptoStream(memousr, decryptor, CryptoStreamMode.Read))
-                    using (var reader = new StreamReader(crystream))
+                    using (var memoryStream = new MemoryStream(raw))
+                    using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(cryptoStream))
                     {
                         string result = reader.ReadToEnd();
                         sret = result.StartsWith(Resources.CodeSequence) ? result.Replace(Resources.CodeSequence, string.Empty).FromHexadecimal() : text;
@@ -127,12 +126,12 @@ namespace DataStore.Cryptography
 
                 using (var provider = Rijndael.Create())
                 {
-                    provider.Key = Convert.FromBase64String(Resources.First);
-                    provider.IV = Convert.FromBase64String(Resources.Second);
+                    provider.Key = Convert.FromBase64String(Resources.Key);
+                    provider.IV = Convert.FromBase64String(Resources.IV);
                     var decryptor = provider.CreateDecryptor(provider.Key, provider.IV);
-                    using (var memousr = new MemoryStream(raw))
-                    using (var crystream = new CryptoStream(memousr, decryptor, CryptoStreamMode.Read))
-                    using (var reader = new StreamReader(crystream))
+                    using (var memoryStream = new MemoryStream(raw))
+                    using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(cryptoStream))
                     {
                         result = reader.ReadToEnd().StartsWith(Resources.CodeSequence);
                     }
