@@ -89,8 +89,8 @@ namespace SELVARIA.AamvaPDF417
                 Char.IsDigit(source[startDataOffset - 2])) --startDataOffset;
 
             startDataOffset = DL_ForwardSearch(startDataOffset);
-            int subsequentDataOffset1 = source.Length - startDataOffset;
-            string dataElements = source.Substring(startDataOffset, subsequentDataOffset1);
+            int dataLength = source.Length - startDataOffset;
+            string dataElements = source.Substring(startDataOffset, dataLength);
 
             // The leading type, and a leftover "L" from it, are dropped so the first element code
             // starts at index 0.
