@@ -50,7 +50,7 @@ namespace SELVARIA.AamvaPDF417
             // "DL00410278" gives offset 41 and length 278.
             int start_align = Convert.ToInt32(source.Substring(curr_pos + 2, 4));
             int start = DLDAA_BackSearch(start_align);
-            int sub_end = Convert.ToInt32(source.Substring(curr_pos + 6, 4));
+            int sub_length = Convert.ToInt32(source.Substring(curr_pos + 6, 4));
  
 
             // A digit at the found start is skipped by one position before the Substring below,
@@ -62,21 +62,21 @@ namespace SELVARIA.AamvaPDF417
 
             // Clamps the length so start plus length never goes past the end of the text. A length
             // field larger than the data is cut to what is there.
-            if ((start + sub_end) > source.Length)
-                sub_end = source.Length - start;
+            if ((start + sub_length) > source.Length)
+                sub_length = source.Length - start;
 
-            string header = source.Substring(start - 1, sub_end);
-            if (header.StartsWith("DL") || header.StartsWith("ID"))
+            string subfile = source.Substring(start - 1, sub_length);
+            if (subfile.StartsWith("DL") || subfile.StartsWith("ID"))
             {
-                header = header.Substring(2);
+                subfile = subfile.Substring(2);
             }
-            if (header.StartsWith("L"))
+            if (subfile.StartsWith("L"))
             {
-                header = header.Substring(1);
+                subfile = subfile.Substring(1);
             }
             // Splits on the separators read from header positions 1 and 3. Empty and short pieces
             // are dropped below.
-            var spl = header.Split(new char[] { data_element_separator, segment_terminator });
+            var spl = subfile.Split(new char[] { data_element_separator, segment_terminator });
             foreach (var s in spl)
             {
                 if (!string.IsNullOrEmpty(s))

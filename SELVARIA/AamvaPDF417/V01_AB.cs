@@ -81,22 +81,22 @@ namespace SELVARIA.AamvaPDF417
 
             // Fixed offset 41. The offset number in the directory entry is not read.
             int start_align = 41;
-            int sub_end = source.Length - start_align;
+            int sub_length = source.Length - start_align;
 
             // Text of 41 characters or fewer either gives an empty tail or throws, and either way
             // no fields are found.
-            string tmp = source.Substring(start_align, sub_end);
-            if (tmp.StartsWith("DL") || tmp.StartsWith("ID"))
+            string subfile = source.Substring(start_align, sub_length);
+            if (subfile.StartsWith("DL") || subfile.StartsWith("ID"))
             {
-                tmp = tmp.Substring(2);
+                subfile = subfile.Substring(2);
             }
             // Applied independently of the "DL"/"ID" strip above.
-            if (tmp.StartsWith("L"))
+            if (subfile.StartsWith("L"))
             {
-                tmp = tmp.Substring(1);
+                subfile = subfile.Substring(1);
             }
             // Separators come from header positions 1 and 3.
-            var spl = tmp.Split(new char[] { data_element_separator, segment_terminator });
+            var spl = subfile.Split(new char[] { data_element_separator, segment_terminator });
             foreach (var s in spl)
             {
                 if (!string.IsNullOrEmpty(s))

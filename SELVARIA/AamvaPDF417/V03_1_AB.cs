@@ -86,23 +86,23 @@ namespace SELVARIA.AamvaPDF417
             // Field data is taken from a fixed offset of 32, not from the offset stored in the
             // directory entry.
             int start_align = 32;
-            int sub_end = source.Length - start_align;
+            int sub_length = source.Length - start_align;
 
             // Text shorter than 32 characters makes Substring throw, which gives a null result.
-            string tmp = source.Substring(start_align, sub_end);
-            if (tmp.StartsWith("DL") || tmp.StartsWith("ID"))
+            string subfile = source.Substring(start_align, sub_length);
+            if (subfile.StartsWith("DL") || subfile.StartsWith("ID"))
             {
-                tmp = tmp.Substring(2);
+                subfile = subfile.Substring(2);
             }
             // Checked on its own, so a leading "L" is removed with or without a preceding
             // "DL"/"ID".
-            if (tmp.StartsWith("L"))
+            if (subfile.StartsWith("L"))
             {
-                tmp = tmp.Substring(1);
+                subfile = subfile.Substring(1);
             }
             // Splits on the separator characters taken from header positions 1 and 3. Empty and
             // short pieces are filtered below.
-            var spl = tmp.Split(new char[] { data_element_separator, segment_terminator });
+            var spl = subfile.Split(new char[] { data_element_separator, segment_terminator });
             foreach (var s in spl)
             {
                 if (!string.IsNullOrEmpty(s))

@@ -126,24 +126,24 @@ namespace SELVARIA.AamvaPDF417
             }
 
             int start_align = DL_ForwardSearch(26);
-            int sub_end = source.Length - start_align;
+            int sub_length = source.Length - start_align;
 
             // If start_align is beyond the text length, Substring throws and the parse returns
             // null.
-            string tmp = source.Substring(start_align, sub_end);
-            if (tmp.StartsWith("DL") || tmp.StartsWith("ID"))
+            string subfile = source.Substring(start_align, sub_length);
+            if (subfile.StartsWith("DL") || subfile.StartsWith("ID"))
             {
-                tmp = tmp.Substring(2);
+                subfile = subfile.Substring(2);
             }
             // Checked separately from the two-letter prefix, so a lone leading "L" is dropped
             // whether or not "DL"/"ID" was removed first.
-            if (tmp.StartsWith("L"))
+            if (subfile.StartsWith("L"))
             {
-                tmp = tmp.Substring(1);
+                subfile = subfile.Substring(1);
             }
             // This variant splits on line breaks rather than on the header separators. Empty
             // pieces are discarded here already.
-            var spl = tmp.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            var spl = subfile.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             foreach (var s in spl)
             {
                 if (!string.IsNullOrEmpty(s))

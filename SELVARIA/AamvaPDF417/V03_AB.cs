@@ -84,21 +84,21 @@ namespace SELVARIA.AamvaPDF417
 
             // Fixed offset 27. The offset stored in the directory entry is not read.
             int start_align = 27;
-            int sub_end = source.Length - start_align;
+            int sub_length = source.Length - start_align;
 
             // Text shorter than 27 characters makes Substring throw.
-            string tmp = source.Substring(start_align, sub_end);
-            if (tmp.StartsWith("DL") || tmp.StartsWith("ID"))
+            string subfile = source.Substring(start_align, sub_length);
+            if (subfile.StartsWith("DL") || subfile.StartsWith("ID"))
             {
-                tmp = tmp.Substring(2);
+                subfile = subfile.Substring(2);
             }
             // Applied separately, whether or not the two-letter prefix was removed.
-            if (tmp.StartsWith("L"))
+            if (subfile.StartsWith("L"))
             {
-                tmp = tmp.Substring(1);
+                subfile = subfile.Substring(1);
             }
             // Splits on the data element separator and the segment terminator from the header.
-            var spl = tmp.Split(new char[] { data_element_separator, segment_terminator });
+            var spl = subfile.Split(new char[] { data_element_separator, segment_terminator });
             foreach (var s in spl)
             {
                 if (!string.IsNullOrEmpty(s))
