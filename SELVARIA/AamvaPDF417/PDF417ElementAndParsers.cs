@@ -236,10 +236,10 @@ namespace SELVARIA.AamvaPDF417
                 string value;
                 if (found_bar_codes.ContainsKey(key) && found_bar_codes.TryGetValue(key, out value))
                 {
-                    var key1 = codes[key];
-                    if (!_fields.ContainsKey(key1))
+                    var name = codes[key];
+                    if (!_fields.ContainsKey(name))
                     {
-                        _fields.Add(key1, value);
+                        _fields.Add(name, value);
                     }
                 }
             }
@@ -369,10 +369,10 @@ namespace SELVARIA.AamvaPDF417
                 string value;
                 if (found_bar_codes.ContainsKey(key) && found_bar_codes.TryGetValue(key, out value))
                 {
-                    var key1 = codes[key];
-                    if (!_fields.ContainsKey(key1))
+                    var name = codes[key];
+                    if (!_fields.ContainsKey(name))
                     {
-                        _fields.Add(key1, value);
+                        _fields.Add(name, value);
                     }
                 }
             }
