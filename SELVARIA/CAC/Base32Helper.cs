@@ -44,8 +44,7 @@ namespace SELVARIA.CAC
         {
             var offset = TimeSpan.FromDays(days);
             // Day counts are measured from 1 January 1000.
-            var date   = new DateTime(1000, 1, 1) + offset;
-            return date;
+            return new DateTime(1000, 1, 1) + offset;
         }
     }
 }
