@@ -37,7 +37,7 @@ namespace SELVARIA.CAC
         /// <summary>
         /// <para>Current file version.</para>
         /// </summary>
-        protected readonly string ez;
+        protected readonly string _expectedVersion;
 
         protected int _pdf417_size;
 
@@ -61,8 +61,8 @@ namespace SELVARIA.CAC
         /// <param name="version">The specific version.</param>
         protected BaseCacPaser(string version)
         {
-            // ez is the expected version character and is checked against the header.
-            ez = version;
+            // The expected version character, checked against the header.
+            _expectedVersion = version;
         }
 
         internal List<Element> DataElementMap(string list)
@@ -161,7 +161,7 @@ namespace SELVARIA.CAC
             }
             
             // The fifth character holds the version and must match this parser's version.
-            if (ez != source.Substring(4, 1))
+            if (_expectedVersion != source.Substring(4, 1))
             {
                 throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
             }

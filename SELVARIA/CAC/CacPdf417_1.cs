@@ -34,7 +34,7 @@ namespace SELVARIA.CAC
             _fields = new Dictionary<string, string>();
             _fields_desc = new Dictionary<string, string>();
             _found_bar_codes = new Dictionary<string, string>();
-            _fields.Add("SPEC", "Common Access Card " + ez);
+            _fields.Add("SPEC", "Common Access Card " + _expectedVersion);
             _fields.Add("CountryCode", "USA");
             _fields.Add("DTYPE", "CAC");
             _source = normalizedText;
@@ -84,7 +84,7 @@ namespace SELVARIA.CAC
         protected override void ParseHeader(string source)
         {
             // The first character must be "1".
-            if (ez != source.Substring(0, 1))
+            if (_expectedVersion != source.Substring(0, 1))
             {
                 throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
             }

@@ -48,7 +48,7 @@ namespace SELVARIA.CAC
             _found_bar_codes = new System.Collections.Generic.Dictionary<string, string>();
             // Fields are added up front, so the result is the same whatever the card's header
             // holds.
-            _fields.Add("SPEC", "Common Access Card v" + ez);
+            _fields.Add("SPEC", "Common Access Card v" + _expectedVersion);
             _fields.Add("CountryCode", "USA");
             _fields.Add("DTYPE", "CAC");
             _source = normalizedText;

@@ -38,7 +38,7 @@ namespace SELVARIA.CAC
             _fields = new Dictionary<string, string>();
             _fields_desc = new Dictionary<string, string>();
             _found_bar_codes = new Dictionary<string, string>();
-            _fields.Add("SPEC", "Common Access Card v" + ez);
+            _fields.Add("SPEC", "Common Access Card v" + _expectedVersion);
             _fields.Add("CountryCode", "USA");
             _fields.Add("DTYPE", "CAC");
             _source = normalizedText;
