@@ -72,7 +72,7 @@ namespace SELVARIA.CAC
                 throw new ArgumentException("list");
             }
 
-            var dict = new List<Element>();
+            var elements = new List<Element>();
             foreach (var row in list.Split('\n'))
             {
                 if (string.IsNullOrEmpty(row))
@@ -86,7 +86,7 @@ namespace SELVARIA.CAC
                 // FormatException.
                 if (parts.Length >= 3)
                 {
-                    dict.Add(
+                    elements.Add(
                         new Element
                         {
                             Name = parts[0].Trim(),
@@ -95,7 +95,7 @@ namespace SELVARIA.CAC
                         });
                 }
             }
-            return dict;
+            return elements;
         }
 
         internal List<Element> DataElementMapEx(string list)
@@ -105,7 +105,7 @@ namespace SELVARIA.CAC
                 throw new ArgumentException("list");
             }
 
-            var dict = new List<Element>();
+            var elements = new List<Element>();
             foreach (var row in list.Split('\n'))
             {
                 if (string.IsNullOrEmpty(row))
@@ -129,10 +129,10 @@ namespace SELVARIA.CAC
                     {
                         element.Converter = fn;
                     }
-                    dict.Add(element);
+                    elements.Add(element);
                 }
             }
-            return dict;
+            return elements;
         }
 
         /// <summary>
