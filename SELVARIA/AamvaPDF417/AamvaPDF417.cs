@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
 using SELVARIA.aamva_parser;
 using SELVARIA.Functional;
@@ -10,819 +8,135 @@ using SELVARIA.Functional;
 namespace SELVARIA.AamvaPDF417
 {
     /// <summary>
-    /// Describes one data element from the element table: its code, its readable name, and its
-    /// length and type rule.
+    /// Base for the header-layout parsers; each subclass reads its own header, then this class
+    /// splits the data into three-letter element codes.
     /// </summary>
-    internal class PDF417Element
+    internal abstract class AamvaPDF417
     {
-        public string Code { get; set; }
-        public string Name { get; set; }
-        public int FieldLength { get; set; }
-        public bool IsLengthFixed { get; set; }
-        public FieldType FieldType { get; set; }
+        protected List<string> _failed = new List<string>();
+        protected Dictionary<string, string> _fields = new Dictionary<string, string>();
+        protected Dictionary<string, string> fields_desc = new Dictionary<string, string>();
+        protected Dictionary<string, string> found_bar_codes = new Dictionary<string, string>();
+        protected readonly int header_length;
+        protected readonly int max_aamva_version_number;
+        protected readonly int min_aamva_version_number;
+        protected char data_element_separator;
+        protected string file_type;
+        protected Dictionary<string, string> mandatory;
+        protected int number_of_entries = 1;
+        protected Dictionary<string, string> optional;
+        protected char record_separator;
+        protected char segment_terminator;
+        protected string source;
 
         /// <summary>
-        /// Returns null when the length/type text is not of the form "F8N" or "V35ANS", so callers
-        /// can skip that table row.
+        /// header_length must be positive; the version arguments are only stored, and subclasses
+        /// compare the header version against max_aamva_version_number.
         /// </summary>
-        public static PDF417Element Create(string name, string description, string len_type)
+        protected AamvaPDF417(int header_length, int maxAamvaVerision, int minAamvaVersion = 0)
         {
-            var element = new PDF417Element 
-            {
-                Code = name, 
-                Name = description
-            };
-            return !ParseLengthType(ref element, len_type) ? null : element;
+            if (header_length <= 0) throw new ArgumentException(AamvaParserResources.ErrorHeaderSize);
+            this.header_length = header_length;
+            max_aamva_version_number = maxAamvaVerision;
+            min_aamva_version_number = minAamvaVersion;
         }
 
-        private static bool ParseLengthType(ref PDF417Element element, string len_type)
+        protected void AddFailed(string field)
         {
-            // For example, "F8N" means fixed length, 8 characters, type N, and "V35ANS" means
-            // variable length up to 35, type ANS.
-            var match = Regex.Match(len_type, @"(?<var>V|F)(?<len>\d+)(?<type>[ANS]{1,3})", RegexOptions.Compiled);
-            if (match.Success)
-            {
-                var is_length_fixed = match.Groups["var"].Value == "F";
-                var field_length = int.Parse(match.Groups["len"].Value);
-                // Enum.Parse throws if FieldType has no member with this exact letter combination.
-                var field_type = (FieldType)Enum.Parse(typeof(FieldType), match.Groups["type"].Value);
-                element.IsLengthFixed = is_length_fixed;
-                element.FieldLength = field_length;
-                element.FieldType = field_type;
-            }
-            return match.Success;
-        }
-    }
-
-    /// <summary>
-    /// The Canadian variant uses the 2014 element table. It assumes '\n' for every separator and
-    /// accepts only results whose country code is "CAN".
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID CANADA", Priority = 1, Guid = "{45A1030D-1BAA-48E2-9CD6-5371F9DD60D0}", CountryCode = "CAN")]
-    internal sealed class V03_CAN : V08, IParser
-    {
-        public V03_CAN() : base(21, 8, 3)
-        {
-        }
-
-        public ParserResult Parse(string normalizedText, string scannedText)
-        {
-            // The result dictionaries are recreated on every call so that fields from an earlier
-            // scan do not carry over.
-            _fields = new Dictionary<string, string>();
-            fields_desc = new Dictionary<string, string>();
-            found_bar_codes = new Dictionary<string, string>();
-            
-            _fields.Add("SPEC", "AAMVA DL/ID 2014");
-            source = normalizedText;
-
-            try
-            {
-                ParseHeader();
-                CreateDictionary();
-                ParseFields(_elements);
-
-                var result = new IdentityCardPresenter(_fields);
-                // A result is returned only when the presented country code is "CAN". Any other
-                // code, or no code at all, gives null so that another parser can be tried.
-                return
-                    !SELVARIA.Functional.IDCardHelper.Return(result.CountryCode, string.Empty).Equals("CAN")
-                        ? null
-                        : new ParserResult(result, _fields.Keys.ToArray(), _failed.ToArray());
-            }
-            catch (ParserException exception)
-            {
-                Error(Debug.IndentLevel, exception);
-                return null;
-            }
-            catch (Exception exception)
-            {
-                Error(Debug.IndentLevel, exception);
-                return null;
-            }
-        }
-
-
-        /// <summary>
-        /// The separators are fixed rather than read from the header. The IIN is taken from the
-        /// first six digits that follow "ANSI" anywhere in the text.
-        /// </summary>
-        protected override void ParseHeader()
-        {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-            data_element_separator = '\n';
-            record_separator = '\n';
-            segment_terminator = '\n';
-
-            // This reads the five-character file type at offsets 3 to 7, which is before any
-            // segment terminator.
-            file_type = source.Substring(3, 5);
-
-            const string expression = @"ANSI\s*(?<iin>\d{6})";
-            var match = Regex.Match(source, expression);
-
-            if (match.Success)
-            {
-                _fields.Add("IIN", match.Groups[@"iin"].Value);
-            }
-
-            // Only one subfile entry is assumed.
-            number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// A 2009-layout parser with a 20-character header, version 4 and the mandatory and optional
-    /// code-to-name tables.
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID 2009", Priority = 1, Guid = "{97AA10FA-318C-425D-B59F-54423A2C1BF9}")]
-    internal sealed class V04_1 : AamvaPDF417, IParser
-    {
-        private int jurisdiction_version_number;
-
-        public V04_1() : base(20, 4, 0)
-        {
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D04HawaiiMandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D04HawaiiOptionalElements);
+            _failed.Add(field);
         }
 
         /// <summary>
-        /// Builds a code-to-name map from tab-separated lines. The first occurrence of a code wins,
-        /// and lines with fewer than two columns are skipped.
+        /// Requires ParseHeader to have set source, the separators and number_of_entries; throws if
+        /// no element code is found.
         /// </summary>
-        private Dictionary<string, string> DataElementMap(string list)
+        protected virtual void CreateDictionary()
         {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
+            if (header_length <= 0) throw new ParserException(AamvaParserResources.ErrorHeaderSize);
+            if (number_of_entries <= 0) throw new ParserException(AamvaParserResources.ErrorZeroEntries);
+            if (source == null) throw new ParserException(AamvaParserResources.ErrorSourceIsNull);
 
-            var dictionary = new Dictionary<string, string>();
-            foreach (var entry in list.Split('\n'))
+            int offset = header_length;
+            string dataType = string.Empty;
+
+            // Each directory entry is 10 characters, so the offset advances by 10 until a "DL" or
+            // "ID" type is seen. Example: header 19, second entry at 29.
+            for (int i = 0; i < number_of_entries; ++i)
             {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    var items = entry.Split('\t');
-                    if (items.Length >= 2)
-                    {
-                        var key = items[0].Trim(' ', '\t', '\r', '\n');
-                        var value = items[1].Trim(' ', '\t', '\r', '\n');
-                        if (!dictionary.ContainsKey(key))
-                        {
-                            dictionary.Add(key, value);
-                        }
-                    }
-                }
+                dataType = source.Substring(offset, 2);
+                if (dataType == "DL" || dataType == "ID") {_fields["DTYPE"] = dataType; break;}
+
+                ++offset;
+                offset += 9;
             }
-            return dictionary;
-        }
 
-        public ParserResult Parse(string normalizedText, string scannedText)
-        {
-            _fields = new Dictionary<string, string>();
-            fields_desc = new Dictionary<string, string>();
-            found_bar_codes = new Dictionary<string, string>();
-
-            _fields.Add("SPEC", "AAMVA DL/ID 2009");
-
-            source = normalizedText;
-            // The indent level is saved before the increments so that Error can restore it if an
-            // exception skips the matching decrements.
-            int indent = Debug.IndentLevel;
-            try
+            // A match of eight digits, a type and three capitals marks the data start; without
+            // one, the four digits after the type are read as an offset and a "DLDAA" search finds
+            // the start.
+            int startDataOffset = DL_ForwardSearch(-1);
+            if (startDataOffset == -1)
             {
-                Debug.IndentLevel++;
-                ParseHeader();
-                Debug.IndentLevel--;
-
-                CreateDictionary();
-
-                Debug.IndentLevel++;
-                ParseFields(mandatory, true);
-                Debug.IndentLevel--;
-
-                Debug.IndentLevel++;
-                ParseFields(optional, false);
-                Debug.IndentLevel--;
-
-                return new ParserResult(new IdentityCardPresenter(_fields), _fields.Keys.ToArray(), _failed.ToArray());
+                int subsequentDataOffset = Convert.ToInt32(source.Substring(offset + 2, 4));
+                startDataOffset = DLDAA_BackSearch(subsequentDataOffset);
             }
-            catch (ParserException exception)
+
+            // Steps past a stray digit, or back over one so that the forward search below can
+            // match its eight-digit prefix.
+            if (Char.IsDigit(source[startDataOffset])) ++startDataOffset;
+            if (startDataOffset >= 2 && 
+                !source.Substring(startDataOffset - 2, 2).Equals(dataType) &&
+                !Char.IsDigit(source[startDataOffset - 1]) &&
+                Char.IsDigit(source[startDataOffset - 2])) --startDataOffset;
+
+            startDataOffset = DL_ForwardSearch(startDataOffset);
+            int dataLength = source.Length - startDataOffset;
+            string dataElements = source.Substring(startDataOffset, dataLength);
+
+            // The leading type, and a leftover "L" from it, are dropped so the first element code
+            // starts at index 0.
+            if (dataElements.StartsWith("DL") || dataElements.StartsWith("ID")) dataElements = dataElements.Substring(2);
+            if (dataElements.StartsWith("L")) dataElements = dataElements.Substring(1);
+
+            foreach (string code in dataElements.Split(data_element_separator, segment_terminator))
             {
-                Error(indent, exception);
-                return null;
+                if (String.IsNullOrEmpty(code)) continue;
+                // Pieces shorter than three characters carry no code; a repeated code keeps the
+                // last value.
+                if (code.Length < 3) continue;
+                string real_code = code.Substring(0, 3);
+
+                string value = code.Substring(3, code.Length - 3).Trim(new [] {' ', '\t', '\r', '\n'});
+                found_bar_codes[real_code] = value;
             }
-            catch (Exception exception)
-            {
-                Error(indent, exception);
-                return null;
-            }
+            if (found_bar_codes == null || found_bar_codes.Count == 0) throw new ParserException(AamvaParserResources.ErrorBarCodesNullOrEmpty);
         }
 
         /// <summary>
-        /// Copies every scanned code that appears in the table under its readable name. A name that
-        /// is already present keeps its first value.
+        /// Searches only the text before offset; a match at index 0 is treated as not found, and
+        /// the offset is returned unchanged.
         /// </summary>
-        private void ParseFields(Dictionary<string, string> codes, bool mandatory)
+        protected int DLDAA_BackSearch(int offset)
         {
-            foreach (var key in codes.Keys)
-            {
-                string value;
-                if (found_bar_codes.ContainsKey(key) && found_bar_codes.TryGetValue(key, out value))
-                {
-                    var key1 = codes[key];
-                    if (!_fields.ContainsKey(key1))
-                    {
-                        _fields.Add(key1, value);
-                    }
-                }
-            }
+            int length = offset > source.Length ? source.Length : offset;
+            int index = source.Substring(0, length).IndexOf("DLDAA", StringComparison.InvariantCultureIgnoreCase);
+            // Plus 2 skips "DL" so the result points at "DAA".
+            return index > 0 ? index + 2 : offset;
         }
 
         /// <summary>
-        /// Header layout: '@', data separator, record separator, 5-character file type, 6-digit
-        /// IIN, 2-digit version, jurisdiction version and entry count, for 20 characters in all.
+        /// Returns offset when nothing matches, so -1 signals failure to the caller.
         /// </summary>
-        private void ParseHeader()
+        protected int DL_ForwardSearch(int offset = 0)
         {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-            data_element_separator = source[1];
-            record_separator = source[2];
-            file_type = source.Substring(3, 5);
-            _fields.Add("IIN", source.Substring(8, 6));
-
-            // Only the exact maximum version is accepted. Convert.ToInt32 throws on non-digit
-            // text, and the caller's catch handles that.
-            if (max_aamva_version_number != Convert.ToInt32(source.Substring(14, 2)))
-            {
-                throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
-            }
-
-            jurisdiction_version_number = Convert.ToInt32(source.Substring(16, 2));
-            number_of_entries = Convert.ToInt32(source.Substring(18, 2));
-
-            // A zero or negative entry count is treated as one entry.
-            if (number_of_entries <= 0)
-                number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// Same as V04_1 except that the header includes a segment terminator at offset 3, which shifts
-    /// the file type and IIN by one.
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID 2009", Priority = 1, Guid = "{C9D3E112-9B11-4E8A-92A7-EE54B3ACF421}")]
-    internal sealed class V05_SA : AamvaPDF417, IParser
-    {
-        private int jurisdiction_version_number;
-
-        public V05_SA()
-            : base(21, 5, 0)
-        {
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D04HawaiiMandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D04HawaiiOptionalElements);
+            var dlMatch = Regex.Match(source, @"(?<dl>\d{8}(DL|ID))[A-Z]{3}", RegexOptions.Compiled);
+            return !dlMatch.Success ? offset : dlMatch.Groups["dl"].Index + dlMatch.Groups["dl"].Value.Length;
         }
 
-        private Dictionary<string, string> DataElementMap(string list)
+        protected static void Error(int indent, Exception ex)
         {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            var dictionary = new Dictionary<string, string>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    var items = entry.Split('\t');
-                    if (items.Length >= 2)
-                    {
-                        var key = items[0].Trim(' ', '\t', '\r', '\n');
-                        var value = items[1].Trim(' ', '\t', '\r', '\n');
-                        if (!dictionary.ContainsKey(key))
-                        {
-                            dictionary.Add(key, value);
-                        }
-                    }
-                }
-            }
-            return dictionary;
+            if (ex == null) throw new ArgumentNullException("ex");
+            Debug.IndentLevel = indent;
         }
 
-        public ParserResult Parse(string normalizedText, string scannedText)
-        {
-            _fields = new Dictionary<string, string>();
-            fields_desc = new Dictionary<string, string>();
-            found_bar_codes = new Dictionary<string, string>();
-
-            _fields.Add("SPEC", "AAMVA DL/ID 2010");
-
-            source = normalizedText;
-            int indent = Debug.IndentLevel;
-            try
-            {
-                Debug.IndentLevel++;
-                ParseHeader();
-                Debug.IndentLevel--;
-
-                CreateDictionary();
-
-                Debug.IndentLevel++;
-                ParseFields(mandatory, true);
-                Debug.IndentLevel--;
-
-                Debug.IndentLevel++;
-                ParseFields(optional, false);
-                Debug.IndentLevel--;
-
-                return new ParserResult(new IdentityCardPresenter(_fields), _fields.Keys.ToArray(), _failed.ToArray());
-            }
-            catch (ParserException exception)
-            {
-                Error(indent, exception);
-                return null;
-            }
-            catch (Exception exception)
-            {
-                Error(indent, exception);
-                return null;
-            }
-        }
-
-        private void ParseFields(Dictionary<string, string> codes, bool mandatory)
-        {
-            foreach (var key in codes.Keys)
-            {
-                string value;
-                if (found_bar_codes.ContainsKey(key) && found_bar_codes.TryGetValue(key, out value))
-                {
-                    var key1 = codes[key];
-                    if (!_fields.ContainsKey(key1))
-                    {
-                        _fields.Add(key1, value);
-                    }
-                }
-            }
-        }
-
-        private void ParseHeader()
-        {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-            // Offsets 1 to 3 hold the data element separator, the record separator and the segment
-            // terminator, in that order.
-            data_element_separator = source[1];
-            record_separator = source[2];
-            segment_terminator = source[3];
-
-            file_type = source.Substring(4, 5);
-            _fields.Add("IIN", source.Substring(9, 6));
-
-            if (max_aamva_version_number != Convert.ToInt32(source.Substring(15, 2)))
-            {
-                throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
-            }
-
-            jurisdiction_version_number = Convert.ToInt32(source.Substring(17, 2));
-            number_of_entries = Convert.ToInt32(source.Substring(19, 2));
-
-            if (number_of_entries <= 0)
-                number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// A 2014-layout header of 19 characters with a segment terminator and no jurisdiction version,
-    /// accepting versions 7 to 8.
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID 2014", Priority = 1, Guid = "{4B1047F3-D32E-414B-A84C-9AC929E27A22}")]
-    internal sealed class V08_2_ND : V08
-    {
-        public V08_2_ND()
-            : base(19, 8, 7)
-        {
-        }
-
-
-
-        protected override void ParseHeader()
-        {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-            data_element_separator = source[1];
-            record_separator = source[2];
-            segment_terminator = source[3];
-
-            file_type = source.Substring(4, 5);
-
-            _fields.Add("IIN", source.Substring(9, 6));
-            
-
-            // The version sits at offsets 15 and 16, directly after the IIN at 9 to 14. Anything
-            // outside the min to max range is rejected.
-            var value = Convert.ToInt32(source.Substring(15, 2));
-            if (min_aamva_version_number > value || max_aamva_version_number < value)
-            {
-                throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
-            }
-
-            // The entry count follows the version directly, at offsets 17 and 18.
-            number_of_entries = Convert.ToInt32(source.Substring(17, 2));
-
-            if (number_of_entries <= 0)
-                number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// A 2014-layout header of 20 characters with no segment terminator, so the file type starts at
-    /// offset 3 and the IIN at offset 8.
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID 2014", Priority = 1, Guid = "{35D2E324-FE70-4536-BEA0-106B394F5060}")]
-    internal sealed class V08_1 : V08
-    {
-        public V08_1()
-            : base(20, 8, 7)
-        {
-        }
-
-
-
-        protected override void ParseHeader()
-        {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-            data_element_separator = source[1];
-            record_separator = source[2];
-            file_type = source.Substring(3, 5);
-            _fields.Add("IIN", source.Substring(8, 6));
-
-
-            // Versions 7 to 8 are accepted, read from offsets 14 and 15.
-            var value = Convert.ToInt32(source.Substring(14, 2));
-            if (min_aamva_version_number > value || max_aamva_version_number < value)
-            {
-                throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
-            }
-
-            jurisdiction_version_number = Convert.ToInt32(source.Substring(16, 2));
-            number_of_entries = Convert.ToInt32(source.Substring(18, 2));
-
-            if (number_of_entries <= 0)
-                number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// The general 2014 parser. It accepts any version from 7 to 99 and maps elements through the
-    /// Aamva2D08Elements table.
-    /// </summary>
-    [AamvaPDF417Parser("AAMVA DL/ID 2014", Priority = 1, Guid = "{073D2AE1-7650-4CFA-9C01-7900D2DFC7A0}")]
-    internal class V08_kbd : AamvaPDF417, IParser
-    {
-        protected readonly Dictionary<string, PDF417Element> _elements;
-        protected int jurisdiction_version_number;
-
-        public V08_kbd()
-            : base(21, 99, 7)
-        {
-            _elements = DataElementMap(AamvaParserResources.Aamva2D08Elements);
-        }
-
-        /// <summary>
-        /// Lets subclasses such as V08 narrow the header length and the version range while sharing
-        /// the same element table.
-        /// </summary>
-        protected V08_kbd(int header_length, int maxAamvaVerision, int minAamvaVersion)
-            : base(header_length, maxAamvaVerision, minAamvaVersion)
-        {
-            _elements = DataElementMap(AamvaParserResources.Aamva2D08Elements);
-        }
-
-        /// <summary>
-        /// Table rows are tab-separated with at least four columns: code, name, one column that is
-        /// not used, and a length/type rule. Rows starting with '#' are comments, and the first row
-        /// for a code wins.
-        /// </summary>
-        private static Dictionary<string, PDF417Element> DataElementMap(string list)
-        {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            Func<string, string> trim = s => s.Trim(' ', '\t', '\r', '\n');
-
-            var dictionary = new Dictionary<string, PDF417Element>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry) && !entry.StartsWith("#"))
-                {
-                    var items = entry.Split('\t');
-                    if (items.Length >= 4)
-                    {
-                        var code = trim(items[0]);
-                        var name = trim(items[1]);
-                        var fieldLength = trim(items[3]);
-
-                        // Rows with a length/type rule that does not parse are dropped instead of
-                        // failing the whole table.
-                        var element = PDF417Element.Create(code, name, fieldLength);
-                        if (element != null)
-                        {
-                            if (!dictionary.ContainsKey(code))
-                            {
-                                dictionary.Add(code, element);
-                            }
-                        }
-                    }
-                }
-            }
-            return dictionary;
-        }
-
-        public ParserResult Parse(string normalizedText, string scannedText)
-        {
-            _fields = new Dictionary<string, string>();
-            fields_desc = new Dictionary<string, string>();
-            found_bar_codes = new Dictionary<string, string>();
-            _fields.Add("SPEC", "AAMVA DL/ID 2014");
-
-            source = normalizedText;
-
-            try
-            {
-                ParseHeader();
-                CreateDictionary();
-                ParseFields(_elements);
-                return new ParserResult(new IdentityCardPresenter(_fields), _fields.Keys.ToArray(), _failed.ToArray());
-            }
-            catch (ParserException exception)
-            {
-                Error(Debug.IndentLevel, exception);
-                return null;
-            }
-            catch (Exception exception)
-            {
-                Error(Debug.IndentLevel, exception);
-                return null;
-            }
-        }
-
-        protected void ParseFields(Dictionary<string, PDF417Element> elements)
-        {
-            // Only codes found in the scan are visited. The element's readable name becomes the
-            // field key, and the first value stored under a name is kept.
-            foreach (string key in elements.Keys.Where(c => found_bar_codes.ContainsKey(c)))
-            {
-                string value;
-                if (found_bar_codes.TryGetValue(key, out value))
-                {
-                    var element = elements[key];
-                    var name = element.Name;
-                    value = ParseValue(element, value);
-                    if (!_fields.ContainsKey(name))
-                    {
-                        _fields.Add(name, value);
-                    }
-                }
-            }
-        }
-
-        private string ParseValue(PDF417Element element, string value)
-        {
-            return value;
-        }
-
-        /// <summary>
-        /// Header layout: '@', three separators, 5-character file type, 6-digit IIN, 2-digit
-        /// version, 2 characters that are skipped, then a 2-digit entry count, for 21 characters in
-        /// all.
-        /// </summary>
-        protected virtual void ParseHeader()
-        {
-            if (source.Length <= header_length)
-            {
-                throw new ParserException(AamvaParserResources.ErrorHeaderSize);
-            }
-
-            if (source[0] != '@')
-            {
-                throw new ParserException(AamvaParserResources.ComplianceIndicatorNotFound);
-            }
-
-
-
-            data_element_separator = source[1];
-            record_separator = source[2];
-            segment_terminator = source[3];
-
-            // A character at or above '@' cannot be a control separator, so it is taken as the
-            // first data byte and '\n' is assumed instead.
-            if (segment_terminator >= '@')
-            {
-                segment_terminator = '\n';
-            }
-
-            file_type = source.Substring(4, 5);
-            _fields.Add("IIN", source.Substring(9, 6));
-
-            var value = Convert.ToInt32(source.Substring(15, 2));
-            if (min_aamva_version_number > value || max_aamva_version_number < value)
-            {
-                throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
-            }           
-            // If the entry count is not numeric, TryParse leaves it at 0, and the lines below turn
-            // 0 into 1.
-            int.TryParse(source.Substring(19, 2), out number_of_entries);
-
-            if (number_of_entries <= 0)
-                number_of_entries = 1;
-        }
-    }
-
-    /// <summary>
-    /// Loads the version 1 tables. Unlike the other bases, column 1 becomes the key and column 0
-    /// the value.
-    /// </summary>
-    internal class BaseV01 : AamvaPDF417
-    {
-        public BaseV01(int header_length, int maxAamvaVerision) : base(header_length, maxAamvaVerision, 0)
-        {
-            // The header length must be positive because ParseHeader compares the source length
-            // against it.
-            if (header_length <= 0)
-            {
-                throw new ArgumentException("header_length");
-            }
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D01MandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D01OptionalElements);
-        }
-
-        private Dictionary<string, string> DataElementMap(string list)
-        {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            var dictionary = new Dictionary<string, string>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    string[] items = entry.Split('\t');
-                    if(items.Length >= 2)
-                    {
-                        // Dictionary.Add throws on a duplicate key, so a repeated entry in the
-                        // resource table makes the constructor fail.
-                        dictionary.Add(items[1].Trim(), items[0].Trim());
-                    }
-                }
-            }
-            return dictionary;
-        }
-    }
-
-    internal class BaseV02 : AamvaPDF417
-    {
-        public BaseV02(int header_length, int maxAamvaVerision)
-            : base(header_length, maxAamvaVerision, 0)
-        {
-            if (header_length <= 0)
-            {
-                throw new ArgumentException("header_length");
-            }
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D03MandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D03OptionalElements);
-        }
-
-        private Dictionary<string, string> DataElementMap(string list)
-        {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            var dictionary = new Dictionary<string, string>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    string[] items = entry.Split('\t');
-                    if (items.Length >= 2)
-                    {
-                        // Column 0 is the code and column 1 the name. A duplicate code throws
-                        // here.
-                        dictionary.Add(items[0].Trim(), items[1].Trim());
-                    }
-                }
-            }
-            return dictionary;
-        }
-    }
-
-    /// <summary>
-    /// Base class for V03
-    /// </summary>
-    internal class BaseV03 : AamvaPDF417
-    {
-        public BaseV03(int header_length, int maxAamvaVerision)
-            : base(header_length, maxAamvaVerision, 0)
-        {
-            if (header_length <= 0)
-            {
-                throw new ArgumentException("header_length");
-            }
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D03MandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D03OptionalElements);
-        }
-
-        private Dictionary<string, string> DataElementMap(string list)
-        {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            var dictionary = new Dictionary<string, string>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    string[] items = entry.Split('\t');
-                    if (items.Length >= 2)
-                    {
-                        // Column 0 is the code and column 1 the name. A duplicate code throws
-                        // here.
-                        dictionary.Add(items[0].Trim(), items[1].Trim());
-                    }
-                }
-            }
-            return dictionary;
-        }
-    }
-
-    /// <summary>
-    /// Base class for V04
-    /// </summary>
-    internal class BaseV04 : AamvaPDF417
-    {
-        public BaseV04(int header_length, int maxAamvaVerision)
-            : base(header_length, maxAamvaVerision, 0)
-        {
-            if (header_length <= 0)
-            {
-                throw new ArgumentException("header_length");
-            }
-            mandatory = DataElementMap(AamvaParserResources.Aamva2D03MandatoryElements);
-            optional = DataElementMap(AamvaParserResources.Aamva2D03OptionalElements);
-        }
-
-        private Dictionary<string, string> DataElementMap(string list)
-        {
-            if (string.IsNullOrEmpty(list)) throw new ArgumentException("list");
-
-            var dictionary = new Dictionary<string, string>();
-            foreach (string entry in list.Split('\n'))
-            {
-                if (!string.IsNullOrEmpty(entry))
-                {
-                    string[] items = entry.Split('\t');
-                    if (items.Length >= 2)
-                    {
-                        // Column 0 is the code and column 1 the name. A duplicate code throws
-                        // here.
-                        dictionary.Add(items[0].Trim(), items[1].Trim());
-                    }
-                }
-            }
-            return dictionary;
-        }
     }
 }

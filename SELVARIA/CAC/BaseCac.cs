@@ -37,7 +37,7 @@ namespace SELVARIA.CAC
         /// <summary>
         /// <para>Current file version.</para>
         /// </summary>
-        protected readonly string ez;
+        protected readonly string _expectedVersion;
 
         protected int _pdf417_size;
 
@@ -61,8 +61,8 @@ namespace SELVARIA.CAC
         /// <param name="version">The specific version.</param>
         protected BaseCacPaser(string version)
         {
-            // ez is the expected version character and is checked against the header.
-            ez = version;
+            // The expected version character, checked against the header.
+            _expectedVersion = version;
         }
 
         internal List<Element> DataElementMap(string list)
@@ -72,7 +72,7 @@ namespace SELVARIA.CAC
                 throw new ArgumentException("list");
             }
 
-            var dict = new List<Element>();
+            var elements = new List<Element>();
             foreach (var row in list.Split('\n'))
             {
                 if (string.IsNullOrEmpty(row))
@@ -86,7 +86,7 @@ namespace SELVARIA.CAC
                 // FormatException.
                 if (parts.Length >= 3)
                 {
-                    dict.Add(
+                    elements.Add(
                         new Element
                         {
                             Name = parts[0].Trim(),
@@ -95,7 +95,7 @@ namespace SELVARIA.CAC
                         });
                 }
             }
-            return dict;
+            return elements;
         }
 
         internal List<Element> DataElementMapEx(string list)
@@ -105,7 +105,7 @@ namespace SELVARIA.CAC
                 throw new ArgumentException("list");
             }
 
-            var dict = new List<Element>();
+            var elements = new List<Element>();
             foreach (var row in list.Split('\n'))
             {
                 if (string.IsNullOrEmpty(row))
@@ -129,10 +129,10 @@ namespace SELVARIA.CAC
                     {
                         element.Converter = fn;
                     }
-                    dict.Add(element);
+                    elements.Add(element);
                 }
             }
-            return dict;
+            return elements;
         }
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace SELVARIA.CAC
             }
             
             // The fifth character holds the version and must match this parser's version.
-            if (ez != source.Substring(4, 1))
+            if (_expectedVersion != source.Substring(4, 1))
             {
                 throw new ParserException(AamvaParserResources.RecordSeparatorNotFound);
             }
