@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using System.Linq;
 using System.IO;
 using System.Net;
 
@@ -39,7 +38,7 @@ namespace SELVARIA.Shared
             int bytesCount;
             using (Stream stream = response.GetResponseStream())
                 bytesCount = stream.Read(buff, 0, buff.Length);
-            return Encoding.UTF8.GetString(buff.ToArray(), 0, bytesCount).Trim('\n', '\r').Trim();
+            return Encoding.UTF8.GetString(buff, 0, bytesCount).Trim('\n', '\r').Trim();
         }
     }
 }
