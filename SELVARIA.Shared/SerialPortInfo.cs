@@ -48,7 +48,7 @@ namespace SELVARIA.Shared
 			var ports = new Dictionary<string, SerialPortInfo>();
 
 			// First load the port names as SerialPortInfo instances into a dictionary.
-			foreach (string portName in new List<string>(GetPortNames()))
+			foreach (string portName in GetPortNames())
 			{
 				var serialPortInfo = new SerialPortInfo(portName, portName, false);
 				ports.Add(portName, serialPortInfo);
@@ -131,13 +131,12 @@ namespace SELVARIA.Shared
 		{
 			public static ConnectionOptions ProcessConnectionOptions()
 			{
-				ConnectionOptions options = new ConnectionOptions
+				return new ConnectionOptions
 				{
 					Impersonation = ImpersonationLevel.Impersonate,
 					Authentication = AuthenticationLevel.Default,
 					EnablePrivileges = true
 				};
-				return options;
 			}
 
 			/// <summary>
