@@ -197,14 +197,14 @@ namespace DalviVia.Configuration.WizzForms
         /// <summary>
         /// получить формат файла
         /// </summary>
-        private static string getValidFormatFile(string frm) 
+        private static string GetValidFileFormat(string format) 
         {
-            if (frm == null || frm == String.Empty || 
-                (frm != ".jpg" && frm != ".pjpg" && frm != ".png" && frm != ".bmp" && frm != ".tiff"))
+            if (format == null || format == String.Empty || 
+                (format != ".jpg" && format != ".pjpg" && format != ".png" && format != ".bmp" && format != ".tiff"))
             {
                 return ".jpg";
             }
-            return frm;
+            return format;
         }
 
         /// <summary>
@@ -214,12 +214,11 @@ namespace DalviVia.Configuration.WizzForms
         {
             get
             {
-                return getValidFormatFile(AssemblySettings.Default.TypeSaveFormat); 
+                return GetValidFileFormat(AssemblySettings.Default.TypeSaveFormat); 
             }
             set
             {
-                string format = getValidFormatFile(value);
-                AssemblySettings.Default.TypeSaveFormat = format;
+                AssemblySettings.Default.TypeSaveFormat = GetValidFileFormat(value);
                 AssemblySettings.Default.Save(true);
             }
         }
