@@ -19,7 +19,7 @@ namespace DalviVia.Configuration.WizzForms
             }
         }
 
-        public static bool EnableCreditParseCard
+        public static bool EnableCreditCardParse
         {
             get
             {

@@ -49,7 +49,7 @@ namespace DalviVia.EseekImageScanner
             }
 
             Card card;
-            if (aamva == null || (!ExternalConfig.EnableCreditParseCard && aamva.DocumentType == "CC"))
+            if (aamva == null || (!ExternalConfig.EnableCreditCardParse && aamva.DocumentType == "CC"))
             {
                 card = new Card { DataType = TypeScan.unrecognized };
                 ExternalConfig.Number = string.Empty;

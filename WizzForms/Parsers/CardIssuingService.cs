@@ -81,7 +81,7 @@ namespace SELVARIA.Parsers
             {
                 // When credit parsing is disabled, a credit card is still published, but as an
                 // Unknown card, so the shared ExternalConfig fields are reset as for any Unknown card.
-                if((!ExternalConfig.EnableCreditParseCard) && aamva.DocumentType == "CC")
+                if((!ExternalConfig.EnableCreditCardParse) && aamva.DocumentType == "CC")
                 {
                     card = new Card();
                     card.DataType = TypeScan.unrecognized;

@@ -171,12 +171,12 @@ namespace WizzForms.Tests.Program
         public void ABankCardIsUnknownWhileCreditCardParsingIsOff()
         {
             Defaults();
-            bool enabled = ExternalConfig.EnableCreditParseCard;
+            bool enabled = ExternalConfig.EnableCreditCardParse;
             try
             {
                 using (var program = new RunningProgram())
                 {
-                    ExternalConfig.EnableCreditParseCard = true;
+                    ExternalConfig.EnableCreditCardParse = true;
                     program.WorkItem.CardIssuingService.Process(BankCard);
                     Card card = program.View<ResultView>().Card;
                     Assert.Equal(TypeScan.creditCard, card.DataType);
@@ -184,14 +184,14 @@ namespace WizzForms.Tests.Program
                     Assert.Equal("DOE", card.LastName);
                     Assert.Equal("JOHN", card.FirstName);
 
-                    ExternalConfig.EnableCreditParseCard = false;
+                    ExternalConfig.EnableCreditCardParse = false;
                     program.WorkItem.CardIssuingService.Process(BankCard);
                     Assert.Equal(TypeScan.unrecognized, program.View<ResultView>().Card.DataType);
                 }
             }
             finally
             {
-                ExternalConfig.EnableCreditParseCard = enabled;
+                ExternalConfig.EnableCreditCardParse = enabled;
             }
         }
 
