@@ -47,7 +47,7 @@ namespace DalviVia.PageReader
 
     protected override void ImportSettings()
     {
-      SettingsImporter.Import((SettingsBase) this, (ApplicationSettingsBase) Properties.Settings.Default);
+      SettingsImporter.Import(this, Properties.Settings.Default);
     }
 
     /// <summary>
@@ -59,26 +59,26 @@ namespace DalviVia.PageReader
     {
       // ScanMode is the only integer that defaults to 1; TypeOfReader and ImageDialogType start at
       // 0.
-      this.AddSetting("ScanMode", typeof (int), "PageReader", (object) 1);
-      this.AddSetting("NamePageReader", typeof (string), "PageReader", (object) string.Empty);
-      this.AddSetting("TypeOfReader", typeof (int), "PageReader", (object) 0);
-      this.AddSetting("waitAddImage", typeof (bool), "PageReader", (object) false);
-      this.AddSetting("AutoSaveImg", typeof (bool), "PageReader", (object) true);
-      this.AddSetting("IrImage", typeof (bool), "PageReader", (object) true);
-      this.AddSetting("UvImage", typeof (bool), "PageReader", (object) true);
-      this.AddSetting("NormalImage", typeof (bool), "PageReader", (object) true);
-      this.AddSetting("RememberChooseSaveImafe", typeof (bool), "PageReader", (object) false);
-      this.AddSetting("ShowSaveImageDialog", typeof (bool), "PageReader", (object) true);
+      this.AddSetting("ScanMode", typeof (int), "PageReader", 1);
+      this.AddSetting("NamePageReader", typeof (string), "PageReader", string.Empty);
+      this.AddSetting("TypeOfReader", typeof (int), "PageReader", 0);
+      this.AddSetting("waitAddImage", typeof (bool), "PageReader", false);
+      this.AddSetting("AutoSaveImg", typeof (bool), "PageReader", true);
+      this.AddSetting("IrImage", typeof (bool), "PageReader", true);
+      this.AddSetting("UvImage", typeof (bool), "PageReader", true);
+      this.AddSetting("NormalImage", typeof (bool), "PageReader", true);
+      this.AddSetting("RememberChooseSaveImafe", typeof (bool), "PageReader", false);
+      this.AddSetting("ShowSaveImageDialog", typeof (bool), "PageReader", true);
       // From here on the key comes from nameof, so renaming the property also changes the stored
       // key. The entries above use literals and do not follow a rename.
-      this.AddSetting(nameof (ImageDialogType), typeof (int), "PageReader", (object) 0);
-      this.AddSetting(nameof (AutoCaptureSingleImageForPassports), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (NotPromptForMRZPassportImageScan), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (OcrEnable), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (IsNewSettings), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (EnableSaveFileAsUnrecognized), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (EnableSaveImagesFirst), typeof (bool), "PageReader", (object) false);
-      this.AddSetting(nameof (EnableAutoSaveUnrecognizedImages), typeof (bool), "PageReader", (object) false);
+      this.AddSetting(nameof (ImageDialogType), typeof (int), "PageReader", 0);
+      this.AddSetting(nameof (AutoCaptureSingleImageForPassports), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (NotPromptForMRZPassportImageScan), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (OcrEnable), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (IsNewSettings), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (EnableSaveFileAsUnrecognized), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (EnableSaveImagesFirst), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (EnableAutoSaveUnrecognizedImages), typeof (bool), "PageReader", false);
     }
 
     public bool IsDefaultValues()
@@ -93,109 +93,109 @@ namespace DalviVia.PageReader
     public bool NormalImage
     {
       get => (bool) this["NormalImage"];
-      set => this["NormalImage"] = (object) value;
+      set => this["NormalImage"] = value;
     }
 
     public bool IrImage
     {
       get => (bool) this["IrImage"];
-      set => this["IrImage"] = (object) value;
+      set => this["IrImage"] = value;
     }
 
     public bool UvImage
     {
       get => (bool) this["UvImage"];
-      set => this["UvImage"] = (object) value;
+      set => this["UvImage"] = value;
     }
 
     public int ScanMode
     {
       get => (int) this[nameof (ScanMode)];
-      set => this[nameof (ScanMode)] = (object) value;
+      set => this[nameof (ScanMode)] = value;
     }
 
     public bool waitAddImage
     {
       get => (bool) this[nameof (waitAddImage)];
-      set => this[nameof (waitAddImage)] = (object) value;
+      set => this[nameof (waitAddImage)] = value;
     }
 
     public bool AutoSaveImg
     {
       get => (bool) this[nameof (AutoSaveImg)];
-      set => this[nameof (AutoSaveImg)] = (object) value;
+      set => this[nameof (AutoSaveImg)] = value;
     }
 
     public bool RememberChooseSaveImafe
     {
       get => (bool) this[nameof (RememberChooseSaveImafe)];
-      set => this[nameof (RememberChooseSaveImafe)] = (object) value;
+      set => this[nameof (RememberChooseSaveImafe)] = value;
     }
 
     public string NamePageReader
     {
       get => (string) this[nameof (NamePageReader)];
-      set => this[nameof (NamePageReader)] = (object) value;
+      set => this[nameof (NamePageReader)] = value;
     }
 
     public int TypeOfReader
     {
       get => (int) this[nameof (TypeOfReader)];
-      set => this[nameof (TypeOfReader)] = (object) value;
+      set => this[nameof (TypeOfReader)] = value;
     }
 
     public bool ShowSaveImageDialog
     {
       get => (bool) this[nameof (ShowSaveImageDialog)];
-      set => this[nameof (ShowSaveImageDialog)] = (object) value;
+      set => this[nameof (ShowSaveImageDialog)] = value;
     }
 
     public bool NotPromptForMRZPassportImageScan
     {
       get => (bool) this[nameof (NotPromptForMRZPassportImageScan)];
-      set => this[nameof (NotPromptForMRZPassportImageScan)] = (object) value;
+      set => this[nameof (NotPromptForMRZPassportImageScan)] = value;
     }
 
     public bool OcrEnable
     {
       get => (bool) this[nameof (OcrEnable)];
-      set => this[nameof (OcrEnable)] = (object) value;
+      set => this[nameof (OcrEnable)] = value;
     }
 
     public bool AutoCaptureSingleImageForPassports
     {
       get => (bool) this[nameof (AutoCaptureSingleImageForPassports)];
-      set => this[nameof (AutoCaptureSingleImageForPassports)] = (object) value;
+      set => this[nameof (AutoCaptureSingleImageForPassports)] = value;
     }
 
     public int ImageDialogType
     {
       get => (int) this[nameof (ImageDialogType)];
-      set => this[nameof (ImageDialogType)] = (object) value;
+      set => this[nameof (ImageDialogType)] = value;
     }
 
     public bool IsNewSettings
     {
       get => (bool) this[nameof (IsNewSettings)];
-      set => this[nameof (IsNewSettings)] = (object) value;
+      set => this[nameof (IsNewSettings)] = value;
     }
 
     public bool EnableSaveFileAsUnrecognized
     {
       get => (bool) this[nameof (EnableSaveFileAsUnrecognized)];
-      set => this[nameof (EnableSaveFileAsUnrecognized)] = (object) value;
+      set => this[nameof (EnableSaveFileAsUnrecognized)] = value;
     }
 
     public bool EnableSaveImagesFirst
     {
       get => (bool) this[nameof (EnableSaveImagesFirst)];
-      set => this[nameof (EnableSaveImagesFirst)] = (object) value;
+      set => this[nameof (EnableSaveImagesFirst)] = value;
     }
 
     public bool EnableAutoSaveUnrecognizedImages
     {
       get => (bool) this[nameof (EnableAutoSaveUnrecognizedImages)];
-      set => this[nameof (EnableAutoSaveUnrecognizedImages)] = (object) value;
+      set => this[nameof (EnableAutoSaveUnrecognizedImages)] = value;
     }
   }
 }
