@@ -59,26 +59,26 @@ namespace DalviVia.PageReader
     {
       // ScanMode is the only integer that defaults to 1; TypeOfReader and ImageDialogType start at
       // 0.
-      this.AddSetting("ScanMode", typeof (int), "PageReader", 1);
-      this.AddSetting("NamePageReader", typeof (string), "PageReader", string.Empty);
-      this.AddSetting("TypeOfReader", typeof (int), "PageReader", 0);
-      this.AddSetting("waitAddImage", typeof (bool), "PageReader", false);
-      this.AddSetting("AutoSaveImg", typeof (bool), "PageReader", true);
-      this.AddSetting("IrImage", typeof (bool), "PageReader", true);
-      this.AddSetting("UvImage", typeof (bool), "PageReader", true);
-      this.AddSetting("NormalImage", typeof (bool), "PageReader", true);
-      this.AddSetting("RememberChooseSaveImafe", typeof (bool), "PageReader", false);
-      this.AddSetting("ShowSaveImageDialog", typeof (bool), "PageReader", true);
+      this.AddSetting("ScanMode", typeof (int), STR_PageReader, 1);
+      this.AddSetting("NamePageReader", typeof (string), STR_PageReader, string.Empty);
+      this.AddSetting("TypeOfReader", typeof (int), STR_PageReader, 0);
+      this.AddSetting("waitAddImage", typeof (bool), STR_PageReader, false);
+      this.AddSetting("AutoSaveImg", typeof (bool), STR_PageReader, true);
+      this.AddSetting("IrImage", typeof (bool), STR_PageReader, true);
+      this.AddSetting("UvImage", typeof (bool), STR_PageReader, true);
+      this.AddSetting("NormalImage", typeof (bool), STR_PageReader, true);
+      this.AddSetting("RememberChooseSaveImafe", typeof (bool), STR_PageReader, false);
+      this.AddSetting("ShowSaveImageDialog", typeof (bool), STR_PageReader, true);
       // From here on the key comes from nameof, so renaming the property also changes the stored
       // key. The entries above use literals and do not follow a rename.
-      this.AddSetting(nameof (ImageDialogType), typeof (int), "PageReader", 0);
-      this.AddSetting(nameof (AutoCaptureSingleImageForPassports), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (NotPromptForMRZPassportImageScan), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (OcrEnable), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (IsNewSettings), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (EnableSaveFileAsUnrecognized), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (EnableSaveImagesFirst), typeof (bool), "PageReader", false);
-      this.AddSetting(nameof (EnableAutoSaveUnrecognizedImages), typeof (bool), "PageReader", false);
+      this.AddSetting(nameof (ImageDialogType), typeof (int), STR_PageReader, 0);
+      this.AddSetting(nameof (AutoCaptureSingleImageForPassports), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (NotPromptForMRZPassportImageScan), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (OcrEnable), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (IsNewSettings), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (EnableSaveFileAsUnrecognized), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (EnableSaveImagesFirst), typeof (bool), STR_PageReader, false);
+      this.AddSetting(nameof (EnableAutoSaveUnrecognizedImages), typeof (bool), STR_PageReader, false);
     }
 
     public bool IsDefaultValues()
