@@ -55,7 +55,7 @@ namespace DalviVia.PageReader
     /// </summary>
     public static bool IsMmmCardWithScanImage(Dictionary<ImagesType, byte[]> ListImages)
     {
-      return ImagesPrewierHelper.IsMmmCardWithScanImage(((IEnumerable<ImagesType>) ListImages.Keys).ToArray<ImagesType>());
+      return ImagesPrewierHelper.IsMmmCardWithScanImage(ListImages.Keys.ToArray<ImagesType>());
     }
 
     /// <summary>
