@@ -32,20 +32,20 @@ namespace DalviVia.PageReader
     /// these six, are kept.
     /// </summary>
     private static Dictionary<ImagesType, byte[]> DeleteUnnecessaryImage(
-      Dictionary<ImagesType, bool> LastListAws,
+      Dictionary<ImagesType, bool> answers,
       Dictionary<ImagesType, byte[]> ListImages)
     {
-      if (LastListAws.ContainsKey(ImagesType.IrCenter) && !LastListAws[ImagesType.IrCenter])
+      if (answers.ContainsKey(ImagesType.IrCenter) && !answers[ImagesType.IrCenter])
         ListImages.Remove(ImagesType.IrCenter);
-      if (LastListAws.ContainsKey(ImagesType.UvLeft) && !LastListAws[ImagesType.UvLeft])
+      if (answers.ContainsKey(ImagesType.UvLeft) && !answers[ImagesType.UvLeft])
         ListImages.Remove(ImagesType.UvLeft);
-      if (LastListAws.ContainsKey(ImagesType.Normal) && !LastListAws[ImagesType.Normal])
+      if (answers.ContainsKey(ImagesType.Normal) && !answers[ImagesType.Normal])
         ListImages.Remove(ImagesType.Normal);
-      if (LastListAws.ContainsKey(ImagesType.ScanBarcode) && !LastListAws[ImagesType.ScanBarcode])
+      if (answers.ContainsKey(ImagesType.ScanBarcode) && !answers[ImagesType.ScanBarcode])
         ListImages.Remove(ImagesType.ScanBarcode);
-      if (LastListAws.ContainsKey(ImagesType.UvCenter) && !LastListAws[ImagesType.UvCenter])
+      if (answers.ContainsKey(ImagesType.UvCenter) && !answers[ImagesType.UvCenter])
         ListImages.Remove(ImagesType.UvCenter);
-      if (LastListAws.ContainsKey(ImagesType.UvRight) && !LastListAws[ImagesType.UvRight])
+      if (answers.ContainsKey(ImagesType.UvRight) && !answers[ImagesType.UvRight])
         ListImages.Remove(ImagesType.UvRight);
       return ListImages;
     }
