@@ -320,7 +320,7 @@ namespace DalviVia.PageReader
                     try
                     {
                         _waitNotificationWindow = new AutoPromptForImageScanNotificationWindow();
-                        _waitNotificationWindow.MHandler = this;
+                        _waitNotificationWindow.ScanProcessor = this;
                         _waitNotificationWindow.SetType(type);
                         _waitNotificationWindow.Show();
                         _waitNotificationWindowDispatcher = _waitNotificationWindow.Dispatcher;

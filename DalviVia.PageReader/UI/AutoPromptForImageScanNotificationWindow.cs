@@ -17,7 +17,7 @@ namespace DalviVia.PageReader.UI
             _view = new AutoPromptForImageScanView(this);
         }
 
-        public ScanProcessor MHandler { get; set; }
+        public ScanProcessor ScanProcessor { get; set; }
 
         public Dispatcher Dispatcher
         {

@@ -34,8 +34,8 @@ namespace DalviVia.PageReader.UI
 
         private void Skip_Click(object sender, RoutedEventArgs e)
         {
-            if (_owner.MHandler != null)
-                _owner.MHandler.waitAddImage = false;
+            if (_owner.ScanProcessor != null)
+                _owner.ScanProcessor.waitAddImage = false;
             Hide();
         }
     }
