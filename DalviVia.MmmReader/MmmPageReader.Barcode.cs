@@ -11,8 +11,8 @@ namespace DalviVia.MmmReader
             var text = obj as string;
             if (string.IsNullOrEmpty(text))
                 return;
-            _scanProcessos.strPDF417 = text;
-            _scanProcessos.isPDF417 = true;
+            _scanProcessor.strPDF417 = text;
+            _scanProcessor.isPDF417 = true;
         }
     }
 }

@@ -43,8 +43,8 @@ namespace DalviVia.MmmReader
         /// </summary>
         public bool WaitAddImage
         {
-            get { return _scanProcessos.waitAddImage; }
-            set { _scanProcessos.waitAddImage = value; }
+            get { return _scanProcessor.waitAddImage; }
+            set { _scanProcessor.waitAddImage = value; }
         }
         #endregion Properties
 
@@ -83,7 +83,7 @@ namespace DalviVia.MmmReader
 
         #region Constructors
 
-        private readonly ScanProcessor _scanProcessos;
+        private readonly ScanProcessor _scanProcessor;
 
         /// <summary>
         /// Builds the object without selecting or initialising a scanner, so no SDK callbacks are
@@ -94,13 +94,13 @@ namespace DalviVia.MmmReader
             this._cfg = AssemblySettings.Default;
             this._pageCfg = PageReaderAssemblySettings.Default;
             ErrorHand = true;
-            this._scanProcessos = new ScanProcessor(Readers.MMM, FireLoaded);
+            this._scanProcessor = new ScanProcessor(Readers.MMM, FireLoaded);
         }
 
         /// <summary>
         /// Order matters: a configured scanner name other than "None", then logging, then presence
         /// in the connected list, then selection, then initialisation. Any early return leaves
-        /// _scanProcessos and ScanImages null. Dispose guards against that with ?., but the other
+        /// _scanProcessor and ScanImages null. Dispose guards against that with ?., but the other
         /// members expect both to be set.
         /// </summary>
         public MmmPageReader()
@@ -141,8 +141,8 @@ namespace DalviVia.MmmReader
                 return;
             }
             // Registers DataCallback, EventCallback and ErrorDelegate with the SDK. These
-            // callbacks use _scanProcessos and ScanImages, so both are assigned first.
-            this._scanProcessos = new ScanProcessor(Readers.MMM, FireLoaded);
+            // callbacks use _scanProcessor and ScanImages, so both are assigned first.
+            this._scanProcessor = new ScanProcessor(Readers.MMM, FireLoaded);
             this.ScanImages = new List<Tuple<ImagesType, byte[]>>();
             code = Reader.Initialise(DataCallback, EventCallback, ErrorDelegate, null, true, true);
             if (code == ErrorCode.Ok)
@@ -179,7 +179,7 @@ namespace DalviVia.MmmReader
             {
                 Reader.Shutdown();
             }
-            this._scanProcessos?.Dispose();
+            this._scanProcessor?.Dispose();
         }
 
         /// <summary>
@@ -210,12 +210,12 @@ namespace DalviVia.MmmReader
         /// </summary>
         public void SetManualImageScan()
         {
-            this._scanProcessos.SetManualImageScan();
+            this._scanProcessor.SetManualImageScan();
         }
 
         public void ShowAddImageWindow()
         {
-            this._scanProcessos.ShowWaitNotificationWindow(ScanImageDialogType.Add);
+            this._scanProcessor.ShowWaitNotificationWindow(ScanImageDialogType.Add);
         }
 
         /// <summary>
@@ -270,7 +270,7 @@ namespace DalviVia.MmmReader
             switch (code)
             {
                 case EventCode.Connect:
-                    _scanProcessos.Refresh();
+                    _scanProcessor.Refresh();
                     IsBack = null;
                     this.ScanImages.Clear();
                     break;
@@ -283,7 +283,7 @@ namespace DalviVia.MmmReader
                     try
                     {
                         this.AddImagesToBuffer();
-                        this._scanProcessos.HandleResult();
+                        this._scanProcessor.HandleResult();
                         ScanImagesKeeper.Instance.Refresh();
                     }
                     catch (Exception)
@@ -392,11 +392,11 @@ namespace DalviVia.MmmReader
 
             if (MrzValidation.CheckMrz(ext))
             {
-                _scanProcessos.isMRZ = true;
-                _scanProcessos.PageReaderResult = new MmmPageReaderResult(ext);
+                _scanProcessor.isMRZ = true;
+                _scanProcessor.PageReaderResult = new MmmPageReaderResult(ext);
             }
                 else 
-                _scanProcessos.isMRZ = false;
+                _scanProcessor.isMRZ = false;
         }
         /// <summary>
         /// Negates each key's numeric value when IsBack is false. Example: a key with value 2 is
@@ -407,14 +407,14 @@ namespace DalviVia.MmmReader
             if (IsBack == null || IsBack.Value)
             {
                 foreach (var item in ScanImages)
-                    this._scanProcessos.AddImageToList(item.Item1, item.Item2);
+                    this._scanProcessor.AddImageToList(item.Item1, item.Item2);
             }
             else
             {
                 foreach (var item in ScanImages)
                 {
                     var key = (ImagesType)((int)item.Item1 * (-1));
-                    this._scanProcessos.AddImageToList(key, item.Item2);
+                    this._scanProcessor.AddImageToList(key, item.Item2);
                 }
             }
         }
