@@ -266,7 +266,7 @@ namespace DalviVia.RegulaModule
         {
             // The single key is the lexical-analysis result type; it starts as null and is filled
             // from the reader XML below.
-            Dictionary<int, XmlDocument> resultType = new Dictionary<int, XmlDocument> { { 15, null } };
+            Dictionary<int, XmlDocument> resultType = new Dictionary<int, XmlDocument> { { (int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze, null } };
 
             bool isMRZ = false, isOCR = false;
 

@@ -49,10 +49,8 @@ namespace DalviVia.RegulaModule
             // recognised.
             Card nullSafeCard = Card.NewNullSafeCard();
 
-            // Key 15 matches RPRM_ResultType_OCRLexicalAnalyze; a missing key throws
-            // KeyNotFoundException here.
-            int num1 = 15;
-            XmlNodeList nodeList1 = this.data[num1].GetElementsByTagName("Document_Field_Analysis_Info");
+            // A missing key throws KeyNotFoundException here.
+            XmlNodeList nodeList1 = this.data[(int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze].GetElementsByTagName("Document_Field_Analysis_Info");
             XmlElement xmlElement1;
             READERDEMO.eVisualFieldType type;
             string strBirhday = string.Empty;
