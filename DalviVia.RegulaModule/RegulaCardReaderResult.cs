@@ -50,33 +50,33 @@ namespace DalviVia.RegulaModule
             Card nullSafeCard = Card.NewNullSafeCard();
 
             // A missing key throws KeyNotFoundException here.
-            XmlNodeList nodeList1 = this.data[(int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze].GetElementsByTagName("Document_Field_Analysis_Info");
-            XmlElement xmlElement1;
+            XmlNodeList fieldNodes = this.data[(int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze].GetElementsByTagName("Document_Field_Analysis_Info");
+            XmlElement fieldElement;
             READERDEMO.eVisualFieldType type;
-            string strBirhday = string.Empty;
+            string fieldValue = string.Empty;
             string motherName = string.Empty;
             string fatherName = string.Empty;
             string strMiddleName = string.Empty;
 
-            for (int i = 0; i < nodeList1.Count; i++)
+            for (int i = 0; i < fieldNodes.Count; i++)
             {
-                xmlElement1 = (XmlElement)nodeList1.Item(i);
+                fieldElement = (XmlElement)fieldNodes.Item(i);
                 // A field without a numeric Type element throws here and aborts the whole parse.
-                type = (READERDEMO.eVisualFieldType)Convert.ToInt32(xmlElement1.GetElementsByTagName("Type").Item(0).InnerText);
+                type = (READERDEMO.eVisualFieldType)Convert.ToInt32(fieldElement.GetElementsByTagName("Type").Item(0).InnerText);
 
                 // Only fields with LCID "0" are used; every other LCID entry is skipped.
-                if (xmlElement1.GetElementsByTagName("LCID").Item(0).InnerText != "0") continue;
+                if (fieldElement.GetElementsByTagName("LCID").Item(0).InnerText != "0") continue;
 
                 switch (type)
                 {
                     case READERDEMO.eVisualFieldType.ft_Surname:
-                        card.LastName = GetValue(xmlElement1); break;
+                        card.LastName = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Surname_And_Given_Names:
-                        card.FullName = GetValue(xmlElement1); break;
+                        card.FullName = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Given_Names:
-                        string givenNames = GetValue(xmlElement1);
+                        string givenNames = GetValue(fieldElement);
                         if (string.IsNullOrEmpty(givenNames)) break;
                         // The first word becomes the first name and the rest are rejoined as the
                         // middle name, e.g. "ANNA MARIA LUISA" gives "ANNA" and "MARIA LUISA".
@@ -89,79 +89,77 @@ namespace DalviVia.RegulaModule
                     case READERDEMO.eVisualFieldType.ft_Middle_Name:
                         // Middle, father's and mother's names are held back and used only after
                         // the loop, when given names supplied no middle name.
-                        strMiddleName = GetValue(xmlElement1); break;
+                        strMiddleName = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Fathers_Name:
-                        fatherName = GetValue(xmlElement1); break;
+                        fatherName = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Mothers_Name:
-                        motherName = GetValue(xmlElement1); break;
+                        motherName = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Sex:
-                        card.Gender = GetValue(xmlElement1); break;
+                        card.Gender = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Date_of_Birth:
-                        strBirhday = GetValue(xmlElement1);
+                        fieldValue = GetValue(fieldElement);
                         DateTime birthdate;
                         // Dates are read day first whatever the machine's culture; an unparsable
                         // date leaves the card's value unchanged.
-                        if (TryParseDate(strBirhday, out birthdate))
+                        if (TryParseDate(fieldValue, out birthdate))
                             card.Birthdate = birthdate;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Place_of_Birth:
-                        card.Country = GetValue(xmlElement1); break;
+                        card.Country = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Nationality:
-                        card.mrzNationalityCountry = GetValue(xmlElement1); break;
+                        card.mrzNationalityCountry = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Nationality_Code:
-                        card.mrzNationality = GetValue(xmlElement1); break;
+                        card.mrzNationality = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Race_Ethnicity:
-                        // strBirhday is reused as a scratch buffer by several cases, so it does
-                        // not always hold the birth date after the loop.
-                        strBirhday = GetValue(xmlElement1);
+                        fieldValue = GetValue(fieldElement);
                         // An empty value is not stored, which leaves RaceEthnicity empty for the
                         // nationality fallback below.
-                        if (string.IsNullOrEmpty(strBirhday)) break;
-                        card.RaceEthnicity = strBirhday;
+                        if (string.IsNullOrEmpty(fieldValue)) break;
+                        card.RaceEthnicity = fieldValue;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Nationality_Code_Numeric:
                         break;
                     case READERDEMO.eVisualFieldType.ft_Document_Number:
-                        card.Number = GetValue(xmlElement1); break;
+                        card.Number = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Personal_Number:
                         // The personal number and class code are taken from the MRZ only, with no
                         // visual fallback.
-                        strBirhday = xmlElement1.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
-                        card.mrzPersonalNumber = strBirhday;
+                        fieldValue = fieldElement.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
+                        card.mrzPersonalNumber = fieldValue;
                         break;
 
                     case READERDEMO.eVisualFieldType.ft_Date_of_Expiry:
-                        strBirhday = GetValue(xmlElement1);
+                        fieldValue = GetValue(fieldElement);
                         DateTime expirationDate;
-                        if (TryParseDate(strBirhday, out expirationDate))
+                        if (TryParseDate(fieldValue, out expirationDate))
                             card.ExpirationDate = expirationDate;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Issuing_State_Code:
-                        card.IssuedBy = GetValue(xmlElement1); break;
+                        card.IssuedBy = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Issuing_State_Name:
-                        card.IssuedByCountryName = GetValue(xmlElement1); break;
+                        card.IssuedByCountryName = GetValue(fieldElement); break;
 
                     case READERDEMO.eVisualFieldType.ft_Date_of_Issue:
-                        strBirhday = GetValue(xmlElement1);
+                        fieldValue = GetValue(fieldElement);
                         DateTime issueDate;
-                        if (TryParseDate(strBirhday, out issueDate))
+                        if (TryParseDate(fieldValue, out issueDate))
                             card.IssueDate = issueDate;
                         break;
 
                     // Doc type
                     case READERDEMO.eVisualFieldType.ft_Document_Class_Code:
-                        strBirhday = xmlElement1.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
-                        card.mrzDocType = strBirhday;
+                        fieldValue = fieldElement.GetElementsByTagName("Field_MRZ").Item(0)?.InnerText;
+                        card.mrzDocType = fieldValue;
                         break;
                     case READERDEMO.eVisualFieldType.ft_Address_City:
-                        card.City = GetValue(xmlElement1); break;
+                        card.City = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Address_Jurisdiction_Code:
-                        card.JurisdictionCodeAbbr = GetValue(xmlElement1); break;
+                        card.JurisdictionCodeAbbr = GetValue(fieldElement); break;
                     case READERDEMO.eVisualFieldType.ft_Address_Postal_Code:
-                        card.PostalCode = GetValue(xmlElement1); break;
+                        card.PostalCode = GetValue(fieldElement); break;
                 }
             }
 
