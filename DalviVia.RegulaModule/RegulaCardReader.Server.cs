@@ -36,7 +36,7 @@ namespace DalviVia.RegulaModule
                 ErrorHelper.Instance.ProcessException(ex);
                 MustKillRegula = true;
                 ImageSaver.ShowNotification(Resources.OcrIsntInstalled, ReaderName);
-                FailruleInitializeHandle();
+                HandleInitializeFailure();
                 return;
             }
 
@@ -55,7 +55,7 @@ namespace DalviVia.RegulaModule
             if (!Enabled)
             {
                 ImageSaver.ShowNotification(Resources.OcrIsntReady, ReaderName);
-                FailruleInitializeHandle();
+                HandleInitializeFailure();
             }
         }
 

@@ -89,7 +89,7 @@ namespace DalviVia.RegulaModule
         /// Disables this reader and clears it as the configured page reader only when it is the one
         /// selected, so a different reader choice is left alone.
         /// </summary>
-        private void FailruleInitializeHandle()
+        private void HandleInitializeFailure()
         {
             Enabled = false;
             if (_pageCfg.NamePageReader == ReaderName)
