@@ -89,7 +89,7 @@ namespace DalviVia.RegulaModule
         /// Disables this reader and clears it as the configured page reader only when it is the one
         /// selected, so a different reader choice is left alone.
         /// </summary>
-        private void FailruleInitializeHandle()
+        private void HandleInitializeFailure()
         {
             Enabled = false;
             if (_pageCfg.NamePageReader == ReaderName)
@@ -266,7 +266,7 @@ namespace DalviVia.RegulaModule
         {
             // The single key is the lexical-analysis result type; it starts as null and is filled
             // from the reader XML below.
-            Dictionary<int, XmlDocument> resultType = new Dictionary<int, XmlDocument> { { 15, null } };
+            Dictionary<int, XmlDocument> resultType = new Dictionary<int, XmlDocument> { { (int)READERDEMO.eRPRM_ResultType.RPRM_ResultType_OCRLexicalAnalyze, null } };
 
             bool isMRZ = false, isOCR = false;
 
